@@ -1,0 +1,13 @@
+using System.IO;
+
+namespace Updater
+{
+    public static class MyExtensions
+    {
+        public static void CreateDirectory(this DirectoryInfo dirInfo)
+        {
+            if (dirInfo.Parent != null) CreateDirectory(dirInfo.Parent);
+            if (!dirInfo.Exists) dirInfo.Create();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace GESCOMProcessing.Core.ReferenceFinder
+{
+    partial class RegularExpressionReferenceFinder : IReferenceFinder
+    {
+    }
+}

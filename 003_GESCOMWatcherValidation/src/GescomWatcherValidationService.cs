@@ -259,9 +259,9 @@ namespace GESCOMWatcherValidation
                         var historyItems = PeldaRa.DBHelperHistory.GetHistoryItemWithDataByFileId(tab);
                         // If only some items are still pending validation, those pending items are
                         // dropped and the rest are processed; if all are pending, all are kept.
-                        if (!historyItems.All(h => h.Status == GESCOMEnum.StatusDocument.En_cours_de_validation.ToString()))
+                        if (!historyItems.All(h => h.Status == GESCOMEnum.StatusDocument.WaitingValidation.ToString()))
                         {
-                            historyItems.RemoveAll(h => h.Status == GESCOMEnum.StatusDocument.En_cours_de_validation.ToString());
+                            historyItems.RemoveAll(h => h.Status == GESCOMEnum.StatusDocument.WaitingValidation.ToString());
 
                         }
                         // get the common documents for all files which are in historyItems
@@ -597,9 +597,9 @@ namespace GESCOMWatcherValidation
 
                     if (_model != null)
                     {
-                        if (type == PeldaRa.DMSType.Date.ToString())
+                        if (type == PeldaRa.DMSType.DATE.ToString())
                             formatDate = _model.Zones.FirstOrDefault(x => x.Value == nameIndex).DateFormat;
-                        if (type == PeldaRa.DMSType.Numeric.ToString())
+                        if (type == PeldaRa.DMSType.DECIMAL.ToString())
                         {
                             decimalSeparator = _model.Zones.FirstOrDefault(x => x.Value == nameIndex)?.DecimalSymbol;
                             decimalThousandSeparator = _model.Zones.FirstOrDefault(x => x.Value == nameIndex)?.DigitGroupingSymbol;

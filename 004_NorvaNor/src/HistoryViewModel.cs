@@ -326,7 +326,7 @@ namespace NorvaNor
             try
             {
 
-                if (TORRENEXUtility.GetServiceStatus() != ServiceControllerStatus.Running)
+                if (GESCOMUtility.GetServiceStatus() != ServiceControllerStatus.Running)
                 {
                     System.Windows.MessageBox.Show(_("NorvaNor.Core.CancelledFileManager.msg.RestartService"), _("TORRENEX100.ServiceOFF"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     return;
@@ -345,9 +345,9 @@ namespace NorvaNor
                 var eventLog = new MessageQueue(".\\Private$\\OBErpManagerQueue");
                 if (MessageQueue.Exists(eventLog.Path))
                 {
-                    if (TORRENEXUtility.GetWatcherStatus() == ServiceControllerStatus.Running)
+                    if (GESCOMUtility.GetWatcherStatus() == ServiceControllerStatus.Running)
                     {
-                        var serviceController = TORRENEXUtility.IsServiceInstalled(TORRENEXConst.WATCHER_SERVICE_NAME);
+                        var serviceController = GESCOMUtility.IsServiceInstalled(GESCOMConst.WATCHER_SERVICE_NAME);
                         serviceController.Stop();
                         serviceController.WaitForStatus(ServiceControllerStatus.Stopped);
 
@@ -404,7 +404,7 @@ namespace NorvaNor
         /// </summary>
         public bool CanFileCommand()
         {
-            return _historyItemModels.Any(i => i.IsItemChecked == true && i.Status == TORRENEXEnum.StatusDocument.Error.ToString());
+            return _historyItemModels.Any(i => i.IsItemChecked == true && i.Status == GESCOMEnum.StatusDocument.Error.ToString());
         }
 
         public RelayCommand CancelFileCommand { get; set; }
@@ -830,7 +830,7 @@ namespace NorvaNor
                     var item = historyItemModel as HistoryItemModel;
                     if (item != null)
                     {
-                        TORRENEXUtility.DisplayDocOnWindows(item.Status, item.DocName, string.Empty, string.Empty);
+                        GESCOMUtility.DisplayDocOnWindows(item.Status, item.DocName, string.Empty, string.Empty);
                     }
                 }
             }
@@ -854,14 +854,14 @@ namespace NorvaNor
                         // DMS outputs in Success open in the DMS. Other DMS statuses, and Folder
                         // outputs, open locally from the output path. Any other output type is
                         // only logged.
-                        if (item.OutputType == TORRENEXEnum.OutputType.Dms.ToString())
+                        if (item.OutputType == GESCOMEnum.OutputType.Portal.ToString())
                         {
-                            if (item.OutputStatus != null && item.OutputStatus == TORRENEXEnum.StatusDocument.Success.ToString()) TORRENEXUtility.ViewDocumentOnDMS(item.IdOutput, item.IdDocOrName, item.OutputPath);
-                            else TORRENEXUtility.DisplayDocOnWindows(item.OutputStatus, item.OriginalFileName, string.Empty, item.OutputPath);
+                            if (item.OutputStatus != null && item.OutputStatus == GESCOMEnum.StatusDocument.Success.ToString()) GESCOMUtility.ViewDocumentOnDMS(item.IdOutput, item.IdDocOrName, item.OutputPath);
+                            else GESCOMUtility.DisplayDocOnWindows(item.OutputStatus, item.OriginalFileName, string.Empty, item.OutputPath);
                         }
-                        else if (item.OutputType == TORRENEXEnum.OutputType.Folder.ToString())
+                        else if (item.OutputType == GESCOMEnum.OutputType.WindowsFolder.ToString())
                         {
-                            TORRENEXUtility.DisplayDocOnWindows(item.OutputStatus, item.OriginalFileName, item.IdDocOrName, item.OutputPath);
+                            GESCOMUtility.DisplayDocOnWindows(item.OutputStatus, item.OriginalFileName, item.IdDocOrName, item.OutputPath);
                         }
                         else
                         {
@@ -883,7 +883,7 @@ namespace NorvaNor
             {
                 var item = itemOutputModel as ItemOutputModel;
                 // Enabled for any output whose status is set and is not Cancelled.
-                if (item != null && item.OutputStatus != null && item.OutputStatus != TORRENEXEnum.StatusDocument.Cancelled.ToString())
+                if (item != null && item.OutputStatus != null && item.OutputStatus != GESCOMEnum.StatusDocument.Cancelled.ToString())
                     return true;
                 return false;
             }
@@ -910,13 +910,13 @@ namespace NorvaNor
                     // When all history rows are Cancelled, the first one is used. Otherwise the
                     // first row in Error or Waiting_Validation is used. If none matches, nothing
                     // happens.
-                    if (histItems.All(item => item.Status == TORRENEXEnum.StatusDocument.Cancelled.ToString()))
+                    if (histItems.All(item => item.Status == GESCOMEnum.StatusDocument.Cancelled.ToString()))
                     {
                         historyItem = histItems.FirstOrDefault();
                     }
                     else
                     {
-                        historyItem = histItems.Where(item => item.Status == TORRENEXEnum.StatusDocument.Error.ToString() || item.Status == TORRENEXEnum.StatusDocument.Waiting_Validation.ToString()).ToList().FirstOrDefault();
+                        historyItem = histItems.Where(item => item.Status == GESCOMEnum.StatusDocument.Error.ToString() || item.Status == GESCOMEnum.StatusDocument.WaitingValidation.ToString()).ToList().FirstOrDefault();
                     }
 
                     if (historyItem != null)
@@ -928,7 +928,7 @@ namespace NorvaNor
                             MessageBoxResult dialogResult = MessageBox.Show(_("GESCOMUIL.NorvaNor.Controls.HistoryManagerUserControl.AskValidate"), _("GESCOMUIL.Controls.Configuration.SelectDirectoryUserControl.Warning"), MessageBoxButton.YesNo, MessageBoxImage.Warning);
                             if (dialogResult == MessageBoxResult.Yes)
                             {
-                                if (TORRENEXUtility.GetServiceStatus() != ServiceControllerStatus.Running)
+                                if (GESCOMUtility.GetServiceStatus() != ServiceControllerStatus.Running)
                                 {
                                     System.Windows.MessageBox.Show(_("NorvaNor.Core.CancelledFileManager.msg.RestartService"), _("TORRENEX100.ServiceOFF"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                                     return;
@@ -970,7 +970,7 @@ namespace NorvaNor
                 var historyItem = _historyItemModels.Where(h => h.FileId == fileId).FirstOrDefault();
                 if (historyItem != null)
                 {
-                    if (File.Exists(Path.Combine(TorrenexConfiguration.Instance.SharedFolder.Path, TORRENEXConst.CANCEL_FOLDER, historyItem.DocName)))
+                    if (File.Exists(Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.CANCEL_FOLDER, historyItem.DocName)))
                     {
                         return true;
                     }
@@ -1041,7 +1041,7 @@ namespace NorvaNor
                     // Waiting_Validation rows without a link are neither processed nor listed.
                     var checkedItems = HistoryItemModels.Where(h => h.IsItemChecked == true && h.DocLinkVisibility == Visibility.Visible).ToList();
 
-                    var invalidFiles = HistoryItemModels.Where(h => h.IsItemChecked == true && h.Status == TORRENEXEnum.StatusDocument.Error.ToString() && h.DocLinkVisibility == Visibility.Collapsed).Select(h => h.DocName).ToList();
+                    var invalidFiles = HistoryItemModels.Where(h => h.IsItemChecked == true && h.Status == GESCOMEnum.StatusDocument.Error.ToString() && h.DocLinkVisibility == Visibility.Collapsed).Select(h => h.DocName).ToList();
                     var histItemsValid = new List<HistoryItem>();
                     var histItemsNotValid = new List<HistoryItem>();
 
@@ -1049,13 +1049,13 @@ namespace NorvaNor
                     {
                         HistoryItem historyItem = null;
                         var histItems = DBHelperHistory.GetHistoryItemWithDataByFileId(item.FileId);
-                        if (histItems.All(i => i.Status == TORRENEXEnum.StatusDocument.Cancelled.ToString()))
+                        if (histItems.All(i => i.Status == GESCOMEnum.StatusDocument.Cancelled.ToString()))
                         {
                             historyItem = histItems.FirstOrDefault();
                         }
                         else
                         {
-                            historyItem = histItems.Where(i => i.Status == TORRENEXEnum.StatusDocument.Error.ToString() || i.Status == TORRENEXEnum.StatusDocument.Waiting_Validation.ToString()).ToList().FirstOrDefault();
+                            historyItem = histItems.Where(i => i.Status == GESCOMEnum.StatusDocument.Error.ToString() || i.Status == GESCOMEnum.StatusDocument.WaitingValidation.ToString()).ToList().FirstOrDefault();
                         }
 
                         if (historyItem != null)
@@ -1106,7 +1106,7 @@ namespace NorvaNor
 
         public bool CanValidateValidateAllFilesCommand()
         {
-            return HistoryItemModels.Any(h => h.IsItemChecked == true && (h.Status == TORRENEXEnum.StatusDocument.Waiting_Validation.ToString() || (h.Status == TORRENEXEnum.StatusDocument.Error.ToString() && h.DocLinkVisibility == Visibility.Visible)));
+            return HistoryItemModels.Any(h => h.IsItemChecked == true && (h.Status == GESCOMEnum.StatusDocument.WaitingValidation.ToString() || (h.Status == GESCOMEnum.StatusDocument.Error.ToString() && h.DocLinkVisibility == Visibility.Visible)));
         }
 
         #endregion
@@ -1233,13 +1233,13 @@ namespace NorvaNor
                    DBHelperHistory.GetNumberOfHistoryItems(string.Empty, string.Empty));
                 // Neither the filter, the page nor the parent is passed to any of these counters.
                 NbItemsInProgress = string.Format(_("GESCOMUIL.NorvaNor.Controls.HistoryManagerUserControl.NbInProcessFiles"),
-                   DBHelperHistory.GetNumberOfHistoryItems(TORRENEXEnum.StatusDocument.In_Progress.ToString(), string.Empty));
+                   DBHelperHistory.GetNumberOfHistoryItems(GESCOMEnum.StatusDocument.InProgress.ToString(), string.Empty));
                 NbItemsArchived = string.Format(_("GESCOMUIL.NorvaNor.Controls.HistoryManagerUserControl.NbSuccessFiles"),
-                   DBHelperHistory.GetNumberOfHistoryItems(TORRENEXEnum.StatusDocument.Success.ToString(), string.Empty));
+                   DBHelperHistory.GetNumberOfHistoryItems(GESCOMEnum.StatusDocument.Success.ToString(), string.Empty));
                 NbItemsWaitingValidation = string.Format(_("GESCOMUIL.NorvaNor.Controls.HistoryManagerUserControl.NbFilesWaitingValidation"),
-                   DBHelperHistory.GetNumberOfHistoryItems(TORRENEXEnum.StatusDocument.Waiting_Validation.ToString(), string.Empty));
+                   DBHelperHistory.GetNumberOfHistoryItems(GESCOMEnum.StatusDocument.WaitingValidation.ToString(), string.Empty));
                 NbItemsInError = string.Format(_("GESCOMUIL.NorvaNor.Controls.HistoryManagerUserControl.NbErronedFiles"),
-                    DBHelperHistory.GetNumberOfHistoryItems(TORRENEXEnum.StatusDocument.Error.ToString(), string.Empty));
+                    DBHelperHistory.GetNumberOfHistoryItems(GESCOMEnum.StatusDocument.Error.ToString(), string.Empty));
 
                 // Paging controls appear only when there is more than one page.
                 PaginationVisibility = Int32.Parse(TotalNbPages) > 1 ? Visibility.Visible : Visibility.Collapsed;
@@ -1266,7 +1266,7 @@ namespace NorvaNor
                     // of processing, newest first. A row without an end date is ranked as if it
                     // ended now, which puts it ahead of every dated row in its group.
                     invStatus = HistoryItemModels
-                        .OrderByDescending(h => h.Status == TORRENEXEnum.StatusDocument.In_Progress.ToString() ? 1 : 0)
+                        .OrderByDescending(h => h.Status == GESCOMEnum.StatusDocument.InProgress.ToString() ? 1 : 0)
                             .ThenByDescending(h => string.IsNullOrEmpty(h.DateEndProcess.ToString()) ? DateTime.Now : h.DateEndProcess).ToList();
                 }
                 else
@@ -1340,7 +1340,7 @@ namespace NorvaNor
 
         private ObservableCollection<CustomObject> FillStatus()
         {
-            var statusArray = new ObservableCollection<string>(Enum.GetNames(typeof(TORRENEXEnum.StatusDocument)));
+            var statusArray = new ObservableCollection<string>(Enum.GetNames(typeof(GESCOMEnum.StatusDocument)));
             var status = new ObservableCollection<CustomObject>();
             status.Add(new CustomObject("StatusDoc.All", _("StatusDoc.All")));
             foreach (var s in statusArray)
@@ -1416,7 +1416,7 @@ namespace NorvaNor
                         outputs.Add(new CustomObject(outp, outp));
                 }
 
-                foreach (var dms in TorrenexConfiguration.Instance.ListSyvirioDms.Distinct())
+                foreach (var dms in GescomConfiguration.Instance.ListSyvirioDms.Distinct())
                 {
                     if (!outputs.Any(o => o.Value == dms.IPAddress))
                         outputs.Add(new CustomObject(dms.IPAddress, dms.IPAddress));
@@ -1464,7 +1464,7 @@ namespace NorvaNor
                 {
                     // Empty messages and the None message are left out. The display text falls
                     // back to the raw key when no translation exists.
-                    if (!string.IsNullOrEmpty(infoMessage) && infoMessage != TORRENEXEnum.ErrorMessage.None.ToString())
+                    if (!string.IsNullOrEmpty(infoMessage) && infoMessage != GESCOMEnum.ErrorMessage.None.ToString())
                         infoMessages.Add(new CustomObject(infoMessage, (!string.IsNullOrEmpty(_(infoMessage)) ? _(infoMessage) : infoMessage)));
                 }
                 var oldSelectedFilterInfoMessage = this.SelectedFilterInfoMessage;
@@ -1625,9 +1625,9 @@ namespace NorvaNor
                 List<HistoryItem> histItems;
                 // When every output of the row is Cancelled, only its Cancelled history rows are
                 // fetched for resending. Otherwise the call is made with an empty status.
-                if (itemToSend.ItemOutputs.All(i => i.OutputStatus == TORRENEXEnum.StatusDocument.Cancelled.ToString()))
+                if (itemToSend.ItemOutputs.All(i => i.OutputStatus == GESCOMEnum.StatusDocument.Cancelled.ToString()))
                 {
-                    histItems = DBHelperHistory.GetHistoryItemsByFileId(itemToSend.FileId, TORRENEXEnum.StatusDocument.Cancelled.ToString());
+                    histItems = DBHelperHistory.GetHistoryItemsByFileId(itemToSend.FileId, GESCOMEnum.StatusDocument.Cancelled.ToString());
                 }
                 else
                     histItems = DBHelperHistory.GetHistoryItemsByFileId(itemToSend.FileId, string.Empty);
@@ -1715,7 +1715,7 @@ namespace NorvaNor
                     // afterwards.
                     try
                     {
-                        var serviceController = TORRENEXUtility.IsServiceInstalled(TORRENEXConst.WATCHER_SERVICE_NAME);
+                        var serviceController = GESCOMUtility.IsServiceInstalled(GESCOMConst.WATCHER_SERVICE_NAME);
 
                         if (serviceController != null && serviceController.Status == ServiceControllerStatus.Stopped)
                             serviceController.Start();
@@ -1867,14 +1867,14 @@ namespace NorvaNor
         {
             var isDelete = false;
 
-            var listOutputsAnnulees = i.ItemOutputs.Where(o => o.OutputStatus == TORRENEXEnum.StatusDocument.Cancelled.ToString()).ToList();
-            var listOutputsEnAttentes = i.ItemOutputs.Where(o => o.OutputStatus == TORRENEXEnum.StatusDocument.Error.ToString()).ToList();
+            var listOutputsAnnulees = i.ItemOutputs.Where(o => o.OutputStatus == GESCOMEnum.StatusDocument.Cancelled.ToString()).ToList();
+            var listOutputsEnAttentes = i.ItemOutputs.Where(o => o.OutputStatus == GESCOMEnum.StatusDocument.Error.ToString()).ToList();
 
             // An item with no outputs at all also takes this branch, because zero equals zero.
             if (i.ItemOutputs.Count == listOutputsAnnulees.Count)
             {
                 //si il ne reste plus d'outputs ok, sinon on met à jour Status
-                if (!DBHelperHistory.DeleteHistoryItems(i.FileId, TORRENEXEnum.StatusDocument.Cancelled.ToString(), parentFileId))
+                if (!DBHelperHistory.DeleteHistoryItems(i.FileId, GESCOMEnum.StatusDocument.Cancelled.ToString(), parentFileId))
                 {
                     // One failed delete in the group stops UpdateHistoryItemParentStatus from
                     // running for that parent.
@@ -1905,7 +1905,7 @@ namespace NorvaNor
             {
                 // Only a failed file removal is reported back. The history rows have already been
                 // deleted by then.
-                if (!TORRENEXUtility.DeleteFile(Path.Combine(TorrenexConfiguration.Instance.SharedFolder.Path, TORRENEXConst.CANCEL_FOLDER, i.DocName)))
+                if (!GESCOMUtility.DeleteFile(Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.CANCEL_FOLDER, i.DocName)))
                     listUndeletedFiles.Add(i.DocName);
             }
         }
@@ -1957,7 +1957,7 @@ namespace NorvaNor
                 MessageBoxResult dialogResult = MessageBox.Show(string.Format(_("GESCOMUIL.NorvaNor.Controls.HistoryManagerUserControl.AskValidateAll"), titles), _("GESCOMUIL.Controls.Configuration.SelectDirectoryUserControl.Warning"), MessageBoxButton.YesNo, MessageBoxImage.Warning);
                 if (dialogResult == MessageBoxResult.Yes)
                 {
-                    if (TORRENEXUtility.GetServiceStatus() != ServiceControllerStatus.Running)
+                    if (GESCOMUtility.GetServiceStatus() != ServiceControllerStatus.Running)
                     {
                         System.Windows.MessageBox.Show(_("NorvaNor.Core.CancelledFileManager.msg.RestartService"), _("TORRENEX100.ServiceOFF"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                         return false;
@@ -1993,7 +1993,7 @@ namespace NorvaNor
             {
                 // Only a Stopped service is started; any other state is left alone. WaitForStatus
                 // has no timeout and blocks the caller until the service reports Running.
-                var serviceController = TORRENEXUtility.IsServiceInstalled(TORRENEXConst.WATCHER_SERVICE_Validation_NAME);
+                var serviceController = GESCOMUtility.IsServiceInstalled(GESCOMConst.WATCHER_SERVICE_Validation_NAME);
                 if (serviceController != null && serviceController.Status == ServiceControllerStatus.Stopped)
                 {
                     serviceController.Start();

@@ -118,7 +118,7 @@ namespace NorvaNor
                         _outputImageHover = "..\\Resources\\Images\\outputPortal_info-hover.png";
                     }
                 }
-                else if (OutputType == GESCOMEnum.OutputType.win.ToString())
+                else if (OutputType == GESCOMEnum.OutputType.WindowsFolder.ToString())
                 {
                     if (OutputStatus == StatusDocument.error.ToString())
                     {

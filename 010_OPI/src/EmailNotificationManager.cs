@@ -229,7 +229,7 @@ namespace OPI
 
             {
 
-                LogFileManager.Error("", typeof(ProxyManager), ex);
+                LogFileManager.Error("", typeof(EmailNotificationManager), ex);
 
                 return 0;
 

@@ -45,8 +45,8 @@ namespace GESCOMValidation
                 var strTooltip = Type.ToString();
                 // Date and Decimal show their expected format, and other types show the type name.
                 // With DecimalSeparator "," the decimal hint reads "00,00".
-                if (Type == DMSType.Date) strTooltip = string.Format(I18n._("uctIndexesValidation.TooltipFormat"), "dd-MM-yyyy");
-                if (Type == DMSType.Decimal) strTooltip = string.Format(I18n._("uctIndexesValidation.TooltipFormat"), "00" + DecimalSeparator + "00");
+                if (Type == DMSType.DATE) strTooltip = string.Format(I18n._("uctIndexesValidation.TooltipFormat"), "dd-MM-yyyy");
+                if (Type == DMSType.DECIMAL) strTooltip = string.Format(I18n._("uctIndexesValidation.TooltipFormat"), "00" + DecimalSeparator + "00");
                 return strTooltip;
             }           
         }
@@ -263,7 +263,7 @@ namespace GESCOMValidation
                         foreach (var v in values)
                         {
                             if (!string.IsNullOrEmpty(v))
-                                if (Type == PeldaRa.DMSType.Date)
+                                if (Type == PeldaRa.DMSType.DATE)
                                 {
 
                                     DateTime dt;
@@ -276,7 +276,7 @@ namespace GESCOMValidation
                                     }
                                 }
 
-                            if (!string.IsNullOrEmpty(v) && Type == PeldaRa.DMSType.Decimal)
+                            if (!string.IsNullOrEmpty(v) && Type == PeldaRa.DMSType.DECIMAL)
                             {
                                 // formatage des séparateurs
                                 string decimalSeparator;
@@ -323,7 +323,7 @@ namespace GESCOMValidation
                                 }
                             }
 
-                            if (!string.IsNullOrEmpty(v) && Type == PeldaRa.DMSType.Integer)
+                            if (!string.IsNullOrEmpty(v) && Type == PeldaRa.DMSType.INT)
                             {
                                 // vérification si c'est bien un entier
                                 if (!IsInteger(v))

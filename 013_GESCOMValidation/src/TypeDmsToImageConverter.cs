@@ -16,11 +16,11 @@ namespace GESCOMValidation
         {
             if (value == null) return null;
             var valueStr = value.ToString();
-            if (valueStr == PeldaRa.DMSType.Text.ToString()) return new BitmapImage(new Uri("Images/association-text.png", UriKind.RelativeOrAbsolute));
-            if (valueStr == PeldaRa.DMSType.Integer.ToString()) return new BitmapImage(new Uri("Images/association-entier.png", UriKind.RelativeOrAbsolute));
-            if (valueStr == PeldaRa.DMSType.Date.ToString()) return new BitmapImage(new Uri("Images/association-date.png", UriKind.RelativeOrAbsolute));
-            if (valueStr == PeldaRa.DMSType.Decimal.ToString()) return new BitmapImage(new Uri("Images/association-decimal.png", UriKind.RelativeOrAbsolute));
-            if (valueStr == PeldaRa.DMSType.List.ToString()) return new BitmapImage(new Uri("Images/association-liste.png", UriKind.RelativeOrAbsolute));
+            if (valueStr == PeldaRa.DMSType.TEXTE.ToString()) return new BitmapImage(new Uri("Images/association-text.png", UriKind.RelativeOrAbsolute));
+            if (valueStr == PeldaRa.DMSType.INT.ToString()) return new BitmapImage(new Uri("Images/association-entier.png", UriKind.RelativeOrAbsolute));
+            if (valueStr == PeldaRa.DMSType.DATE.ToString()) return new BitmapImage(new Uri("Images/association-date.png", UriKind.RelativeOrAbsolute));
+            if (valueStr == PeldaRa.DMSType.DECIMAL.ToString()) return new BitmapImage(new Uri("Images/association-decimal.png", UriKind.RelativeOrAbsolute));
+            if (valueStr == PeldaRa.DMSType.LIST.ToString()) return new BitmapImage(new Uri("Images/association-liste.png", UriKind.RelativeOrAbsolute));
 
             return null;
         }

@@ -19,6 +19,11 @@ namespace PeldaRa
     /// </summary>
     public class DBHelperHistory
     {
+        static DBHelperHistory()
+        {
+            GESCOMUtility.CreateHistoricDatabase();
+        }
+
         /// <summary>
         /// The query is run exactly as given, so it is expected to come from
         /// GetHistoryItemsRequest. This is the only reader that fills IsFileSplitted. If a row
@@ -538,7 +543,7 @@ namespace PeldaRa
         /// Updates the row by LogId. EndProcessing always becomes the current time. Title, Author,
         /// PrintDate, ParentFileId and NumberOfPages are not changed.
         /// </summary>
-        public static void UpdateHistoryItem(HistoryItem historyItem, bool fromValidation)
+        public static void UpdateHistoryItem(HistoryItem historyItem, bool fromValidation = false)
         {
             try
             {
@@ -548,12 +553,10 @@ namespace PeldaRa
 
                     // Error rows that are not split parents, and WaitingValidation rows, are first
                     // passed to SendFileToCancel. This happens before the row is written.
-                    if ((historyItem.Status == GESCOMEnum.StatusDocument.Error.ToString() && !historyItem.InfoMessage.Contains(GESCOMEnum.ErrorMessage.DocumentSplited.ToString())) || historyItem.Status == GESCOMEnum.StatusDocument.WaitingValidation.ToString())
+                    if ((historyItem.Status == GESCOMEnum.StatusDocument.Error.ToString() && historyItem.InfoMessage?.Contains(GESCOMEnum.ErrorMessage.DocumentSplitted.ToString()) != true) || historyItem.Status == GESCOMEnum.StatusDocument.WaitingValidation.ToString())
                         HelperHistory.SendFileToCancel(historyItem, fromValidation, false);
 
-                    // InfoMessage must not be null here. Contains would throw, and the catch would
-                    // leave the row unchanged.
-                    if (historyItem.InfoMessage.Contains(GESCOMEnum.ErrorMessage.DocumentSplited.ToString()))
+                    if (historyItem.InfoMessage?.Contains(GESCOMEnum.ErrorMessage.DocumentSplitted.ToString()) == true)
                     {
                         // A split parent becomes Error when every one of its parts is a Warning.
                         // All() returns true on an empty list, so a split parent with no parts
@@ -774,7 +777,7 @@ namespace PeldaRa
         /// parentFileId is empty, only rows with a NULL parent match; empty-string parents do not.
         /// Returns false only when an exception was caught.
         /// </summary>
-        public static bool DeleteHistoryItems(string fileId , string status, string parentFileId)
+        public static bool DeleteHistoryItems(string fileId , string status, string parentFileId = null)
         {
             try
             {
@@ -979,7 +982,7 @@ namespace PeldaRa
 
         /// <summary>
         /// Counts distinct files. A non-empty status takes precedence over parentFileId. Without
-        /// either, the count covers every file. Rows marked with the DocumentSplited message are
+        /// either, the count covers every file. Rows marked with the DocumentSplitted message are
         /// left out, except in the parent-only count.
         /// </summary>
         public static int GetNumberOfHistoryItems(string status, string parentFileId)
@@ -994,10 +997,10 @@ namespace PeldaRa
                     connection.Open();
                     if (!string.IsNullOrEmpty(status))
                     {
-                        request = "Select Count(distinct FileId) as res from T_Historic where Status = @status and InfoMessage <> 'NorvaNor.Core.HistoricManager.HistoryElements.Error.DocumentSplited'";
+                        request = "Select Count(distinct FileId) as res from T_Historic where Status = @status and InfoMessage <> 'NorvaNor.Core.HistoricManager.HistoryElements.Error.DocumentSplitted'";
                     }
                     else if(string.IsNullOrEmpty(parentFileId))
-                        request = "Select Count(distinct FileId) as res from T_Historic where InfoMessage<>'NorvaNor.Core.HistoricManager.HistoryElements.Error.DocumentSplited'";
+                        request = "Select Count(distinct FileId) as res from T_Historic where InfoMessage<>'NorvaNor.Core.HistoricManager.HistoryElements.Error.DocumentSplitted'";
                     else request = "Select Count(distinct FileId) as res from T_Historic where ParentFileId = @parentFileId";
 
                     using (SQLiteCommand cmd = new SQLiteCommand(request, connection))
@@ -1153,7 +1156,7 @@ namespace PeldaRa
                     if (!string.IsNullOrEmpty(filter.NumberOfPagesTo.ToString())) listWhereConditions.Add("NumberOfPages <= '" + filter.NumberOfPagesTo + "'");
                     if (!string.IsNullOrEmpty(filter.Output) && filter.Output != "StatusDoc.All") listWhereConditions.Add("RootPathOrDmsAdress like '" + filter.Output.Replace("'", "''") + "'");
                     if (!string.IsNullOrEmpty(filter.InfoMessage) && filter.InfoMessage != "StatusDoc.All") listWhereConditions.Add("InfoMessage like '" + filter.InfoMessage.Replace("'", "''") + "'");
-                    if (!string.IsNullOrEmpty(filter.Model) && filter.Model != "StatusDoc.All") listWhereConditions.Add("Model like '" + filter.Model.Replace("'", "''") + "'");
+                    if (!string.IsNullOrEmpty(filter.Model) && filter.Model != "StatusDoc.All") listWhereConditions.Add("(Model like '" + filter.Model.Replace("'", "''") + "' or ParentFileId is null and IsFileSplitted = 'true' and FileId in (Select ParentFileId from T_historic where Model like '" + filter.Model.Replace("'", "''") + "'))");
                 }
                 
                 if (listWhereConditions.Count > 0)

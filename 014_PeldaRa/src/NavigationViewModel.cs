@@ -2,7 +2,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using PeldaRa;
-using OpenBeeApi.Common;
+using OPI;
 using System;
 using System.Windows;
 
@@ -26,6 +26,7 @@ namespace PeldaRa
                     RaisePropertyChanged(() => NbPages);
                     RaisePropertyChanged(() => IsEnabledNumCurrentPage);
                     RaisePropertyChanged(() => NumCurrentPage);
+                    RaiseCanExecuteChanged();
                 }
             }
         }
@@ -46,10 +47,20 @@ namespace PeldaRa
 
                     _numCurrentPage = value;
                     RaisePropertyChanged(() => NumCurrentPage);
+                    RaiseCanExecuteChanged();
                 }
             }
         }
 
+        // RelayCommand (not CommandWpf) is not re-queried by WPF: the buttons follow the page count
+        // and the current page only when told.
+        private void RaiseCanExecuteChanged()
+        {
+            FirstPageCommand?.RaiseCanExecuteChanged();
+            PreviousPageCommand?.RaiseCanExecuteChanged();
+            NextPageCommand?.RaiseCanExecuteChanged();
+            LastPageCommand?.RaiseCanExecuteChanged();
+        }
 
         private bool _isEnabledNumCurrentPage = false;
         public bool IsEnabledNumCurrentPage
@@ -72,8 +83,8 @@ namespace PeldaRa
             set { if (_navigationVisibility != value) { _navigationVisibility = value; RaisePropertyChanged(() => NavigationVisibility); } }
         }
 
-        private TORRENEXEnum.TokenNavigation _tokenNavigation;
-        public TORRENEXEnum.TokenNavigation TokenNavigation
+        private GESCOMEnum.TokenNavigation _tokenNavigation;
+        public GESCOMEnum.TokenNavigation TokenNavigation
         {
             get
             {

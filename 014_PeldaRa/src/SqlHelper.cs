@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Odbc;
 using System.Data.OleDb;
-using System.Data.SqlServerCe;
 using System.Data.SQLite;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -115,7 +114,7 @@ namespace PeldaRa
             string connectionString = string.Empty;
             try
             {
-                string password = TORRENEXUtility.Decryption(dataBase.PassWord, TORRENEXConst.Key);
+                string password = GESCOMUtility.Decryption(dataBase.PassWord, GESCOMConst.Key);
                 switch (dataBase.DataBaseType)
                 {
                     case DataBaseType.MYSQL:
@@ -131,7 +130,7 @@ namespace PeldaRa
                         connectionString = string.Format("Data Source={0};Version=3;", dataBase.Server);
                         break;
                     case DataBaseType.ODBC:
-                        connectionString = "Provider=MSDASQL;Dsn=" + dataBase.DataBase + ";Uid=" + dataBase.UserName + ";Pwd=" + TORRENEXUtility.Decryption(dataBase.PassWord, TORRENEXConst.Key) + ";";
+                        connectionString = "Dsn=" + dataBase.DataBase + ";Uid=" + dataBase.UserName + ";Pwd=" + GESCOMUtility.Decryption(dataBase.PassWord, GESCOMConst.Key) + ";";
                         break;
                 }
             }
@@ -165,7 +164,7 @@ namespace PeldaRa
                         connectionString = string.Format("Data Source={0};Version=3;", dataBase.Server);
                         break;
                     case DataBaseType.ODBC:
-                        connectionString = "Provider=MSDASQL;Dsn=" + dataBase.DataBase + ";Uid=" + dataBase.UserName + ";Pwd=" + TORRENEXUtility.Decryption(dataBase.PassWord, TORRENEXConst.Key) + ";";
+                        connectionString = "Dsn=" + dataBase.DataBase + ";Uid=" + dataBase.UserName + ";Pwd=" + dataBase.PassWord + ";";
                         break;
                 }
             }
@@ -203,7 +202,7 @@ namespace PeldaRa
                             connection.Open();
                             using (MySqlCommand command = new MySqlCommand(reqStr, connection))
                             {
-                                command.CommandTimeout = TorrenexConfiguration.Instance.DatabaseQueryTimeout;
+                                command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("MySqlCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
 
                                 MySqlDataReader reader = command.ExecuteReader();
@@ -222,7 +221,7 @@ namespace PeldaRa
                             connection.Open();
                             using (OleDbCommand command = new OleDbCommand(reqStr, connection))
                             {
-                                command.CommandTimeout = TorrenexConfiguration.Instance.DatabaseQueryTimeout;
+                                command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("OleDbCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
 
                                 OleDbDataReader reader = command.ExecuteReader();
@@ -241,7 +240,7 @@ namespace PeldaRa
                             connection.Open();
                             using (SQLiteCommand command = new SQLiteCommand(reqStr, connection))
                             {
-                                command.CommandTimeout = TorrenexConfiguration.Instance.DatabaseQueryTimeout;
+                                command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("SQLiteCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
 
                                 SQLiteDataReader reader = command.ExecuteReader();
@@ -260,7 +259,7 @@ namespace PeldaRa
                             connection.Open();
                             using (OdbcCommand command = new OdbcCommand(reqStr, connection))
                             {
-                                command.CommandTimeout = TorrenexConfiguration.Instance.DatabaseQueryTimeout;
+                                command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("OdbcCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
 
                                 OdbcDataReader reader = command.ExecuteReader();
@@ -305,7 +304,7 @@ namespace PeldaRa
                             connection.Open();
                             using (MySqlCommand command = new MySqlCommand(reqStr, connection))
                             {
-                                command.CommandTimeout = TorrenexConfiguration.Instance.DatabaseQueryTimeout;
+                                command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("MySqlCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
 
                                 MySqlDataReader reader = command.ExecuteReader();
@@ -323,7 +322,7 @@ namespace PeldaRa
                             connection.Open();
                             using (OleDbCommand command = new OleDbCommand(reqStr, connection))
                             {
-                                command.CommandTimeout = TorrenexConfiguration.Instance.DatabaseQueryTimeout;
+                                command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("OleDbCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
 
                                 OleDbDataReader reader = command.ExecuteReader();
@@ -341,7 +340,7 @@ namespace PeldaRa
                             connection.Open();
                             using (SQLiteCommand command = new SQLiteCommand(reqStr, connection))
                             {
-                                command.CommandTimeout = TorrenexConfiguration.Instance.DatabaseQueryTimeout;
+                                command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("SQLiteCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
 
                                 SQLiteDataReader reader = command.ExecuteReader();
@@ -359,7 +358,7 @@ namespace PeldaRa
                             connection.Open();
                             using (OdbcCommand command = new OdbcCommand(reqStr, connection))
                             {
-                                command.CommandTimeout = TorrenexConfiguration.Instance.DatabaseQueryTimeout;
+                                command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("OdbcCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
 
                                 OdbcDataReader reader = command.ExecuteReader();
@@ -403,7 +402,7 @@ namespace PeldaRa
                             connection.Open();
                             using (MySqlCommand command = new MySqlCommand(reqStr, connection))
                             {
-                                command.CommandTimeout = TorrenexConfiguration.Instance.DatabaseQueryTimeout;
+                                command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("MySqlCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
 
                                 MySqlDataReader reader = command.ExecuteReader();
@@ -421,7 +420,7 @@ namespace PeldaRa
                             connection.Open();
                             using (OleDbCommand command = new OleDbCommand(reqStr, connection))
                             {
-                                command.CommandTimeout = TorrenexConfiguration.Instance.DatabaseQueryTimeout;
+                                command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("OleDbCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
 
                                 OleDbDataReader reader = command.ExecuteReader();
@@ -439,7 +438,7 @@ namespace PeldaRa
                             connection.Open();
                             using (SQLiteCommand command = new SQLiteCommand(reqStr, connection))
                             {
-                                command.CommandTimeout = TorrenexConfiguration.Instance.DatabaseQueryTimeout;
+                                command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("SQLiteCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
 
                                 SQLiteDataReader reader = command.ExecuteReader();
@@ -457,7 +456,7 @@ namespace PeldaRa
                             connection.Open();
                             using (OdbcCommand command = new OdbcCommand(reqStr, connection))
                             {
-                                command.CommandTimeout = TorrenexConfiguration.Instance.DatabaseQueryTimeout;
+                                command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("OdbcCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
 
                                 OdbcDataReader reader = command.ExecuteReader();

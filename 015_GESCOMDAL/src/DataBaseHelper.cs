@@ -269,7 +269,7 @@ namespace GESCOMDAL
                 LogFileManager.Info("ValidationDate: " + (object) tConsistencyData.ValidationDate, typeof (DataBaseHelper));
                 // ValidationDate moves to now only when the consent value actually changes.
                 // Rewriting the same value keeps the earlier date.
-                tConsistencyData.ValidationDate = !tConsistencyData.ElectronicAccept.Equals(accept) ? new DateTime?(DateTime.Now) : tConsistencyData.ValidationDate;
+                tConsistencyData.ValidationDate = !string.Equals(tConsistencyData.ElectronicAccept, accept) ? new DateTime?(DateTime.Now) : tConsistencyData.ValidationDate;
                 tConsistencyData.ElectronicAccept = accept;
                 tConsistencyData.NameSurname = name;
                 // When employer is null or empty, that value is stored as given and replaces the
@@ -311,7 +311,7 @@ namespace GESCOMDAL
                 string connectionString = SqlHelper.CreateConnectionString(erpDataConfiguration.DataBaseConfig);
                 switch (erpDataConfiguration.DataBaseConfig.DataBaseType)
                 {
-                    case DataBaseType.SQLServer:
+                    case DataBaseType.SQLSERVER:
                         // SQL Server is reached through OLE DB, so the connection string built by
                         // SqlHelper has to be an OLE DB string for this case.
                         using (OleDbConnection oleDbConnection = new OleDbConnection(connectionString))
@@ -329,7 +329,7 @@ namespace GESCOMDAL
                             DataBaseHelper.FillErpDataEntitySQLite(ref erpData, reader);
                             break;
                         }
-                    case DataBaseType.MySQL:
+                    case DataBaseType.MYSQL:
                         using (MySql.Data.MySqlClient.MySqlConnection mySqlConnection = new MySql.Data.MySqlClient.MySqlConnection(connectionString))
                         {
                             mySqlConnection.Open();

@@ -9,7 +9,7 @@ using PeldaRa.Configuration;
 using PeldaRa.Input;
 using GESCOMProcessing.Core;
 using OPI;
-using PeldaRa.GESCOMEnum;
+using static PeldaRa.GESCOMEnum;
 
 namespace GESCOMService
 {

@@ -15,7 +15,7 @@ using GESCOMProcessing;
 using GESCOMProcessing.Core;
 using PeldaRa.Sage;
 using OPI;
-using PeldaRa.GESCOMEnum;
+using static PeldaRa.GESCOMEnum;
 
 namespace GESCOMService
 {

@@ -261,7 +261,7 @@ namespace IXBEROInterFace
                         {
                             if (LDP.Count > 0)
                             {
-                                if (LDP[0].stamp - getNowTimeStamp() > 3000) //当存在时间超过3000的帧未处理，将这个帧删除
+                                if (getNowTimeStamp() - LDP[0].stamp > 3) //当存在时间超过3秒的帧未处理，将这个帧删除
                                 {
                                     LDP.RemoveAt(0);
                                 }

@@ -74,8 +74,8 @@ namespace GESCOMProcessing
                         if (lstGrouped.Any(groupFileId => groupFileId.All(c => c.Value == StatusDocument.Success.ToString())) ||
                             DBHelperHistory.GetHistoryChildrenStatus(fileInputEventArgs.FileId).Any(s => s.Value == StatusDocument.Pending.ToString()))
                             status = StatusDocument.Pending.ToString();
-                        else if (DBHelperHistory.GetHistoryChildrenStatus(fileInputEventArgs.FileId).Any(s => s.Value == StatusDocument.Canceled.ToString()))
-                            status = StatusDocument.Canceled.ToString();
+                        else if (DBHelperHistory.GetHistoryChildrenStatus(fileInputEventArgs.FileId).Any(s => s.Value == StatusDocument.Cancelled.ToString()))
+                            status = StatusDocument.Cancelled.ToString();
                         // The info message is a resource key built from the result code name, so
                         // renaming an enum member changes the key.
                         hi = new HistoryItem

@@ -10,7 +10,7 @@ using System.Xml;
 using GESCOMBLL;
 using PeldaRa;
 using PeldaRa.Configuration;
-using PeldaRa.GESCOMEnum;
+using static PeldaRa.GESCOMEnum;
 using PeldaRa.Input;
 using PeldaRa.Process;
 using GESCOMProcessing.Core.ReferenceFinder;

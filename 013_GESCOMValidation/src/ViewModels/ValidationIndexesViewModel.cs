@@ -501,9 +501,9 @@ namespace GESCOMValidation.ViewModels
                 List<HistoryItem> historyItems = DBHelperHistory.GetHistoryItemWithDataByFileId(HistoryItem.FileId);
                 // Cancelled records are dropped unless every record is cancelled. In that case all
                 // of them are still rewritten.
-                if (!historyItems.All(h => h.Status == GESCOMEnum.StatusDocument.Cancel.ToString()))
+                if (!historyItems.All(h => h.Status == GESCOMEnum.StatusDocument.Cancelled.ToString()))
                 {
-                    historyItems.RemoveAll(h => h.Status == GESCOMEnum.StatusDocument.Cancel.ToString());
+                    historyItems.RemoveAll(h => h.Status == GESCOMEnum.StatusDocument.Cancelled.ToString());
                 }
 
                 bool memoriseFilePath = false;
@@ -712,9 +712,9 @@ namespace GESCOMValidation.ViewModels
                             // The date format and the decimal symbols are declared outside the
                             // loop. A row keeps the value set by the last row that assigned one,
                             // starting from "," and a space.
-                            if (dmsTypeIndex == DMSType.Date.ToString())
+                            if (dmsTypeIndex == DMSType.DATE.ToString())
                                 zoneDateFormat = _model.Zones.FirstOrDefault(x => x.Value == nameIndex)?.DateFormat;
-                            if (dmsTypeIndex == DMSType.Decimal.ToString())
+                            if (dmsTypeIndex == DMSType.DECIMAL.ToString())
                             {
                                 zoneDecimalSymbol = _model.Zones.FirstOrDefault(x => x.Value == nameIndex)?.DecimalSymbol;
                                 zoneDigitGroupingSymbol = _model.Zones.FirstOrDefault(x => x.Value == nameIndex)?.DigitGroupingSymbol;

@@ -5,8 +5,8 @@ using System.Linq;
 using System.Globalization;
 using System.Windows;
 using PeldaRa.Configuration;
-using OpenBeeApi.Common;
-using GESCOMEnum;
+using OPI;
+using static PeldaRa.GESCOMEnum;
 
 namespace PeldaRa.Input
 {

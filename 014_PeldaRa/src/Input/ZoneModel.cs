@@ -579,7 +579,7 @@ namespace PeldaRa.Input
                 string path = "Modeles/ERP[@Name=" + XPathLiteral(erp) + "]/Modele[Name=" + XPathLiteral(model) + "]";
                 var doc = new XmlDocument();
 
-                doc.Load(OPI.GESCOMConst.MODELESDOCUMENTS_FILE);
+                doc.Load(GESCOMConst.MODELESDOCUMENTS_FILE);
 
                 XmlNode node = doc.SelectSingleNode(path);
 
@@ -605,7 +605,7 @@ namespace PeldaRa.Input
                 string path = "Modeles/ERP[@Name=" + XPathLiteral(erp) + "]/Modele[Name=" + XPathLiteral(model) + "]";
                 var doc = new XmlDocument();
 
-                doc.Load(OPI.GESCOMConst.MODELESDOCUMENTS_FILE);
+                doc.Load(GESCOMConst.MODELESDOCUMENTS_FILE);
 
                 XmlNode node = doc.SelectSingleNode(path);
 

@@ -5,7 +5,7 @@ namespace PeldaRa.Process
     using System.Linq;
     using PeldaRa.Input;
     using PeldaRa.Output;
-    using GESCOMEnum;
+    using static PeldaRa.GESCOMEnum;
     using OPI;
     using org.apache.pdfbox.pdmodel;
     using org.apache.pdfbox.text;
@@ -94,7 +94,7 @@ namespace PeldaRa.Process
                     fileInputEventArgs,
                     index,
                     outputWindowsFolder.IdWindowsFolder,
-                    OutputType.WinFolder,
+                    OutputType.WindowsFolder,
                     model.Name);
 
                 if (processedFiles == null) processedFiles = new List<ProcessedFileEventArgs>();
@@ -149,7 +149,7 @@ namespace PeldaRa.Process
                 }
 
                 var processedEventArgDms = new ProcessedFileEventArgs(
-                    fileInputEventArgs, index, dms.IdServer, OutputType.DMS, model.Name);
+                    fileInputEventArgs, index, dms.IdServer, OutputType.Portal, model.Name);
 
                 if (processedFiles == null) processedFiles = new List<ProcessedFileEventArgs>();
                 processedFiles.Add(processedEventArgDms);

@@ -8,7 +8,7 @@ namespace PeldaRa.Process
     using PeldaRa.Input;
     using PeldaRa.Output;
 
-    using GESCOMEnum;
+    using static PeldaRa.GESCOMEnum;
 
     #endregion
 

@@ -11,7 +11,7 @@ namespace PeldaRa.Update
     public class UpdateFileInfo
     {
         public string DestinationPath { get; set; }
-        public TORRENEXEnum.FileType FileType { get; set; }
+        public GESCOMEnum.FileType FileType { get; set; }
         public string FileName { get; set; }
     }
 
@@ -28,8 +28,8 @@ namespace PeldaRa.Update
             FileSize = "0";
             DigestValue = string.Empty;
             DownloadPath = string.Empty;
-            DestinationPath = TORRENEXConst.BASE_FOLDER;
-            FileType = TORRENEXEnum.FileType.Exe;
+            DestinationPath = GESCOMConst.BASE_FOLDER;
+            FileType = GESCOMEnum.FileType.Exe;
         }
     }
 
@@ -39,7 +39,7 @@ namespace PeldaRa.Update
         {
             FileName = string.Empty;
             DestinationPath = string.Empty;
-            FileType = TORRENEXEnum.FileType.Exe;
+            FileType = GESCOMEnum.FileType.Exe;
         }
     }
 

@@ -1,0 +1,10 @@
+using System;
+
+namespace PeldaRa
+{
+    /// <summary>Error raised by the processing when a document cannot be handled.</summary>
+    public class GESCOMException : Exception
+    {
+        public GESCOMException(string message) : base(message) { }
+    }
+}

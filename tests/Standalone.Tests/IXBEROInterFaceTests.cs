@@ -1,0 +1,39 @@
+using IXBEROInterFace;
+using NorreVo;
+using Xunit;
+
+public class IXBEROInterFaceTests
+{
+    [Fact]
+    public void RFFramesSplitsTheStreamAndWaitsForIncompleteFrames()
+    {
+        var rf = new RFFrames();
+        rf.dataIn(new byte[] { 0x00, 0x55, 0xC5, 0x03, 0x55, 0xC0, 0xAA, 0xC1, 0x0F, 0x4F, 0x4B, 0x12, 0x01, 0xCC, 0x33, 0xC3, 0x3C, 0x55, 0xC1 });
+        Assert.Equal(new byte[] { 0x55, 0xC5, 0x03 }, rf.getFrame());
+        Assert.Equal(new byte[] { 0x55, 0xC0 }, rf.getFrame());
+        Assert.Equal(new byte[] { 0xAA, 0x12, 0x01 }, rf.getFrame());
+        Assert.Null(rf.getFrame());
+        rf.dataIn(new byte[] { 0x07 });
+        Assert.Equal(new byte[] { 0x55, 0xC1, 0x07 }, rf.getFrame());
+    }
+
+    [Theory]
+    [InlineData(new byte[] { 0x55, 0xC5, 0x03 }, "ev", 3)]
+    [InlineData(new byte[] { 0x55, 0xC0 }, "hand", -1)]
+    [InlineData(new byte[] { 0xAA, 0x12, 0x01 }, "scr", 9)]
+    [InlineData(new byte[] { 0xAA, 0x0F, 0x01 }, "scr", -1)]
+    [InlineData(new byte[] { 0x55, 0xC1, 0x00 }, "staff", 0)]
+    public void FramesMapToTheirTypeAndValue(byte[] frame, string type, int value)
+    {
+        var dr = new DataRepead(frame);
+        Assert.Equal(type, dr.type);
+        Assert.Equal(value, dr.value);
+    }
+
+    [Fact]
+    public void ModbusCrc16StartsAtBeginAndPutsTheLowByteFirst()
+    {
+        Assert.Equal(new byte[] { 0x84, 0x0A }, UartPort.GetModbusCrc16(new byte[] { 0x01, 0x03, 0x00, 0x00, 0x00, 0x01 }, 0));
+        Assert.Equal(new byte[] { 0x84, 0x0A }, UartPort.GetModbusCrc16(new byte[] { 0xFF, 0xFF, 0x01, 0x03, 0x00, 0x00, 0x00, 0x01 }, 2));
+    }
+}

@@ -10,6 +10,7 @@ using OpenBeeApi;
 using OpenBeeApi.WSRestRequest;
 using OpenBeeApi.WSRestRequest.GetRequest;
 using OpenBeeApi.WSRestV2Response.DocumentTypes;
+using OPI;
 using PeldaRa;
 using PeldaRa.Configuration;
 using PeldaRa.Input;
@@ -30,6 +31,7 @@ namespace Portal.Tests
 
         public DmsFixture()
         {
+            I18n.Init(GESCOMConst.DefaultLang, GESCOMConst.DefaultLang, GESCOMConst.I18N_FILE, GESCOMConst.PRODUCT_NAME);
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -143,7 +145,7 @@ namespace Portal.Tests
 
             Assert.False(status.SendResponse);
             Assert.False(status.ErrorFromCondition);
-            Assert.Equal(string.Empty, status.IdNameDocument);
+            Assert.Equal("Index vide : Number", status.LastError);
         }
 
         [Fact]

@@ -333,7 +333,7 @@ namespace GESCOMWatcherValidation
 
                 //run un split 
 
-                bool checkPage = PeldaRa.Process.ProcessManager.RevalidateSplit(_physicalFilePath, numberOfPages, _model, out errorMessage, indexes);
+                bool checkPage = PeldaRa.Process.ProcessManager.RevalidateSplit(_physicalFilePath, numberOfPages, _model, ref errorMessage, indexes);
                 // A failed split marks the item as rejected and saves it; nothing is sent to
                 // output.
                 if (!checkPage)

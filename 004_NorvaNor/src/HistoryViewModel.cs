@@ -1,13 +1,13 @@
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using PeldaRa;
 using PeldaRa.Configuration;
 using PeldaRa.History.Core;
 using PeldaRa.Input;
 using PeldaRa.Portal;
-using TORRENEXValidation;
-using TORRENEXValidation.ViewModels;
+using GESCOMValidation;
+using GESCOMValidation.ViewModels;
 using OPI;
 using static OPI.I18n;
 using System;

@@ -1,4 +1,4 @@
-using NorvaNor.ViewModels;
+using NorvaNor;
 using OPI;
 using System.ComponentModel;
 using System.Linq;

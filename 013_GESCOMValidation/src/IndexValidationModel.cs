@@ -84,9 +84,9 @@ namespace GESCOMValidation
             set
             {
                 _category = value;
-                // This setter only ever collapses the button. Setting Category back to IndexNormal
-                // does not show it again.
-                if (_category != PeldaRa.DMSCategory.IndexNormal) ButtonViewVisibility = System.Windows.Visibility.Collapsed;
+                // This setter only ever collapses the button (zones not read from the page: STATIC,
+                // SQL, Composite). Setting Category back to SIMPLE does not show it again.
+                if (_category != PeldaRa.DMSCategory.SIMPLE) ButtonViewVisibility = System.Windows.Visibility.Collapsed;
                 OnPropertyChanged("Category");
             }
         }

@@ -100,6 +100,7 @@ namespace Portal.Tests
         {
             _server.Kill();
             _server.WaitForExit();
+            Directory.Delete(Store, true);
         }
     }
 

@@ -1,5 +1,5 @@
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using PeldaRa;
 using PeldaRa.Configuration;
 using PeldaRa.Input;
@@ -694,7 +694,7 @@ namespace GESCOMValidation.ViewModels
                         // The page and coordinate parts are optional. Without them, the row stays
                         // on page 1 with no coordinates, and DoDisplayWork falls back to the model
                         // zone.
-                        if (indexValues.Length > 6)
+                        if (indexValues.Length > 7)
                         {
                             int.TryParse(indexValues[5], out pageDocumentIndex);
                             zoneValueIndex = indexValues[6];
@@ -848,7 +848,7 @@ namespace GESCOMValidation.ViewModels
                             // reads the art box from pdpage, so pdpage must be set before any zone
                             // is drawn.
                             pdpage = pdfDocument.getPage(numPgae - 1);
-                            foreach (var index in Indexes.Where(z => z.Category == DMSCategory.Index && z.Page == numPgae))
+                            foreach (var index in Indexes.Where(z => z.Category == DMSCategory.SIMPLE && z.Page == numPgae))
                             {
                                 // Rows without stored coordinates take the coordinates of the
                                 // model zone, joined with "|".

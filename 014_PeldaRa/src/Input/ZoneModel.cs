@@ -422,13 +422,13 @@ namespace PeldaRa.Input
         }
 
         /// <summary>
-        /// Checks the Index non-Rupture zones in order and stops at the first that fails. Zones
+        /// Checks the Identificateur non-Rupture zones in order and stops at the first that fails. Zones
         /// checked before the failure keep the Sample and Page written to them.
         /// </summary>
         private bool FixeIdentifierFound(string filePath, int numPage, ref int counter)
         {
             GESCOMEnum.ErrorMessage error;
-            var identifierZones = Zones.Where(indexZone => indexZone.TypeZone == TypeZone.Index && !indexZone.Rupture).ToList();
+            var identifierZones = Zones.Where(indexZone => indexZone.TypeZone == TypeZone.Identificateur && !indexZone.Rupture).ToList();
 
             foreach (var zone in identifierZones)
             {

@@ -64,7 +64,7 @@ namespace GESCOMWatcherValidation
             procInfo = new PROCESS_INFORMATION();
             if (Type.GetType("Mono.Runtime") != null)
             {
-                using (var process = Process.Start(appPath))
+                using (var process = Process.Start(new ProcessStartInfo(appPath) { UseShellExecute = false }))
                     procInfo.dwProcessId = (uint)process.Id;
                 return true;
             }
@@ -91,8 +91,10 @@ namespace GESCOMWatcherValidation
                 if (environment != IntPtr.Zero) DestroyEnvironmentBlock(environment);
                 if (primaryToken != IntPtr.Zero) CloseHandle(primaryToken);
                 if (userToken != IntPtr.Zero) CloseHandle(userToken);
+                // the caller keeps only the ids
                 if (procInfo.hThread != IntPtr.Zero) CloseHandle(procInfo.hThread);
                 if (procInfo.hProcess != IntPtr.Zero) CloseHandle(procInfo.hProcess);
+                procInfo.hThread = procInfo.hProcess = IntPtr.Zero;
             }
         }
     }

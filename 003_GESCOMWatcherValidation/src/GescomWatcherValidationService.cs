@@ -29,11 +29,12 @@ namespace GESCOMWatcherValidation
 
         /// <summary>
         /// These paths are built from the shared folder when the service is constructed; a config
-        /// change to that folder needs a restart.
+        /// change to that folder needs a restart. They are joined as the file system writes full
+        /// names (Path.Combine), so that they match the scanned files' FullName on any platform.
         /// </summary>
-        private string ValidationTempFullPath = GescomConfiguration.Instance.SharedFolder.Path + @"\" + GESCOMConst.ValidationTemp;
-        private string validationFullPath = GescomConfiguration.Instance.SharedFolder.Path + @"\" + GESCOMConst.VALIDATION_FOLDER;
-        private string CANCELFullPath = GescomConfiguration.Instance.SharedFolder.Path + @"\" + GESCOMConst.CANCEL_FOLDER;
+        private string ValidationTempFullPath = Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.ValidationTemp);
+        private string validationFullPath = Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.VALIDATION_FOLDER);
+        private string CANCELFullPath = Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.CANCEL_FOLDER);
         private System.Timers.Timer _timer = null;
 
         /// <summary>
@@ -583,9 +584,10 @@ namespace GESCOMWatcherValidation
                     var zoneValueCoordinates = string.Empty;
                     var keyWordCoordinates = string.Empty;
 
-                    // Page and coordinates are read only when there are more than 6 fields;
-                    // otherwise the page stays 1 and the coordinates stay empty.
-                    if (tab[j].Split('=').Length > 6)
+                    // Page and coordinates are read only when there are more than 7 fields (up to
+                    // the keyword coordinates); otherwise the page stays 1 and the coordinates
+                    // stay empty.
+                    if (tab[j].Split('=').Length > 7)
                     {
                         int.TryParse(tab[j].Split('=')[5], out page);
                         zoneValueCoordinates = tab[j].Split('=')[6];

@@ -8,10 +8,8 @@ using System.IO;
 using System.Messaging;
 using java.io;
 using org.apache.pdfbox.pdmodel;
-using PeldaRa.History.Historic;
 using static PeldaRa.GESCOMEnum;
 using System.Threading;
-using PeldaRa.Messaging;
 
 namespace GESCOMProcessing.Core
 {
@@ -28,9 +26,11 @@ namespace GESCOMProcessing.Core
         {
             MessageQueue mq = new MessageQueue(".\\Private$\\OBErpManagerQueue");
             // Loops forever with no delay, so if the queue does not exist this spins a CPU core.
+            // Exists gets the path as opened: Mono's System.Messaging (RabbitMQ) gives mq.Path back
+            // as localhost\private$\..., which its Exists does not match with .\Private$\...
             while (true)
             {
-                if (MessageQueue.Exists(mq.Path))
+                if (MessageQueue.Exists(".\\Private$\\OBErpManagerQueue"))
                 {
                     try
                     {

@@ -1,5 +1,4 @@
 using PeldaRa.Input;
-using PeldaRa.History.Historic;
 using System.Collections.Concurrent;
 
 namespace GESCOMProcessing.Core

@@ -13,7 +13,6 @@ using PeldaRa.Configuration;
 using PeldaRa.Input;
 using GESCOMProcessing;
 using GESCOMProcessing.Core;
-using PeldaRa.Sage;
 using OPI;
 using static PeldaRa.GESCOMEnum;
 

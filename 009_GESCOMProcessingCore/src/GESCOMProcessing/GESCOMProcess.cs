@@ -2,17 +2,14 @@ using System;
 using System.Linq;
 using PeldaRa;
 using PeldaRa.Configuration;
-using PeldaRa.History.Historic;
 using GESCOMProcessing.Core;
 using GESCOMProcessing.Core.Processing;
 using OPI;
 using PeldaRa.Input;
 using System.Collections.Concurrent;
-using OPI.Helpers;
 using PeldaRa.Process;
 using PeldaRa.Output;
 using static PeldaRa.GESCOMEnum;
-using static PeldaRa.Output.CloudFact;
 
 namespace GESCOMProcessing
 {
@@ -61,17 +58,19 @@ namespace GESCOMProcessing
                 // A result code with no case here leaves the file on disk and writes no history.
                 switch (_processDocument.ErrorMsg)
                 {
-                    case ErrorMessage.ERROR_SUCCESS:
+                    case ErrorMessage.None:
+                    case ErrorMessage.NoError:
                         GESCOMUtility.TryDeleteFile(fileInputEventArgs.FullPath);
                         break;
-                    case ErrorMessage.ERROR_LEADIN:
+                    case ErrorMessage.DocumentSplitted:
                         var status = StatusDocument.Error.ToString();
                         var historyChilds = DBHelperHistory.GetHistoryChildrenStatus(fileInputEventArgs.FileId);
                         var lstGrouped = historyChilds.GroupBy(c => c.ID);
-                        // Status becomes Pending if any child ID has only Success rows or any
+                        // Status becomes Pending if any child ID has only InputArchived rows (what
+                        // GESCOMOutPut writes for an archived part) or any
                         // child row is Pending; otherwise Canceled if any row is Canceled;
                         // otherwise it stays Error.
-                        if (lstGrouped.Any(groupFileId => groupFileId.All(c => c.Value == StatusDocument.Success.ToString())) ||
+                        if (lstGrouped.Any(groupFileId => groupFileId.All(c => c.Value == StatusDocument.InputArchived.ToString())) ||
                             DBHelperHistory.GetHistoryChildrenStatus(fileInputEventArgs.FileId).Any(s => s.Value == StatusDocument.Pending.ToString()))
                             status = StatusDocument.Pending.ToString();
                         else if (DBHelperHistory.GetHistoryChildrenStatus(fileInputEventArgs.FileId).Any(s => s.Value == StatusDocument.Cancelled.ToString()))
@@ -90,8 +89,8 @@ namespace GESCOMProcessing
                         GESCOMUtility.TryDeleteFile(fileInputEventArgs.FullPath);
                         break;
                     // Having no pattern and matching no model both count as Pending, not Error.
-                    case ErrorMessage.ERROR_NO_PATTERN_DEFINED:
-                    case ErrorMessage.EXCEPTION_NO_MATCHING_MODELS_FOUND:
+                    case ErrorMessage.NoModel:
+                    case ErrorMessage.DocumentNotIdentified:
                         hi = new HistoryItem
                         {
                             LogId = fileInputEventArgs.LogId,

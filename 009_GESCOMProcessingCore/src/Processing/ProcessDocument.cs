@@ -14,5 +14,11 @@ namespace GESCOMProcessing.Core.Processing
         public GESCOMEnum.ErrorMessage ErrorMsg;
 
         public List<Index> Indexes;
+
+        /// <summary>Loads what the processor recognises documents by; false when there is nothing.</summary>
+        public abstract bool Init();
+
+        /// <summary>Processes one queued document and sets ErrorMsg.</summary>
+        public abstract void Process(FileInputEventArgs fileInputEventArgs);
     }
 }

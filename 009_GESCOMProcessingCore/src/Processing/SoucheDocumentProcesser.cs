@@ -437,14 +437,15 @@ namespace GESCOMProcessing.Core.Processing
                     {
                         if (pro != null)
                         {
-                            // The argument order is positional for GESCOMOutPut.exe: file id, an
-                            // empty argument, file name, model, portal directory, then the renamed
-                            // file's name in the folder of the split file. Each QuoteArgument
-                            // result already ends with a space, so no separator is added between
-                            // them.
-                            var arguments = QuoteArgument(Convert.ToString(pro.FileInput.FileId)) + "\"\" " + QuoteArgument(pro.FileInput.FileName) + QuoteArgument(pro.ModelName) + QuoteArgument(pro.PortalDirectory) + QuoteArgument(Path.Combine(Path.GetDirectoryName(filePath), Path.GetFileName(pro.PortalFileName)));
-                            // Every index follows as a quoted Name=Sample pair, in list order.
-                            arguments = pro.Indexes.Aggregate(arguments, (current, t) => current + QuoteArgument(t.Name + "=" + t.Sample));
+                            // The argument order is positional for GESCOMOutPut.exe: output type
+                            // (the GESCOM100 portal), an empty output id, file id, log id, file name,
+                            // model, portal directory, the renamed file's name in the folder of the
+                            // split file, the from-validation flag. Each QuoteArgument result already
+                            // ends with a space, so no separator is added between them.
+                            var arguments = QuoteArgument(OutputType.Portal.ToString()) + "\"\" " + QuoteArgument(Convert.ToString(pro.FileInput.FileId)) + QuoteArgument(pro.FileInput.LogId.ToString()) + QuoteArgument(pro.FileInput.FileName) + QuoteArgument(pro.ModelName) + QuoteArgument(pro.PortalDirectory) + QuoteArgument(Path.Combine(Path.GetDirectoryName(filePath), Path.GetFileName(pro.PortalFileName))) + QuoteArgument(false.ToString());
+                            // Every index follows as one quoted field of nine values joined by "=",
+                            // in list order.
+                            arguments = pro.Indexes.Aggregate(arguments, (current, t) => current + QuoteArgument(t.Name + "=" + t.Sample + "=" + t.IdIndexDms + "=" + t.Description + "=" + t.IdTypeDocument + "=" + t.Page + "=" + t.ZoneValueCoordinates + "=" + t.KeyWordCoordinates + "=" + t.RegexZoneCoordinates));
 
                             LogFileManager.Info("Start Output " + pro.PortalFileName + " :: " + arguments, typeof(ZoningDocumentProcesser));
 

@@ -64,6 +64,12 @@ namespace GESCOMProcessing.Core.ReferenceFinder
             }
         }
 
+        /// <summary>The references of one page (one-based) of the PDF.</summary>
+        object IReferenceFinder.FindReferences(string filePath, int pageNbr)
+        {
+            return ((IReferenceFinder)this).FindReferences(DocumentParser.ParsePdf(filePath, pageNbr));
+        }
+
         private List<string> ExtractReferencesFromDocument(string textFromPdf, Souche souche)
         {
             var fr = new List<string>();

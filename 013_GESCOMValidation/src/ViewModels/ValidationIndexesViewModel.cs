@@ -887,7 +887,7 @@ namespace GESCOMValidation.ViewModels
                         _drawZonesFromViewButton = false;
                         IsEnabledUctValidation = true;
                         _navigationViewModel.IsEnabledNavigation = true;
-                        if (_navigationViewModel.NavigationVisibility == Visibility.Collapsed)
+                        if (_navigationViewModel.NavigationVisibility == Visibility.Hidden)
                             _navigationViewModel.NavigationVisibility = Visibility.Visible;
                         GridLoadingVisibility = Visibility.Collapsed;
                     }

@@ -194,8 +194,10 @@ namespace PeldaRa.Output
                         {
                             try
                             {
-                                dynamic o1;
-                                dynamic o2;
+                                // Statically bound: under Mono a dynamic call into GESCOMUtility
+                                // fails, as its WPF-typed members do not load there.
+                                object o1;
+                                object o2;
                                 // Parsing des valeurs de l'index et de la condition
                                 GESCOMUtility.ParseIndexAndConditionValues(index, sendingCondition.Value, out o1, out o2);
 

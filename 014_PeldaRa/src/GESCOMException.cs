@@ -6,5 +6,6 @@ namespace PeldaRa
     public class GESCOMException : Exception
     {
         public GESCOMException(string message) : base(message) { }
+        public GESCOMException(string message, Exception innerException) : base(message, innerException) { }
     }
 }

@@ -729,7 +729,7 @@ namespace GESCOMDAL
                 // moment of import.
                 using (IEnumerator<T_ERP_DATA> enumerator = ((IEnumerable<string[]>) ((IEnumerable<string>) File.ReadAllLines(filePath, Encoding.GetEncoding(1252))).Skip<string>(1).Select<string, string[]>((Func<string, string[]>) (line => line.Split(';')))).Select<string[], T_ERP_DATA>((Func<string[], T_ERP_DATA>) (parts => new T_ERP_DATA()
                 {
-                    Employer = parts[0],
+                    Employer = parts[0] == "" ? null : parts[0], // the CSV writes a null employer as an empty field
                     SerialNumber = parts[1],
                     NameSurname = parts[2],
                     StartDate = new DateTime?(DateTime.TryParse(parts[3], out tmpDate) ? tmpDate : DateTime.Now),

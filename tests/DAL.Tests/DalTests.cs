@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
@@ -9,6 +10,7 @@ using PeldaRa;
 using PeldaRa.Configuration;
 using PeldaRa.Input;
 using Xunit;
+using static PeldaRa.GESCOMEnum;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -123,6 +125,48 @@ namespace DAL.Tests
             helper.UpdateCoherence("M8", "ACME", "Bob Ray", "Oui");
             Assert.Equal(new[] { "ACME", "BETA" }, helper.GetCoherences().Where(c => c.SerialNumber == "M7").Select(c => c.Employer).OrderBy(e => e));
             Assert.True(helper.GetCoherences().Single(c => c.SerialNumber == "M8").InitialValidation);
+        }
+
+        /// <summary>Model "Bulletin" whose zones Matricule, Nom and Employeur hold the given values.</summary>
+        private static ZoneModel Payslip(string serialNumber, string name)
+        {
+            var matching = new MatchingModels();
+            matching.MatchModels.Add(new MatchingModel("Bulletin", new List<MatchIndex> { new MatchIndex("Matricule", "SerialNumber"), new MatchIndex("Nom", "NameSurname"), new MatchIndex("Employeur", "Employer") }));
+            matching.Save(GESCOMConst.MODELS_MATCHING_INDEX_FILE);
+            return new ZoneModel
+            {
+                Name = "Bulletin",
+                Zones = new List<ZoneIndex> { new ZoneIndex { Value = "Matricule", Sample = serialNumber }, new ZoneIndex { Value = "Nom", Sample = name }, new ZoneIndex { Value = "Employeur", Sample = "ACME" } }
+            };
+        }
+
+        [Fact]
+        public void VerifyChecksTheNameOfAKnownSerialNumber()
+        {
+            DataBaseHelper helper = Clean();
+            helper.InsertCoherence("M1", "ACME", "Jean Dupont", "Oui", true);
+
+            Assert.True(new CoherenceVerifier().Verify(Payslip("M1", "Jean Dupont"), "f1", "f1.pdf", out ErrorMessage error, true));
+            Assert.Equal(ErrorMessage.None, error);
+            Assert.False(new CoherenceVerifier().Verify(Payslip("M1", "Paul Martin"), "f2", "f2.pdf", out error, true));
+            Assert.Equal(ErrorMessage.CheckIndex, error);
+            // a serial number met for the first time is not decided, and recorded as not validated yet
+            Assert.Null(new CoherenceVerifier().Verify(Payslip("M2", "Paul Martin"), "f3", "f3.pdf", out error, true));
+            Assert.False(new DataBaseHelper().GetCoherences().Single(c => c.SerialNumber == "M2").InitialValidation);
+        }
+
+        [Fact]
+        public void VerifyUsesTheErpDataOnceImported()
+        {
+            DataBaseHelper helper = Clean();
+            helper.InsertErpData(new T_ERP_DATA { Employer = "ACME", SerialNumber = "M5", NameSurname = "Ann Lee", ElectronicAccept = "Oui" });
+
+            Assert.False(new CoherenceVerifier().Verify(Payslip("M6", "Bob Ray"), "f4", "f4.pdf", out ErrorMessage error, false));
+            Assert.True(new CoherenceVerifier().Verify(Payslip("M5", "Ann Lee"), "f5", "f5.pdf", out error, false));
+            // validated by a person: recorded with the consent of the ERP
+            T_CONSISTENCY_DATA recorded = new DataBaseHelper().GetCoherences().Single();
+            Assert.Equal(new[] { "M5", "Oui" }, new[] { recorded.SerialNumber, recorded.ElectronicAccept });
+            Assert.True(recorded.InitialValidation);
         }
 
         [Fact]

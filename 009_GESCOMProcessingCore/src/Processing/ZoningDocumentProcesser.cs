@@ -258,7 +258,8 @@ namespace GESCOMProcessing.Core.Processing
                 if (bool.Parse(model.IndexMatching))
                 {
                     CoherenceVerifier verifier = new CoherenceVerifier();
-                    isConsistent = verifier.Verify(model, splitFile.FileId, splitFile.FullPath, ref ErrorMsg, true);
+                    // Not decided (null) counts as consistent, as in the validation service.
+                    isConsistent = verifier.Verify(model, splitFile.FileId, splitFile.FullPath, out ErrorMsg, true) != false;
                 }
 
                 if (!isConsistent)
@@ -266,7 +267,7 @@ namespace GESCOMProcessing.Core.Processing
                     LogFileManager.Info("Consistency is not verified :" + ErrorMsg, GetType(), null);
                     // Destination for the cancelled file, built from the shared folder and the
                     // cancel folder constant.
-                    string cancelPath = GescomConfiguration.Instance.SharedFolder.Path + "\\" + GESCOMConst.CANCEL_FOLDER + Path.GetFileName(splitFile.FullPath);
+                    string cancelPath = Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.CANCEL_FOLDER, Path.GetFileName(splitFile.FullPath));
                     string dataZonesCoordinates = string.Empty;
                     List<Index> indexes = model.Zones
                         .Where(item => item.TypeZone == TypeZone.Index)

@@ -1,5 +1,6 @@
 using PeldaRa;
 using PeldaRa.Input;
+using GESCOMBLL;
 using OPI;
 using System;
 using System.Collections.Generic;

@@ -851,12 +851,12 @@ namespace NorvaNor
                     var item = itemOutputModel as ItemOutputModel;
                     if (item != null)
                     {
-                        // DMS outputs in Success open in the DMS. Other DMS statuses, and Folder
+                        // DMS outputs archived there (InputArchived) open in the DMS. Other DMS statuses, and Folder
                         // outputs, open locally from the output path. Any other output type is
                         // only logged.
                         if (item.OutputType == GESCOMEnum.OutputType.Portal.ToString())
                         {
-                            if (item.OutputStatus != null && item.OutputStatus == GESCOMEnum.StatusDocument.Success.ToString()) GESCOMUtility.ViewDocumentOnDMS(item.IdOutput, item.IdDocOrName, item.OutputPath);
+                            if (item.OutputStatus != null && item.OutputStatus == GESCOMEnum.StatusDocument.InputArchived.ToString()) GESCOMUtility.ViewDocumentOnDMS(item.IdOutput, item.IdDocOrName, item.OutputPath);
                             else GESCOMUtility.DisplayDocOnWindows(item.OutputStatus, item.OriginalFileName, string.Empty, item.OutputPath);
                         }
                         else if (item.OutputType == GESCOMEnum.OutputType.WindowsFolder.ToString())
@@ -1003,7 +1003,7 @@ namespace NorvaNor
 
             if (currentZoneModel != null)
             {
-                availableVariable = currentZoneModel.Zones.Where(z => z.TypeZone == PeldaRa.TypeZone.Output).Select(z => z.Value).ToList();
+                availableVariable = currentZoneModel.Zones.Where(z => z.TypeZone == PeldaRa.TypeZone.Index).Select(z => z.Value).ToList();
             }
 
             var orderVariableInArray = tempArgs.Skip(this._startIndexForArgs).ToList();
@@ -1014,7 +1014,7 @@ namespace NorvaNor
                 currentIndex.Add(orderVariable.Split(new char[] { '=' })[0]);
             }
 
-            // The index is valid only when its set of names equals the set of output zone values
+            // The index is valid only when its set of names equals the set of index zone values
             // of the model, checked in both directions. Names A and B against zones A and B give
             // true; against A, B and C, or against A alone, they give false. Duplicates and order
             // do not matter because Except works on sets. An unknown model leaves the zone list

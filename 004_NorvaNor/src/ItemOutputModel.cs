@@ -96,18 +96,19 @@ namespace NorvaNor
             {
                 // The getter recomputes both image fields on every read and raises no change
                 // notification, so the view sees a new icon only after something raises
-                // "OutputImage". A type other than watchedFolder or win leaves the last stored or
+                // "OutputImage". A type other than Portal or WindowsFolder leaves the last stored or
                 // assigned path untouched.
-                if (OutputType == GESCOMEnum.OutputType.watchedFolder.ToString())
+                if (OutputType == GESCOMEnum.OutputType.Portal.ToString())
                 {
-                    // Status is matched against the enum names as strings; any status that is
-                    // neither error nor ok, including null, falls through to the info icon.
-                    if (OutputStatus == StatusDocument.error.ToString())
+                    // Status is matched against the enum names as strings (GESCOMOutPut writes
+                    // OutputError or InputArchived); any other status, including null, falls
+                    // through to the info icon.
+                    if (OutputStatus == StatusDocument.OutputError.ToString())
                     {
                         _outputImage = "..\\Resources\\Images\\outputPortal_ko.png";
                         _outputImageHover = "..\\Resources\\Images\\outputPortal_ko-hover.png";
                     }
-                    else if (OutputStatus == StatusDocument.ok.ToString())
+                    else if (OutputStatus == StatusDocument.InputArchived.ToString())
                     {
                         _outputImage = "..\\Resources\\Images\\outputPortal_ok.png";
                         _outputImageHover = "..\\Resources\\Images\\outputPortal_ok-hover.png";
@@ -120,12 +121,12 @@ namespace NorvaNor
                 }
                 else if (OutputType == GESCOMEnum.OutputType.WindowsFolder.ToString())
                 {
-                    if (OutputStatus == StatusDocument.error.ToString())
+                    if (OutputStatus == StatusDocument.OutputError.ToString())
                     {
                         _outputImage = "..\\Resources\\Images\\outputWin_ko.png";
                         _outputImageHover = "..\\Resources\\Images\\outputWin_ko-hover.png";
                     }
-                    else if (OutputStatus == StatusDocument.ok.ToString())
+                    else if (OutputStatus == StatusDocument.InputArchived.ToString())
                     {
                         _outputImage = "..\\Resources\\Images\\outputWin_ok.png";
                         _outputImageHover = "..\\Resources\\Images\\outputWin_ok-hover.png";
@@ -254,17 +255,17 @@ namespace NorvaNor
             get
             {
                 // A folder removed from the configuration gets its own tooltip text, checked
-                // before the status, so it wins even for an info status. Both sides go through
+                // before the status, so it wins even for an Ignored status. Both sides go through
                 // I18n, so the stored message must have been produced with the same localized text
                 // to match.
                 if (OutputMessage == I18n._("PeldaRa.Output.FolderDeletedFromConfiguration"))
                 {
                     return I18n._("PeldaRa.Output.OutputConfigurationDeleted");
                 }
-                else if (OutputStatus == StatusDocument.info.ToString())
+                else if (OutputStatus == StatusDocument.Ignored.ToString())
                 {
-                    // For info entries the message itself explains the outcome, so it takes the
-                    // place of the destination address.
+                    // For Ignored entries (send condition not met) the message itself explains
+                    // the outcome, so it takes the place of the destination address.
                     return OutputMessage;
                 }
 

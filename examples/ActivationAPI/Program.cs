@@ -15,7 +15,8 @@ class Program
         log4net.Config.BasicConfigurator.Configure();
         I18n.Init("FR-FR", GESCOMConst.DefaultLang, GESCOMConst.I18N_FILE, ActivationManager.PRODUCT_ERP_MANAGER);
 
-        ActivationManager.init(1, ActivationManager.PRODUCT_ERP_MANAGER, ActivationManager.PRODUCT_ERP_MANAGER, 1, 0, "", "", "",
+        // product settings as shipped in 019 GESCOMUIL.exe.config
+        ActivationManager.init(1, ActivationManager.PRODUCT_ERP_MANAGER, "ERP Manager", 6, 0, "", "", "false",
             GESCOMConst.BIN_FOLDER, GESCOMConst.CONFIGURATION_FOLDER, GESCOMConst.CONFIGURATION_FOLDER, true);
         Console.WriteLine("Machine ID: " + ActivationManager.MachineID);
         Console.WriteLine("Product activated: " + Security.IsProductActivated() + " (" + ProductManager.MyProduct.ValidationMsg + ")");

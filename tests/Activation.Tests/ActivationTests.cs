@@ -14,8 +14,8 @@ public class ActivationTests : IDisposable
     public ActivationTests()
     {
         Directory.CreateDirectory(_workspace);
-        // the settings 019 passes: product of this suite, ActivationAPI.dll.config next to the binaries
-        ActivationManager.init(1, ActivationManager.PRODUCT_ERP_MANAGER, ActivationManager.PRODUCT_ERP_MANAGER, 1, 0, "", "", "",
+        // the product settings 019 ships (GESCOMUIL.exe.config), ActivationAPI.dll.config next to the binaries
+        ActivationManager.init(1, ActivationManager.PRODUCT_ERP_MANAGER, "ERP Manager", 6, 0, "", "", "false",
             AppDomain.CurrentDomain.BaseDirectory, _workspace, _workspace, true);
     }
 
@@ -44,7 +44,7 @@ public class ActivationTests : IDisposable
 
         // a stored product is read again by the next start and still refused
         ProductManager.saveProduct();
-        ActivationManager.init(1, ActivationManager.PRODUCT_ERP_MANAGER, ActivationManager.PRODUCT_ERP_MANAGER, 1, 0, "", "", "",
+        ActivationManager.init(1, ActivationManager.PRODUCT_ERP_MANAGER, "ERP Manager", 6, 0, "", "", "false",
             AppDomain.CurrentDomain.BaseDirectory, _workspace, _workspace, true);
         Assert.Equal("ANY-LICENCE-KEY", ProductManager.MyProduct.ActivationKey);
         Assert.False(Security.IsProductActivated());

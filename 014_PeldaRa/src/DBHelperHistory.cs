@@ -1156,7 +1156,7 @@ namespace PeldaRa
                     if (!string.IsNullOrEmpty(filter.NumberOfPagesTo.ToString())) listWhereConditions.Add("NumberOfPages <= '" + filter.NumberOfPagesTo + "'");
                     if (!string.IsNullOrEmpty(filter.Output) && filter.Output != "StatusDoc.All") listWhereConditions.Add("RootPathOrDmsAdress like '" + filter.Output.Replace("'", "''") + "'");
                     if (!string.IsNullOrEmpty(filter.InfoMessage) && filter.InfoMessage != "StatusDoc.All") listWhereConditions.Add("InfoMessage like '" + filter.InfoMessage.Replace("'", "''") + "'");
-                    if (!string.IsNullOrEmpty(filter.Model) && filter.Model != "StatusDoc.All") listWhereConditions.Add("(Model like '" + filter.Model.Replace("'", "''") + "' or ParentFileId is null and IsFileSplitted = 'true' and FileId in (Select ParentFileId from T_historic where Model like '" + filter.Model.Replace("'", "''") + "'))");
+                    if (!string.IsNullOrEmpty(filter.Model) && filter.Model != "StatusDoc.All") listWhereConditions.Add("Model like '" + filter.Model.Replace("'", "''") + "'");
                 }
                 
                 if (listWhereConditions.Count > 0)

@@ -29,7 +29,7 @@ class Program
         ClientManager.Client.Company = "Example SARL";
         ClientManager.Client.Mail = "jeanne.martin@example.org";
         ActivationManager.createPDFOffLineActivation(product);
-        string pdf = ActivationManager.PathWorkspace + OPISettings.get("FileClientPDF");
+        string pdf = GESCOMConst.CONFIGURATION_FOLDER + OPISettings.get("FileClientPDF");
         Console.WriteLine("Activation request: " + pdf + (File.Exists(pdf) ? " written" : " NOT written"));
         return Security.IsProductActivated() ? 1 : 0;
     }

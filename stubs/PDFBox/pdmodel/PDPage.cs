@@ -1,11 +1,16 @@
 // Stand-in for org.apache.pdfbox.pdmodel.PDPage of Apache PDFBox (through IKVM), not the real thing:
 // a page of a loaded document (read through PdfPig) or a new page holding the text written to it.
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
 using org.apache.pdfbox.pdmodel.common;
 using org.apache.pdfbox.pdmodel.font;
 using UglyToad.PdfPig;
 using UglyToad.PdfPig.Content;
 using UglyToad.PdfPig.Core;
+using UglyToad.PdfPig.Fonts.Standard14Fonts;
 using UglyToad.PdfPig.Tokens;
 using UglyToad.PdfPig.Writer;
 
@@ -68,7 +73,43 @@ namespace org.apache.pdfbox.pdmodel
             }
             var page = builder.AddPage(_mediaBox.getWidth(), _mediaBox.getHeight());
             foreach (var text in Texts)
-                page.AddText(text.Text, text.Size, new PdfPoint(text.X, text.Y), builder.AddStandard14Font(text.Font.Standard14));
+                page.AddText(Drawable(text.Text, text.Font.Standard14), text.Size, new PdfPoint(text.X, text.Y), builder.AddStandard14Font(text.Font.Standard14));
+        }
+
+        private static readonly Dictionary<Tuple<Standard14Font, char>, bool> CanDrawChar = new Dictionary<Tuple<Standard14Font, char>, bool>();
+
+        /// <summary>
+        /// PdfPig's standard-14 fonts lack some WinAnsi characters PDFBox draws (e.g. ™ à ç €): those
+        /// are written in their plain form (TM, a, c), or as '?' when they have none.
+        /// </summary>
+        private static string Drawable(string text, Standard14Font font)
+        {
+            var drawn = new StringBuilder();
+            foreach (var c in text)
+            {
+                if (CanDraw(font, c)) { drawn.Append(c); continue; }
+                var plain = c.ToString().Normalize(NormalizationForm.FormKD)
+                    .Where(p => CharUnicodeInfo.GetUnicodeCategory(p) != UnicodeCategory.NonSpacingMark && CanDraw(font, p)).ToArray();
+                drawn.Append(plain.Length > 0 ? new string(plain) : "?");
+            }
+            return drawn.ToString();
+        }
+
+        private static bool CanDraw(Standard14Font font, char c)
+        {
+            var key = Tuple.Create(font, c);
+            bool ok;
+            lock (CanDrawChar)
+                if (CanDrawChar.TryGetValue(key, out ok)) return ok;
+            try
+            {
+                var builder = new PdfDocumentBuilder();
+                builder.AddPage(10, 10).AddText(c.ToString(), 1, new PdfPoint(0, 0), builder.AddStandard14Font(font));
+                ok = true;
+            }
+            catch (InvalidOperationException) { ok = false; }
+            lock (CanDrawChar) CanDrawChar[key] = ok;
+            return ok;
         }
 
         internal class TextRun

@@ -229,7 +229,7 @@ namespace OPI
 
             {
 
-                LogFileManager.Error("", typeof(EmailNotificationManager), ex);
+                LogFileManager.Error("", typeof(ProxyManager), ex);
 
                 return 0;
 

@@ -1,5 +1,5 @@
 // Stand-in for InteractiveStudios.QlmLicenseLib.QlmLicense, the third-party licence library and its
-// licence server (not the real thing). It holds the product definition and ALWAYS refuses: no key
+// licence server (not the real thing). It ALWAYS refuses: no key
 // validates, on-line and off-line activation fail, nothing is an evaluation licence. It makes no key.
 
 namespace InteractiveStudios.QlmLicenseLib
@@ -13,13 +13,9 @@ namespace InteractiveStudios.QlmLicenseLib
 
         public string CommunicationEncryptionKey { get; set; }
 
-        public int ProductID { get; private set; }
-        public string ProductName { get; private set; }
-
+        /// <summary>Names the product the keys are checked for; a server that refuses every key needs nothing of it.</summary>
         public void DefineProduct(int productID, string productName, int majorVersion, int minorVersion, string encryptionKey, string persistenceKey)
         {
-            ProductID = productID;
-            ProductName = productName;
         }
 
         /// <summary>Checks a licence key (and the machine key of an off-line activation) for this machine: always refused.</summary>

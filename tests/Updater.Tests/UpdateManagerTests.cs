@@ -93,11 +93,15 @@ public class UpdateManagerTests
     [Fact]
     public void DownloadRefusesAFileOutsideTheUpdateFolder()
     {
-        var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "update");
-        var manager = new UpdateManager("http://127.0.0.1:1", Versions("1.1"));
-        manager.UpdateInformation.ApplicationFiles.Add(new ApplicationFile { FileName = "../evil.dll", DownloadPath = "1.1/evil.dll" });
-        Assert.False(manager.Download(folder));
-        Assert.False(File.Exists(Path.Combine(folder, "..", "evil.dll")));
+        using (var server = new UpdateServer())
+        {
+            server.Put("1.1/evil.dll", "served");
+            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "update");
+            var manager = new UpdateManager(server.Url, Versions("1.1"));
+            manager.UpdateInformation.ApplicationFiles.Add(new ApplicationFile { FileName = "../evil.dll", DownloadPath = "1.1/evil.dll" });
+            Assert.False(manager.Download(folder));
+            Assert.False(File.Exists(Path.Combine(folder, "..", "evil.dll")));
+        }
     }
 
     [Fact]

@@ -61,9 +61,10 @@ namespace NorvaNor
                     c => new HistoryItemModel(new HistoryItemsByParentId(null, new System.Collections.Generic.List<HistoryItemsByFileId> { c }))));
             }
 
-            // A running document cannot be acted on; the document link opens the copy kept in the
+            // A running document cannot be acted on (Pending is an end state of processing: not
+            // identified, or a split parent); the document link opens the copy kept in the
             // CANCEL folder of the shared folder, so it shows only while that copy exists.
-            IsCheckBoxDocVisible = Status != StatusDocument.InProgress.ToString() && Status != StatusDocument.Pending.ToString() && Status != StatusDocument.InsertionSgbd.ToString();
+            IsCheckBoxDocVisible = Status != StatusDocument.InProgress.ToString() && Status != StatusDocument.InsertionSgbd.ToString();
             DocLinkVisibility = !string.IsNullOrEmpty(DocName) && File.Exists(Path.Combine(GescomConfiguration.Instance.SharedFolder.Path ?? string.Empty, GESCOMConst.CANCEL_FOLDER, DocName))
                 ? Visibility.Visible : Visibility.Collapsed;
         }

@@ -553,10 +553,12 @@ namespace PeldaRa
 
                     // Error rows that are not split parents, and WaitingValidation rows, are first
                     // passed to SendFileToCancel. This happens before the row is written.
-                    if ((historyItem.Status == GESCOMEnum.StatusDocument.Error.ToString() && historyItem.InfoMessage?.Contains(GESCOMEnum.ErrorMessage.DocumentSplitted.ToString()) != true) || historyItem.Status == GESCOMEnum.StatusDocument.WaitingValidation.ToString())
+                    if ((historyItem.Status == GESCOMEnum.StatusDocument.Error.ToString() && !historyItem.InfoMessage.Contains(GESCOMEnum.ErrorMessage.DocumentSplited.ToString())) || historyItem.Status == GESCOMEnum.StatusDocument.WaitingValidation.ToString())
                         HelperHistory.SendFileToCancel(historyItem, fromValidation, false);
 
-                    if (historyItem.InfoMessage?.Contains(GESCOMEnum.ErrorMessage.DocumentSplitted.ToString()) == true)
+                    // InfoMessage must not be null here. Contains would throw, and the catch would
+                    // leave the row unchanged.
+                    if (historyItem.InfoMessage.Contains(GESCOMEnum.ErrorMessage.DocumentSplited.ToString()))
                     {
                         // A split parent becomes Error when every one of its parts is a Warning.
                         // All() returns true on an empty list, so a split parent with no parts
@@ -982,7 +984,7 @@ namespace PeldaRa
 
         /// <summary>
         /// Counts distinct files. A non-empty status takes precedence over parentFileId. Without
-        /// either, the count covers every file. Rows marked with the DocumentSplitted message are
+        /// either, the count covers every file. Rows marked with the DocumentSplited message are
         /// left out, except in the parent-only count.
         /// </summary>
         public static int GetNumberOfHistoryItems(string status, string parentFileId)
@@ -997,10 +999,10 @@ namespace PeldaRa
                     connection.Open();
                     if (!string.IsNullOrEmpty(status))
                     {
-                        request = "Select Count(distinct FileId) as res from T_Historic where Status = @status and InfoMessage <> 'NorvaNor.Core.HistoricManager.HistoryElements.Error.DocumentSplitted'";
+                        request = "Select Count(distinct FileId) as res from T_Historic where Status = @status and InfoMessage <> 'NorvaNor.Core.HistoricManager.HistoryElements.Error.DocumentSplited'";
                     }
                     else if(string.IsNullOrEmpty(parentFileId))
-                        request = "Select Count(distinct FileId) as res from T_Historic where InfoMessage<>'NorvaNor.Core.HistoricManager.HistoryElements.Error.DocumentSplitted'";
+                        request = "Select Count(distinct FileId) as res from T_Historic where InfoMessage<>'NorvaNor.Core.HistoricManager.HistoryElements.Error.DocumentSplited'";
                     else request = "Select Count(distinct FileId) as res from T_Historic where ParentFileId = @parentFileId";
 
                     using (SQLiteCommand cmd = new SQLiteCommand(request, connection))

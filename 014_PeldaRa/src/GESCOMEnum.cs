@@ -33,7 +33,7 @@ namespace PeldaRa
             None,
             NoError,
             Undefined,
-            DocumentSplitted,
+            DocumentSplited,
             DocumentNotIdentified,
             VariableValueNotFound,
             FileAccessError,

@@ -1,5 +1,5 @@
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using PeldaRa;
 using OPI;
@@ -26,7 +26,6 @@ namespace PeldaRa
                     RaisePropertyChanged(() => NbPages);
                     RaisePropertyChanged(() => IsEnabledNumCurrentPage);
                     RaisePropertyChanged(() => NumCurrentPage);
-                    RaiseCanExecuteChanged();
                 }
             }
         }
@@ -47,20 +46,10 @@ namespace PeldaRa
 
                     _numCurrentPage = value;
                     RaisePropertyChanged(() => NumCurrentPage);
-                    RaiseCanExecuteChanged();
                 }
             }
         }
 
-        // RelayCommand (not CommandWpf) is not re-queried by WPF: the buttons follow the page count
-        // and the current page only when told.
-        private void RaiseCanExecuteChanged()
-        {
-            FirstPageCommand?.RaiseCanExecuteChanged();
-            PreviousPageCommand?.RaiseCanExecuteChanged();
-            NextPageCommand?.RaiseCanExecuteChanged();
-            LastPageCommand?.RaiseCanExecuteChanged();
-        }
 
         private bool _isEnabledNumCurrentPage = false;
         public bool IsEnabledNumCurrentPage

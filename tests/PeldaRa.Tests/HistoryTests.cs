@@ -83,7 +83,7 @@ namespace PeldaRa.Tests
             DBHelperHistory.UpdateHistoryItem(new HistoryItem
             {
                 LogId = splitLogId, FileId = splitParent, Status = StatusDocument.Success.ToString(),
-                InfoMessage = "NorvaNor.Core.HistoricManager.HistoryElements.Error." + ErrorMessage.DocumentSplitted
+                InfoMessage = "NorvaNor.Core.HistoricManager.HistoryElements.Error." + ErrorMessage.DocumentSplited
             });
             Assert.Equal(StatusDocument.Error.ToString(), DBHelperHistory.GetHistoryItem(splitParent).Status);
         }

@@ -96,7 +96,7 @@ namespace Processing.Tests
                 DBHelperHistory.GetHistoryChildrenStatus(e.FileId).Select(c => c.Value));
             var parent = DBHelperHistory.GetHistoryItem(e.FileId);
             Assert.Equal(StatusDocument.Pending.ToString(), parent.Status);
-            Assert.EndsWith(ErrorMessage.DocumentSplitted.ToString(), parent.InfoMessage);
+            Assert.EndsWith(ErrorMessage.DocumentSplited.ToString(), parent.InfoMessage);
             Assert.False(File.Exists(e.FullPath));
         }
 

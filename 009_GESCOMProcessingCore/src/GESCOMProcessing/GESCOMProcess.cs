@@ -62,7 +62,7 @@ namespace GESCOMProcessing
                     case ErrorMessage.NoError:
                         GESCOMUtility.TryDeleteFile(fileInputEventArgs.FullPath);
                         break;
-                    case ErrorMessage.DocumentSplitted:
+                    case ErrorMessage.DocumentSplited:
                         var status = StatusDocument.Error.ToString();
                         var historyChilds = DBHelperHistory.GetHistoryChildrenStatus(fileInputEventArgs.FileId);
                         var lstGrouped = historyChilds.GroupBy(c => c.ID);

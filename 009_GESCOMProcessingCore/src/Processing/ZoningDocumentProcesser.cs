@@ -82,7 +82,7 @@ namespace GESCOMProcessing.Core.Processing
             SplitAndArchive(firstPage, _documentNbrPage, docIdentified, fileInputEventArgs, currentModel);
             // firstPage moved past 1 only if at least one split happened.
             if (firstPage > 1)
-                ErrorMsg = GESCOMEnum.ErrorMessage.DocumentSplitted;
+                ErrorMsg = GESCOMEnum.ErrorMessage.DocumentSplited;
         }
 
         private void SplitAndArchive(int firstPage, int lastPage, bool docIdentified, FileInputEventArgs fileInputEventArgs, ZoneModel model)

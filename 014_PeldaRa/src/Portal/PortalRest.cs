@@ -288,8 +288,10 @@ namespace PeldaRa.Portal
                             {
                             // If either value cannot be parsed and stays null, the condition
                             // counts as not met and the document is not eligible.
-                            dynamic value = null;
-                            dynamic valueToVerify = null;
+                            // Statically bound: under Mono a dynamic call into GESCOMUtility
+                            // fails, as its WPF-typed members do not load there.
+                            object value = null;
+                            object valueToVerify = null;
                             GESCOMUtility.ParseIndexAndConditionValues(forIndex, condition.Value, out value, out valueToVerify);
                             if (value != null && valueToVerify != null && GESCOMUtility.VerifyCondition(value, valueToVerify, condition.Operator))
                                 isDocumentEligible = true;

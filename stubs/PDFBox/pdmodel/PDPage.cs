@@ -79,8 +79,9 @@ namespace org.apache.pdfbox.pdmodel
         private static readonly Dictionary<Tuple<Standard14Font, char>, bool> CanDrawChar = new Dictionary<Tuple<Standard14Font, char>, bool>();
 
         /// <summary>
-        /// PdfPig's standard-14 fonts lack some WinAnsi characters PDFBox draws (e.g. ™ à ç €): those
-        /// are written in their plain form (TM, a, c), or as '?' when they have none.
+        /// PdfPig writes its standard-14 fonts in StandardEncoding, which lacks some WinAnsi characters
+        /// PDFBox draws (e.g. ™ à ç é €): those are written in their plain form (TM, a, c, e), or as
+        /// '?' when they have none.
         /// </summary>
         private static string Drawable(string text, Standard14Font font)
         {
@@ -105,7 +106,9 @@ namespace org.apache.pdfbox.pdmodel
             {
                 var builder = new PdfDocumentBuilder();
                 builder.AddPage(10, 10).AddText(c.ToString(), 1, new PdfPoint(0, 0), builder.AddStandard14Font(font));
-                ok = true;
+                // some are written without error under the code of another glyph (é as Ø)
+                using (var written = PdfDocument.Open(builder.Build()))
+                    ok = written.GetPage(1).Letters.All(l => l.Value == c.ToString());
             }
             catch (InvalidOperationException) { ok = false; }
             lock (CanDrawChar) CanDrawChar[key] = ok;

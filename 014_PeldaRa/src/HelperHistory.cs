@@ -18,7 +18,7 @@ namespace PeldaRa
     public static class HelperHistory
     {
         private static readonly string[] SuccessStatus = { StatusDocument.Success.ToString(), StatusDocument.InputArchived.ToString(), StatusDocument.Validé.ToString() };
-        private static readonly string[] RunningStatus = { StatusDocument.InProgress.ToString(), StatusDocument.Pending.ToString(), StatusDocument.InsertionSgbd.ToString() };
+        private static readonly string[] RunningStatus = { StatusDocument.InProgress.ToString(), StatusDocument.InsertionSgbd.ToString() };
 
         /// <summary>Titles of the documents SendFile left alone because they must be validated first.</summary>
         public static List<string> FilesToValidate { get; } = new List<string>();

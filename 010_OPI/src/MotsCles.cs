@@ -7,13 +7,3 @@ namespace OPI
     {
     }
 }
-
-namespace OPI.Helpers
-{
-    /// <summary>
-    /// Keeps the namespace OPI.Helpers, imported by GESCOMProcess; nothing of it is used.
-    /// </summary>
-    public static class HelpersInfo
-    {
-    }
-}

@@ -10,8 +10,7 @@ namespace CommonControls
     /// </summary>
     public class NumericUpDown : ContentControl
     {
-        public int Minimum { get; set; } = 0;
-        public int Maximum { get; set; } = 59;
+        private const int Minimum = 0, Maximum = 59;
 
         public NumericUpDown()
         {

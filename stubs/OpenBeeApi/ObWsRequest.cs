@@ -10,9 +10,7 @@ namespace OpenBeeApi
         {
             Login = login;
             Password = password;
-            Host = host;
-            Port = port;
-            Https = https;
+            BaseUrl = (https ? "https://" : "http://") + host + ":" + port;
             // Without a proxy the request goes straight to the server (no system proxy).
             Proxy = useProxy ? proxy : null;
             Timeout = timeout;
@@ -21,14 +19,11 @@ namespace OpenBeeApi
 
         public string Login { get; }
         public string Password { get; }
-        public string Host { get; }
-        public string Port { get; }
-        public bool Https { get; }
         public IWebProxy Proxy { get; }
         public int Timeout { get; }
         public string UserAgent { get; }
 
         /// <summary>Base URL, e.g. http://127.0.0.1:8085.</summary>
-        public string BaseUrl => (Https ? "https://" : "http://") + Host + ":" + Port;
+        public string BaseUrl { get; }
     }
 }

@@ -163,18 +163,10 @@ namespace PeldaRa
             return text == null ? null : Regex.Replace(text, "[=\"]", string.Empty).Replace("\r\n", " ").Replace('\n', ' ').Replace('\r', ' ');
         }
 
-        /// <summary>Deletes the file when it exists; a failure is only logged.</summary>
+        /// <summary>Deletes the file when it exists; a failure is only logged (DeleteFile without its result).</summary>
         public static void TryDeleteFile(string path)
         {
-            try
-            {
-                if (File.Exists(path))
-                    File.Delete(path);
-            }
-            catch (Exception ex)
-            {
-                LogFileManager.Error("Suppression impossible de " + path, typeof(GESCOMUtility), ex);
-            }
+            DeleteFile(path);
         }
 
         /// <summary>

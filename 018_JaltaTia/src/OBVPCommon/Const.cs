@@ -30,6 +30,8 @@ namespace JaltaTia.OBVPCommon
         /// <summary>The printer is made on the driver and port of PDFCreator's own printer.</summary>
         public const string PRINTER_DRIVER = "PDFCreator";
         public const string PRINTER_PORT = "PDFCreator:";
-        public static readonly string PDFCREATOR_KEY = (OS_TYPE == "64" ? @"SOFTWARE\Wow6432Node" : "SOFTWARE") + @"\PDFCreator\";
+        /// <summary>HKLM software key of a 32-bit program such as PDFCreator (Wow6432Node on 64-bit Windows).</summary>
+        public static readonly string SOFTWARE_KEY = OS_TYPE == "64" ? @"SOFTWARE\Wow6432Node\" : @"SOFTWARE\";
+        public static readonly string PDFCREATOR_KEY = SOFTWARE_KEY + @"PDFCreator\";
     }
 }

@@ -99,8 +99,7 @@ namespace JaltaTia.OBVPCommon
         /// <summary>Runs PDFCreator's uninstaller found by its DisplayName; true when there is none.</summary>
         private static bool UninstallPdfCreator()
         {
-            string uninstallKey = (Const.OS_TYPE == "64" ? @"SOFTWARE\Wow6432Node" : "SOFTWARE") + @"\Microsoft\Windows\CurrentVersion\Uninstall";
-            using (RegistryKey rk = Const.HKLM.OpenSubKey(uninstallKey, false))
+            using (RegistryKey rk = Const.HKLM.OpenSubKey(Const.SOFTWARE_KEY + @"Microsoft\Windows\CurrentVersion\Uninstall", false))
             {
                 if (rk == null) return true;
                 foreach (string skName in rk.GetSubKeyNames())

@@ -27,7 +27,7 @@ namespace org.apache.pdfbox.pdmodel
         /// <summary>A new empty page of US Letter size (612 x 792 points), as in PDFBox.</summary>
         public PDPage()
         {
-            _mediaBox = new PDRectangle(0, 0, 612, 792);
+            _mediaBox = new PDRectangle(new PdfRectangle(0, 0, 612, 792));
         }
 
         internal PDPage(PdfDocument source, int number)

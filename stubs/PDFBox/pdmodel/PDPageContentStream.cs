@@ -1,11 +1,10 @@
 // Stand-in for org.apache.pdfbox.pdmodel.PDPageContentStream of Apache PDFBox (through IKVM), not the
 // real thing: text drawn on a new page, written through PdfPig when the document is saved.
-using System;
 using org.apache.pdfbox.pdmodel.font;
 
 namespace org.apache.pdfbox.pdmodel
 {
-    public class PDPageContentStream : IDisposable
+    public class PDPageContentStream
     {
         private readonly PDPage _page;
         private PDFont _font;
@@ -46,11 +45,6 @@ namespace org.apache.pdfbox.pdmodel
 
         public void close()
         {
-        }
-
-        public void Dispose()
-        {
-            close();
         }
     }
 }

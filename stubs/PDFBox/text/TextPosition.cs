@@ -27,7 +27,6 @@ namespace org.apache.pdfbox.text
 
         public float getXDirAdj() { return (float)X; }
         public float getYDirAdj() { return (float)Y; }
-        public float getWidthDirAdj() { return (float)Width; }
         public float getHeightDir() { return (float)Height; }
     }
 }

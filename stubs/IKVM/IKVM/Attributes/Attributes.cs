@@ -6,17 +6,14 @@ namespace IKVM.Attributes
     [System.Flags]
     public enum Modifiers : ushort
     {
-        Public = 0x0001,
         Private = 0x0002,
-        Protected = 0x0004,
         Static = 0x0008,
         Final = 0x0010
     }
 
     public sealed class ModifiersAttribute : System.Attribute
     {
-        public ModifiersAttribute(Modifiers modifiers) { this.Modifiers = modifiers; }
-        public Modifiers Modifiers { get; }
+        public ModifiersAttribute(Modifiers modifiers) { }
     }
 
     public sealed class LineNumberTableAttribute : System.Attribute

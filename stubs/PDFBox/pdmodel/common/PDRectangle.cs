@@ -13,11 +13,6 @@ namespace org.apache.pdfbox.pdmodel.common
             _rectangle = rectangle;
         }
 
-        internal PDRectangle(double x, double y, double width, double height)
-            : this(new PdfRectangle(x, y, x + width, y + height))
-        {
-        }
-
         public float getWidth()
         {
             return (float)_rectangle.Width;

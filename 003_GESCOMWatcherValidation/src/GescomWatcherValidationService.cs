@@ -658,7 +658,7 @@ namespace GESCOMWatcherValidation
         private void InitializeComponent()
         {
             components = new System.ComponentModel.Container();
-            this.ServiceName = "GescomWatcherValidationService";
+            this.ServiceName = GESCOMConst.WATCHER_SERVICE_Validation_NAME;
         }
 
         #endregion

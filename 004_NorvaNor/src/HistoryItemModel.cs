@@ -19,7 +19,7 @@ namespace NorvaNor
         private static readonly string[] StatusOrder =
         {
             StatusDocument.InProgress.ToString(), StatusDocument.Pending.ToString(), StatusDocument.InsertionSgbd.ToString(),
-            StatusDocument.WaitingValidation.ToString(), StatusDocument.Error.ToString(), StatusDocument.OutputError.ToString(),
+            StatusDocument.WaitingValidation.ToString(), StatusDocument.Error.ToString(),
             StatusDocument.Rejeté.ToString(), StatusDocument.Cancelled.ToString(), StatusDocument.Warning.ToString(), StatusDocument.Ignored.ToString()
         };
 

@@ -101,9 +101,9 @@ namespace NorvaNor
                 if (OutputType == GESCOMEnum.OutputType.Portal.ToString())
                 {
                     // Status is matched against the enum names as strings (GESCOMOutPut writes
-                    // OutputError or InputArchived); any other status, including null, falls
+                    // Error or InputArchived); any other status, including null, falls
                     // through to the info icon.
-                    if (OutputStatus == StatusDocument.OutputError.ToString())
+                    if (OutputStatus == StatusDocument.Error.ToString())
                     {
                         _outputImage = "..\\Resources\\Images\\outputPortal_ko.png";
                         _outputImageHover = "..\\Resources\\Images\\outputPortal_ko-hover.png";
@@ -121,7 +121,7 @@ namespace NorvaNor
                 }
                 else if (OutputType == GESCOMEnum.OutputType.WindowsFolder.ToString())
                 {
-                    if (OutputStatus == StatusDocument.OutputError.ToString())
+                    if (OutputStatus == StatusDocument.Error.ToString())
                     {
                         _outputImage = "..\\Resources\\Images\\outputWin_ko.png";
                         _outputImageHover = "..\\Resources\\Images\\outputWin_ko-hover.png";

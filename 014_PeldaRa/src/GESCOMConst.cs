@@ -4,7 +4,7 @@ using System.IO;
 namespace PeldaRa
 {
     /// <summary>
-    /// Product constants (TORRENEXConst is the same class under its old name). Folders are derived
+    /// Product constants. Folders are derived
     /// from the folder the running program is installed in (BIN_FOLDER, ending with a separator),
     /// never from a drive letter. The shared-folder sub-folders (TEMP_FILE, CANCEL_FOLDER, ...) end
     /// with a separator because callers append a file name to them. Other areas add their own

@@ -1,7 +1,7 @@
 namespace PeldaRa
 {
     /// <summary>
-    /// Product enums (TORRENEXEnum is the same class under its old name), used as
+    /// Product enums, used as
     /// `using static PeldaRa.GESCOMEnum;` or qualified. Each value has one name: statuses are
     /// written to the history table by name and parsed back with Enum.Parse.
     /// </summary>
@@ -19,7 +19,6 @@ namespace PeldaRa
             InsertionSgbd,
             InputArchived,
             Ignored,
-            OutputError,
             Validé,
             Rejeté,
             // output states of the history screen

@@ -74,7 +74,7 @@ namespace GESCOMOutPut
               {
 
                 LogFileManager.Debug("data for cancel : " + data, typeof (Program), null);
-                hi.Status = Enum.GetName(typeof (GESCOMEnum.StatusDocument), GESCOMEnum.StatusDocument.OutputError);
+                hi.Status = Enum.GetName(typeof (GESCOMEnum.StatusDocument), GESCOMEnum.StatusDocument.Error);
                 hi.InfoMessage = _sendStatus.LastError;
                 hi.FileIndex = data;
               }

@@ -24,7 +24,7 @@ namespace PeldaRa.Example
                 DBHelperHistory.UpdateHistoryItem(new HistoryItem
                 {
                     LogId = logId, FileId = partId, Model = "Facture", OutputType = OutputType.WindowsFolder.ToString(),
-                    Status = (archived ? StatusDocument.InputArchived : StatusDocument.OutputError).ToString(),
+                    Status = (archived ? StatusDocument.InputArchived : StatusDocument.Error).ToString(),
                     InfoMessage = archived ? "NorvaNor.Core.HistoricManager.HistoryElements.DocumentArchived" : "PeldaRa.Output.OutputWindowsFolder.OutputFolderMissing",
                     RootPathOrDmsAdress = "/srv/archive", OutputPath = archived ? "/srv/archive/Facture" : null, FileNameOrId = archived ? "F-0001.pdf" : null
                 });

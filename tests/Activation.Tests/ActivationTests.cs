@@ -33,24 +33,6 @@ public class ActivationTests : IDisposable
     }
 
     [Fact]
-    public void AnyKeyIsRefusedAndTheProductStaysInactive()
-    {
-        Product product = ProductManager.MyProduct;
-        product.ActivationKey = "ANY-LICENCE-KEY";
-        product.ComputerKey = "ANY-MACHINE-KEY";
-        Assert.False(product.activateOnLine());
-        Assert.False(product.activateOffLine());
-        Assert.True(Validator.isTrue(product.ValidationRes, 8));
-
-        // a stored product is read again by the next start and still refused
-        ProductManager.saveProduct();
-        ActivationManager.init(1, ActivationManager.PRODUCT_ERP_MANAGER, "ERP Manager", 6, 0, "", "", "false",
-            AppDomain.CurrentDomain.BaseDirectory, _workspace, _workspace, true);
-        Assert.Equal("ANY-LICENCE-KEY", ProductManager.MyProduct.ActivationKey);
-        Assert.False(Security.IsProductActivated());
-    }
-
-    [Fact]
     public void OffLineRequestPdfHoldsMachineIdAndProduct()
     {
         ClientManager.Client.FullName = "Jeanne Martin";

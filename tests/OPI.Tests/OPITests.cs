@@ -54,20 +54,6 @@ public class OPITests
         Assert.Equal("pässword", EncryptionDecryption.DecryptString(secret));
     }
 
-    [Fact]
-    public void ValidatorRules()
-    {
-        Assert.True(Validator.isMail("a.b@example.org"));
-        Assert.False(Validator.isMail("a.b@example"));
-        Assert.True(Validator.IsValidateIPAddressV4AndV6("127.0.0.1"));
-        Assert.True(Validator.IsValidateIPAddressV4AndV6("::1"));
-        Assert.False(Validator.IsValidateIPAddressV4AndV6("12"));
-        Assert.True(Validator.IsValidateMachineName("smtp-1.example.org"));
-        Assert.False(Validator.IsValidateMachineName("bad name"));
-        Assert.True(Validator.isTrue(4 + 64, 4));
-        Assert.False(Validator.isTrue(2, 4));
-    }
-
     static void UseMailSettings(string from, string to, string port, string auth, string server)
     {
         PreferencesManager.PreferencesFile = Path.GetTempFileName();

@@ -71,7 +71,7 @@ namespace PeldaRa.Tests
             string parent = NewId();
             Add(parent, StatusDocument.InsertionSgbd.ToString());
             Add(NewId(), StatusDocument.InputArchived.ToString(), parent);
-            Add(NewId(), StatusDocument.OutputError.ToString(), parent);
+            Add(NewId(), StatusDocument.Error.ToString(), parent);
 
             HelperHistory.UpdateParentItemStatusAndEndProcessing(parent, false, true);
             Assert.Equal(StatusDocument.Warning.ToString(), DBHelperHistory.GetHistoryItem(parent).Status);
@@ -94,7 +94,7 @@ namespace PeldaRa.Tests
             string title = NewId();
             string first = NewId();
             Add(first, StatusDocument.InputArchived.ToString(), null, title);
-            Add(first, StatusDocument.OutputError.ToString(), null, title);   // second output of the same file
+            Add(first, StatusDocument.Error.ToString(), null, title);   // second output of the same file
             Add(NewId(), StatusDocument.InputArchived.ToString(), null, title);
             Add(NewId(), StatusDocument.InputArchived.ToString(), null, title);
             var filter = new FilterObject { Title = title };

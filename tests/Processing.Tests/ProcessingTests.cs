@@ -4,12 +4,11 @@ using System.Linq;
 using System.Reflection;
 using System.ServiceProcess;
 using System.Threading;
-using GESCOMProcessing;
-using GESCOMProcessing.Core;
+using GESCOMService;
 using GESCOMWatcherService;
 using PeldaRa;
 using PeldaRa.Configuration;
-using PeldaRa.Input;
+using PeldaRa.History.Core;
 using Xunit;
 using Zones.Tests;
 using static PeldaRa.GESCOMEnum;
@@ -18,17 +17,24 @@ using static PeldaRa.GESCOMEnum;
 
 namespace Processing.Tests
 {
-    /// <summary>Watcher (011) to queue to input (009), processing (009) into outputs and history, service start (019).</summary>
+    /// <summary>
+    /// 011's watcher queues what lands in one shared folder, and 019's MainService, started behind the licence gate
+    /// as the README's try does, processes it through 009 and GESCOMOutPut.exe.
+    /// </summary>
     public class ProcessingTests
     {
+        private static readonly string Shared = Start();
+
         private static void Call(ServiceBase service, string method, params object[] args) =>
             service.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, args);
 
-        private static string NewSharedFolder()
+        private static string Start()
         {
             string dir = Path.Combine(Path.GetTempPath(), "shared-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(dir, GESCOMConst.TEMP_FILE));
             GescomConfiguration.Instance.SharedFolder.Path = dir;
+            Call(new ErpManagerWatcherService(), "OnStart", new object[] { new string[0] });
+            new MainService().Init(1, 1);
             return dir;
         }
 
@@ -38,78 +44,57 @@ namespace Processing.Tests
             (page, 350, 140, "Date :"), (page, 390, 140, "15/03/2024"), (page, 350, 392, "Total TTC : 1 234,50 EUR")
         };
 
-        /// <summary>A file of the shared folder with its history row, as MainService.WorkerProcess hands it to GESCOMProcess.</summary>
-        private static FileInputEventArgs Queued(string dir, string pdf)
+        /// <summary>Drops the PDF into the shared folder, waits until the service has processed (deleted) it, and returns its history row.</summary>
+        private static HistoryItem Run(string pdf)
         {
-            string path = Path.Combine(dir, "scan.pdf");
+            string title = Guid.NewGuid().ToString("N") + ".pdf", path = Path.Combine(Shared, title);
             File.Move(pdf, path);
-            var e = new FileInputEventArgs(path, "scan.pdf") { FileId = DateTime.Now.ToString("ddMMyyyyHHmmssffffff") };
-            e.LogId = DBHelperHistory.AddHistoryItem(new HistoryItem
-            {
-                FileId = e.FileId, Title = e.FileName, Status = StatusDocument.InsertionSgbd.ToString(),
-                InfoMessage = ErrorMessage.NoError.ToString(), OutputType = OutputType.Unknown.ToString(), NumberOfPages = "1"
-            });
-            return e;
-        }
-
-        private static void Process(FileInputEventArgs e)
-        {
-            var process = new GESCOMProcess();
-            Assert.True(process.Init());
-            process.Process(e);
+            for (int i = 0; i < 120 && File.Exists(path); i++) Thread.Sleep(500);
+            Assert.False(File.Exists(path));
+            return DBHelperHistory.GetHistoryItems(DBHelperHistory.GetHistoryItemsRequest(null, "1", "10", "Status", true, new FilterObject { Title = title })).Single();
         }
 
         [Fact]
-        public void PdfQueuedByTheWatcherReachesTheInput()
+        public void TwoInvoicesDroppedInTheSharedFolderAreSplitSentAndRecorded()
         {
-            string pdf = Path.Combine(NewSharedFolder(), "scan.pdf");
-            File.Copy(Pdf.Example, pdf);
-            var received = new ManualResetEventSlim();
-            var input = new GESCOMInput();
-            input.OnNewFile += (sender, e) => { if (e.FullPath == pdf) received.Set(); };
-            new Thread(input.Start) { IsBackground = true }.Start();
-
-            var watcher = new ErpManagerWatcherService();
-            Call(watcher, "OnStart", new object[] { new string[0] });
-            try
-            {
-                Assert.True(received.Wait(TimeSpan.FromSeconds(30)));
-            }
-            finally
-            {
-                Call(watcher, "OnStop");
-            }
-        }
-
-        [Fact]
-        public void TwoInvoicesAreSplitSentToTheOutputFolderAndRecorded()
-        {
-            string dir = NewSharedFolder();
             string root = Pdf.NewOutputRoot();
-            var e = Queued(dir, Pdf.Make(Invoice(1, "DUPONT SA", "1001").Concat(Invoice(2, "MARTIN SARL", "1002")).ToArray()));
 
-            Process(e);
+            var parent = Run(Pdf.Make(Invoice(1, "DUPONT SA", "1001").Concat(Invoice(2, "MARTIN SARL", "1002")).ToArray()));
 
             Assert.Equal(new[] { "Facture_1001_15-03-2024.pdf", "Facture_1002_15-03-2024.pdf" },
                 Directory.GetFiles(root, "*.pdf", SearchOption.AllDirectories).Select(Path.GetFileName).OrderBy(n => n));
             Assert.Equal(new[] { StatusDocument.InputArchived.ToString(), StatusDocument.InputArchived.ToString() },
-                DBHelperHistory.GetHistoryChildrenStatus(e.FileId).Select(c => c.Value));
-            var parent = DBHelperHistory.GetHistoryItem(e.FileId);
+                DBHelperHistory.GetHistoryChildrenStatus(parent.FileId).Select(c => c.Value));
             Assert.Equal(StatusDocument.Pending.ToString(), parent.Status);
-            Assert.EndsWith(ErrorMessage.DocumentSplited.ToString(), parent.InfoMessage);
-            Assert.False(File.Exists(e.FullPath));
         }
 
         [Fact]
         public void PdfNoModelRecognisesEndsNotIdentified()
         {
-            var e = Queued(NewSharedFolder(), Pdf.Make((1, 50, 50, "DEVIS")));
+            var row = Run(Pdf.Make((1, 50, 50, "DEVIS")));
 
-            Process(e);
-
-            var row = DBHelperHistory.GetHistoryItem(e.FileId);
             Assert.Equal(StatusDocument.Pending.ToString(), row.Status);
             Assert.EndsWith(ErrorMessage.DocumentNotIdentified.ToString(), row.InfoMessage);
+        }
+
+        [Fact]
+        public void ModelUnderManualValidationWaitsWithItsCommandLineAndSendsNothing()
+        {
+            string root = Pdf.NewOutputRoot(manualValidation: true);
+            try
+            {
+                var row = Run(Pdf.Make(Invoice(1, "DUPONT SA", "1001")));
+
+                Assert.Equal(StatusDocument.WaitingValidation.ToString(), row.Status);
+                Assert.StartsWith("\"WindowsFolder\" \"1\" \"" + row.FileId + "\"", row.FileIndex);
+                Assert.Single(Directory.GetFiles(Path.Combine(Shared, GESCOMConst.CANCEL_FOLDER)), f => row.FileIndex.Contains("\"" + f + "\""));
+                Assert.False(Directory.Exists(root));
+                Assert.True(HelperHistory.DisplayNotification());
+            }
+            finally
+            {
+                Pdf.NewOutputRoot();
+            }
         }
 
         [Fact]

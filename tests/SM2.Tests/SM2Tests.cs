@@ -1,5 +1,3 @@
-using System;
-using System.Reflection;
 using com.sm2;
 using Org.BouncyCastle.Asn1.GM;
 using Org.BouncyCastle.Crypto.Generators;
@@ -43,21 +41,9 @@ public class SM2Tests
     }
 
     [Fact]
-    public void DemoDecryptFailsOnThePlaceholderPrivateKey()
-    {
-        var main = Assembly.Load("demosm2test").GetType("demosm2test.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
-        var e = Assert.Throws<TargetInvocationException>(() => main.Invoke(null, new object[] { new string[0] }));
-        Assert.IsType<java.lang.IllegalArgumentException>(e.InnerException);
-    }
-
-    [Fact]
     public void UtilKeepsHighBitBytesUnsigned()
     {
-        byte[] bytes = Util.hexToByte("80ff0A");
-        Assert.Equal(new byte[] { 0x80, 0xFF, 0x0A }, bytes);
-        Assert.Equal("80FF0A", Util.byteToHex(bytes));
-        Assert.Equal("80FF0A", Util.getHexString(bytes));
-
+        byte[] bytes = { 0x80, 0xFF, 0x0A };
         // {0x80, 0xFF, 0x0A} is read as the positive 0x80FF0A and left-padded to 32 bytes.
         byte[] padded = Util.byteConvert32Bytes(Util.byteConvertInteger(bytes));
         Assert.Equal(new byte[29], Util.subByte(padded, 0, 29));

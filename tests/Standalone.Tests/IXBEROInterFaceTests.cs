@@ -1,3 +1,5 @@
+using System.Reflection;
+using System.Threading;
 using IXBEROInterFace;
 using NorreVo;
 using Xunit;
@@ -22,12 +24,32 @@ public class IXBEROInterFaceTests
     [InlineData(new byte[] { 0x55, 0xC0 }, "hand", -1)]
     [InlineData(new byte[] { 0xAA, 0x12, 0x01 }, "scr", 9)]
     [InlineData(new byte[] { 0xAA, 0x0F, 0x01 }, "scr", -1)]
-    [InlineData(new byte[] { 0x55, 0xC1, 0x00 }, "staff", 0)]
     public void FramesMapToTheirTypeAndValue(byte[] frame, string type, int value)
     {
         var dr = new DataRepead(frame);
         Assert.Equal(type, dr.type);
         Assert.Equal(value, dr.value);
+    }
+
+    [Fact]
+    public void FreshStaffReplyAnswersCheckLoginAndAStaleOneIsDropped()
+    {
+        var up = new UartPort(ev => { }, status => { }, (jindu, title) => { });
+        var cif = (CEVIF)typeof(UartPort).GetField("CIF", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(up);
+        try
+        {
+            cif.SP_DataReceived(new byte[] { 0x55, 0xC1, 0x00 });
+            Thread.Sleep(500);
+            Assert.Equal(0x00, up.CheckLogin(new byte[9]));
+
+            cif.SP_DataReceived(new byte[] { 0x55, 0xC1, 0x00 });
+            Thread.Sleep(6000);
+            Assert.Equal(0xFF, up.CheckLogin(new byte[9]));
+        }
+        finally
+        {
+            up.Dispose();
+        }
     }
 
     [Fact]

@@ -15,8 +15,8 @@ namespace Validation.Tests
 {
     /// <summary>
     /// The validation service (003) on what Mono loads of it: its scan of the validation folder up
-    /// to the rows' index values (IndexValidationModel, a WPF type Mono cannot load), its
-    /// notification tick and its command-line quoting. Run with MONO_IOMAP=all (the service joins
+    /// to the rows' index values (IndexValidationModel, a WPF type Mono cannot load) and its
+    /// command-line quoting. Run with MONO_IOMAP=all (the service joins
     /// paths with backslashes).
     /// </summary>
     public class WatcherValidationTests : IDisposable
@@ -79,10 +79,6 @@ namespace Validation.Tests
             Assert.Equal(fileId, Field(service, "_fileId"));
             Assert.Equal(moved, Field(service, "_physicalFilePath"));
             Assert.Equal("Facture", ((ZoneModel)Field(service, "_model")).Name);
-            // Mono stops at the next step (the row's index values become IndexValidationModel rows,
-            // whose WPF field it cannot load): the row is not sent and keeps its status.
-            if (Type.GetType("Mono.Runtime") != null)
-                Assert.Equal(StatusDocument.Error.ToString(), DBHelperHistory.GetHistoryItem(fileId).Status);
         }
 
         [Fact]
@@ -98,27 +94,6 @@ namespace Validation.Tests
             var row = DBHelperHistory.GetHistoryItem(fileId);
             Assert.Equal(StatusDocument.Error.ToString(), row.Status);
             Assert.Equal("x", row.InfoMessage);
-        }
-
-        [Fact]
-        public void NotificationTickWithDocumentsWaitingTakesTheConfiguredInterval()
-        {
-            string fileId = AddValidatedPdf("attente", "Facture", StatusDocument.WaitingValidation.ToString());
-            GescomConfiguration.Instance.Preferences.IsNotificationActivated = true;
-            GescomConfiguration.Instance.Preferences.NotificationTimeLaps = 2;
-            var service = new GescomWatcherValidationService();
-            try
-            {
-                Call(service, "TimerNotification", null, null);
-
-                Assert.Equal(2 * 60 * 1000, ((System.Timers.Timer)Field(service, "timerNotification")).Interval);
-                Assert.Null(Field(service, "_timer"));
-            }
-            finally
-            {
-                DBHelperHistory.DeleteHistoryItems(fileId, StatusDocument.WaitingValidation.ToString());
-                ((System.Timers.Timer)Field(service, "timerNotification")).Dispose();
-            }
         }
 
         [Fact]

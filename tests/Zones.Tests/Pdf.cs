@@ -40,12 +40,14 @@ namespace Zones.Tests
             return path;
         }
 
-        /// <summary>Points the folder output of the shipped model "Facture" at a new empty folder.</summary>
-        public static string NewOutputRoot()
+        /// <summary>Points the folder output of the shipped model "Facture" at a new empty folder, with or without manual validation.</summary>
+        public static string NewOutputRoot(bool manualValidation = false)
         {
             string root = Path.Combine(Path.GetTempPath(), "zones-" + Guid.NewGuid().ToString("N"));
             var models = ObjectXMLSerializer<Models>.Load(GESCOMConst.MODELESDOCUMENTS_FILE);
-            models.Erps.First(e => e.Name == "Other").ZoneModels.First(m => m.Name == "Facture").OutputsWindowsFolder[0].RootFolder = root;
+            var model = models.Erps.First(e => e.Name == "Other").ZoneModels.First(m => m.Name == "Facture");
+            model.OutputsWindowsFolder[0].RootFolder = root;
+            model.UseManualValidation = manualValidation.ToString();
             models.Save(GESCOMConst.MODELESDOCUMENTS_FILE);
             return root;
         }

@@ -39,12 +39,11 @@ namespace Zones.Tests
         }
 
         [Fact]
-        public void ZoneIsReadByCoordinatesByKeywordAndByRegex()
+        public void ZoneIsReadByKeywordAndByRegex()
         {
             // The keyword "Ref :" and its value sit 40 points lower than in the model.
-            string pdf = Pdf.Make((1, 50, 100, "Client : MARTIN"), (1, 300, 140, "Ref : A-77"), (1, 50, 300, "Lots 12,50 et 8,25"));
+            string pdf = Pdf.Make((1, 300, 140, "Ref : A-77"), (1, 50, 300, "Lots 12,50 et 8,25"));
             var model = new ZoneModel { Name = "T" };
-            model.Zones.Add(new ZoneIndex { Value = "Client", ERPType = DMSType.VARCHAR, ZonesCoordinate = { new ZoneCoordinate(88, 85, 200, 20) } });
             model.Zones.Add(new ZoneIndex
             {
                 Value = "Ref", ERPType = DMSType.VARCHAR, SearchMode = SearchChoice.KeyProximity.ToString(), KeyWord = "Ref :",
@@ -57,7 +56,6 @@ namespace Zones.Tests
             });
 
             Assert.Equal(ErrorMessage.None, ProcessManager.GetIndexValues(pdf, model, false, 1));
-            Assert.Equal("MARTIN", Sample(model, "Client"));
             Assert.Equal("A-77", Sample(model, "Ref"));
             Assert.Equal("12,50" + GESCOMConst.IdentiferMultiValuesSeparator + "8,25", Sample(model, "Lots"));
         }

@@ -1,4 +1,4 @@
-// The updater program that Updater.UpdateManager.InstallUpdate starts (absent from the first commit).
+// The updater program that Updater.UpdateManager.InstallUpdate starts.
 // Arguments as InstallUpdate passes them: "true" <update folder> <application folder> <backup "True"/"False">.
 // Copies each ApplicationFile of <update folder>\installinfo.xml to its DestinationPath under the application
 // folder; with backup, the file it replaces is kept first in <update folder>\Backup.

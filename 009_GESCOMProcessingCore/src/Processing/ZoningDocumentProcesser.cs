@@ -315,8 +315,20 @@ namespace GESCOMProcessing.Core.Processing
 
                         processedFile.FileInput.LogId = logId;
                         string args = CreateArgsForGescomOutput(processedFile);
-                        LogFileManager.Info("Start Output " + processedFile.PortalFileName + " :: " + args, typeof(ZoningDocumentProcesser), null);
-                        GESCOMUtility.RunGESCOMOuputProcess(args);
+                        // A model under manual validation records the output as waiting, with the
+                        // command line that is run once the document is validated.
+                        if (bool.Parse(model.UseManualValidation))
+                        {
+                            historyItem.LogId = logId;
+                            historyItem.Status = GESCOMEnum.StatusDocument.WaitingValidation.ToString();
+                            historyItem.FileIndex = args;
+                            DBHelperHistory.UpdateHistoryItem(historyItem, false);
+                        }
+                        else
+                        {
+                            LogFileManager.Info("Start Output " + processedFile.PortalFileName + " :: " + args, typeof(ZoningDocumentProcesser), null);
+                            GESCOMUtility.RunGESCOMOuputProcess(args);
+                        }
                         outputIndex++;
                         data = args;
                         HelperHistory.UpdateWarningItems(processedFiles.Count, splitFile.FileId, data, false);

@@ -5,7 +5,7 @@ using OPI;
 namespace PeldaRa.Configuration
 {
     /// <summary>
-    /// Settings of the product (TorrenexConfiguration is the same class under its old name), read
+    /// Settings of the product, read
     /// once from GESCOMConst.CONFIGURATION_FILE (shipped in the configuration folder) and written
     /// back by Save(). When the file cannot be read, the defaults below are used. The document
     /// servers (ListSyvirioDms, GetDMS) are in GescomConfiguration.Portal.cs.

@@ -11,7 +11,7 @@ using System.Data.SQLite;
 namespace PeldaRa
 {
     /// <summary>
-    /// Helpers shared by every part (TORRENEXUtility is the same class under its old name). This
+    /// Helpers shared by every part. This
     /// file holds the core members; other areas add theirs in their own partial file
     /// (e.g. GESCOMUtility.Pdf.cs).
     /// </summary>

@@ -50,8 +50,9 @@ namespace Zones.Tests
             Assert.StartsWith("\"WindowsFolder\" \"1\" \"" + koId + "\"", ko.FileIndex);
             // a failed send is kept for a resend: its row is found by the screen, its document in CANCEL
             var error = DBHelperHistory.GetHistoryItemsByFileId(errorId, string.Empty).Single();
-            Assert.Contains(Path.Combine(root + "-shared", GESCOMConst.CANCEL_FOLDER, "Facture.pdf"), error.FileIndex);
-            Assert.True(File.Exists(Path.Combine(root + "-shared", GESCOMConst.CANCEL_FOLDER, "Facture.pdf")));
+            string cancelCopy = Path.Combine(root + "-shared", GESCOMConst.CANCEL_FOLDER, "Facture.pdf");
+            Assert.Contains(cancelCopy, error.FileIndex);
+            Assert.True(File.Exists(cancelCopy));
         }
     }
 }

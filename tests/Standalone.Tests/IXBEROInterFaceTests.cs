@@ -53,6 +53,46 @@ public class IXBEROInterFaceTests
     }
 
     [Fact]
+    public void RepliesQueuedWhileACallerReadsThemAreEachReadOnce()
+    {
+        var up = new UartPort(ev => { }, status => { }, (jindu, title) => { });
+        var cif = (CEVIF)typeof(UartPort).GetField("CIF", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(up);
+        const int sent = 5000;
+        int read = 0;
+        try
+        {
+            var end = System.DateTime.Now.AddSeconds(30);
+            // The device sends func replies (55 C6 00) while this thread reads them, at most 100 ahead.
+            var device = new Thread(() => { for (int i = 1; i <= sent; i++) { cif.SP_DataReceived(new byte[] { 0x55, 0xC6, 0x00 }); while (i - Volatile.Read(ref read) > 100 && System.DateTime.Now < end) Thread.Sleep(1); } });
+            device.Start();
+            while (read < sent && System.DateTime.Now < end)
+                if (cif.getRepeadValue("func") == 0) read++;
+            device.Join();
+            Thread.Sleep(300);
+            while (cif.getRepeadValue("func") == 0) read++;
+            Assert.Equal(sent, read);
+        }
+        finally
+        {
+            up.Dispose();
+        }
+    }
+
+    [Fact]
+    public void SendOnAClosedPortReportsFailure()
+    {
+        var up = new UartPort(ev => { }, status => { }, (jindu, title) => { });
+        try
+        {
+            Assert.Equal(0x00, up.portSendDat(new byte[] { 0x73, 0x40 }, 2));
+        }
+        finally
+        {
+            up.Dispose();
+        }
+    }
+
+    [Fact]
     public void ModbusCrc16StartsAtBeginAndPutsTheLowByteFirst()
     {
         Assert.Equal(new byte[] { 0x84, 0x0A }, UartPort.GetModbusCrc16(new byte[] { 0x01, 0x03, 0x00, 0x00, 0x00, 0x01 }, 0));

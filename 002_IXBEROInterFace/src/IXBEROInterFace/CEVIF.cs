@@ -74,37 +74,46 @@ namespace IXBEROInterFace
         /// </summary>
         public int getRepeadValue(string type)
         {
-            DataRepead dr = LDP.Find(ldp => ldp.type == type);
-            if (dr != null)
+            lock (LDP)
             {
-                int retr = dr.value;
-                LDP.Remove(dr);
-                return retr;
+                DataRepead dr = LDP.Find(ldp => ldp.type == type);
+                if (dr != null)
+                {
+                    int retr = dr.value;
+                    LDP.Remove(dr);
+                    return retr;
+                }
+                else return -1;
             }
-            else return -1;
         }
 
         public byte[] getRepeadBuf(string type)
         {
-            DataRepead dr = LDP.Find(ldp => ldp.type == type);
-            if (dr != null)
+            lock (LDP)
             {
-                byte[] retr = dr.buf;
-                LDP.Remove(dr);
-                return retr;
+                DataRepead dr = LDP.Find(ldp => ldp.type == type);
+                if (dr != null)
+                {
+                    byte[] retr = dr.buf;
+                    LDP.Remove(dr);
+                    return retr;
+                }
+                else return null;
             }
-            else return null;
         }
 
         public bool checkRepead(string type)
         {
 
-            DataRepead dr = LDP.Find(ldp => ldp.type == type);
-            if (dr != null) {
-                LDP.Remove(dr);
-                return true;
+            lock (LDP)
+            {
+                DataRepead dr = LDP.Find(ldp => ldp.type == type);
+                if (dr != null) {
+                    LDP.Remove(dr);
+                    return true;
+                }
+                else return false;
             }
-            else return false;
         }
 
 
@@ -220,7 +229,7 @@ namespace IXBEROInterFace
                                 EVClass.EvDat(dr.value.ToString());
                             }
                             else if (dr.type == "hand") { }
-                            else LDP.Add(dr);
+                            else lock (LDP) LDP.Add(dr);
 
                             if (SC == 0)
                             {
@@ -257,13 +266,16 @@ namespace IXBEROInterFace
                         tick = 0;
                         // Only the oldest queued entry is checked, so at most one entry is dropped
                         // per round.
-                        if (LDP != null && LDP.Count > 0)
+                        lock (LDP)
                         {
-                            if (LDP.Count > 0)
+                            if (LDP != null && LDP.Count > 0)
                             {
-                                if (getNowTimeStamp() - LDP[0].stamp > 3) //当存在时间超过3秒的帧未处理，将这个帧删除
+                                if (LDP.Count > 0)
                                 {
-                                    LDP.RemoveAt(0);
+                                    if (getNowTimeStamp() - LDP[0].stamp > 3) //当存在时间超过3秒的帧未处理，将这个帧删除
+                                    {
+                                        LDP.RemoveAt(0);
+                                    }
                                 }
                             }
                         }

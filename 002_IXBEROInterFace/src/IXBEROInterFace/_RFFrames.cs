@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace IXBEROInterFace
 {
@@ -32,6 +33,7 @@ namespace IXBEROInterFace
         /// A fixed-length raw read can only be armed while the buffer is empty, so bytes already
         /// queued are never swallowed into it.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public bool testReceive(int l)
         {
             if (work.Count == 0)
@@ -48,6 +50,7 @@ namespace IXBEROInterFace
         /*
          * 数据接收处理，格式判断，加入工作区
          */
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void dataIn(byte [] buf)
         {
             
@@ -71,6 +74,7 @@ namespace IXBEROInterFace
         /*  
          * 简易指令，帧获取
          */
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public string getSimpleFrame()
         {
             if (work.Count > 0)                      
@@ -97,6 +101,7 @@ namespace IXBEROInterFace
          /*
          * 获取下一帧
          */
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public byte[] getFrame()
         {
             int i=0;

@@ -186,8 +186,7 @@ namespace NorreVo
         {
             try
             {
-                UartSendSomDat(sdat, datnum);
-                return 0xff;
+                return UartSendSomDat(sdat, datnum) ? (byte)0xff : (byte)0x00;
             }
             catch
             {
@@ -538,20 +537,21 @@ namespace NorreVo
 
         /// <summary>
         /// Spins until the driver's output buffer is empty, so the callers' Sleep delays start
-        /// after the bytes have left. Errors are logged and swallowed, so callers never see a send
-        /// failure.
+        /// after the bytes have left. Errors are logged and give false instead of an exception.
         /// </summary>
-        public void UartSendSomDat(byte[] sdat, int sdatnum)//send data for UARTSERIAL
+        public bool UartSendSomDat(byte[] sdat, int sdatnum)//send data for UARTSERIAL
         {
             try
             {
                 uart.Write(sdat, 0, sdatnum);
                 do
                 { } while (uart.BytesToWrite > 0);
+                return true;
             }
             catch (Exception e)
             {
                 Console.WriteLine("串口发送错1！" + e.Message);
+                return false;
             }
         }
 
@@ -1029,8 +1029,9 @@ namespace NorreVo
                 EEPROM = CIF.getRepeadBuf("buf");
                 Thread.Sleep(100);
                 tryCnt++;
-                if (tryCnt >= 5)
+                if (EEPROM == null && tryCnt >= 5)
                 {
+                    CIF.endEEProm();
                     return null;
                 }
             }
@@ -1163,13 +1164,13 @@ namespace NorreVo
                 blockAddr += 64;
                 poscnt++;
                 double shouldprogress = (double)flpos / flalen;
-                // Progress is reported as a percentage, and only after it has grown by more than 2
-                // percent since the last report. jindushow is a field, so DownStaffPic resets it
-                // before each upload.
+                // Progress is reported as a fraction from 0 to 1, as DownStaffPic reports its start
+                // and end, and only after it has grown by more than 2 percent since the last
+                // report. jindushow is a field, so DownStaffPic resets it before each upload.
                 if (shouldprogress - jindushow > 0.02)
                 {
                     jindushow = shouldprogress;
-                    ShowDlg((float)(shouldprogress * 100), "");
+                    ShowDlg(shouldprogress, "");
                 }
                 // After each 64 KiB window, primask is sent and up to five 100 ms polls wait for
                 // the "scr" reply. The upload goes on whether or not the reply arrives.
@@ -1352,7 +1353,7 @@ namespace NorreVo
         /// <summary>
         /// Re-encodes as JPEG at quality 30 into a separate file, since Image.FromFile keeps the
         /// source locked until Dispose. Falls back to the source format without the quality setting
-        /// when no JPEG encoder is found. Save errors are swallowed, leaving savepath as it was.
+        /// when no JPEG encoder is found. Save errors reach the caller once the source is released.
         /// </summary>
         private void compressPic(string openpath, string savepath)
         {
@@ -1386,7 +1387,10 @@ namespace NorreVo
                 }
             }
             catch
-            { }
+            {
+                tmpImg.Dispose();
+                throw;
+            }
             tmpImg.Dispose();
         }
 

@@ -273,7 +273,7 @@ namespace OPI
 
 
 
-                MailMessage message = new MailMessage(EMAIL_NOTIFICATION_FROM, EMAIL_NOTIFICATION_TO);
+                using MailMessage message = new MailMessage(EMAIL_NOTIFICATION_FROM, EMAIL_NOTIFICATION_TO);
 
                 message.BodyEncoding = Encoding.UTF8;
 
@@ -283,13 +283,27 @@ namespace OPI
 
 
 
-                SmtpClient client = new SmtpClient(EMAIL_NOTIFICATION_SMTP_SERVER, Int32.Parse(EMAIL_NOTIFICATION_SMTP_PORT));
+                using SmtpClient client = new SmtpClient(EMAIL_NOTIFICATION_SMTP_SERVER, Int32.Parse(EMAIL_NOTIFICATION_SMTP_PORT));
 
                 NetworkCredential basicAuthenticationInfo = new NetworkCredential(EMAIL_NOTIFICATION_SMTP_USER, EMAIL_NOTIFICATION_SMTP_PWD);
 
                 client.UseDefaultCredentials = false;
 
-                client.Credentials = basicAuthenticationInfo;
+                bool isMailAuth = false;
+
+                bool.TryParse(EMAIL_NOTIFICATION_IS_SMTP_AUTH, out isMailAuth);
+
+                // The stored user and password go to the server only with authentication on, and
+                // then over TLS (STARTTLS).
+                if (isMailAuth)
+
+                {
+
+                    client.Credentials = basicAuthenticationInfo;
+
+                    client.EnableSsl = true;
+
+                }
 
                 client.Send(message);
 
@@ -336,7 +350,7 @@ namespace OPI
 
 
 
-                MailMessage message = new MailMessage(EMAIL_NOTIFICATION_FROM, EMAIL_NOTIFICATION_TO);
+                using MailMessage message = new MailMessage(EMAIL_NOTIFICATION_FROM, EMAIL_NOTIFICATION_TO);
 
                 message.Subject = I18n._("OPI.EmailNotification.TSTMAIL.HEADER");
 
@@ -348,13 +362,27 @@ namespace OPI
 
 
 
-                SmtpClient client = new SmtpClient(EMAIL_NOTIFICATION_SMTP_SERVER, Int32.Parse(EMAIL_NOTIFICATION_SMTP_PORT));
+                using SmtpClient client = new SmtpClient(EMAIL_NOTIFICATION_SMTP_SERVER, Int32.Parse(EMAIL_NOTIFICATION_SMTP_PORT));
 
                 NetworkCredential basicAuthenticationInfo = new NetworkCredential(EMAIL_NOTIFICATION_SMTP_USER, EMAIL_NOTIFICATION_SMTP_PWD);
 
                 client.UseDefaultCredentials = false;
 
-                client.Credentials = basicAuthenticationInfo;
+                bool isMailAuth = false;
+
+                bool.TryParse(EMAIL_NOTIFICATION_IS_SMTP_AUTH, out isMailAuth);
+
+                // The stored user and password go to the server only with authentication on, and
+                // then over TLS (STARTTLS).
+                if (isMailAuth)
+
+                {
+
+                    client.Credentials = basicAuthenticationInfo;
+
+                    client.EnableSsl = true;
+
+                }
 
                 client.Send(message);
 
@@ -441,15 +469,6 @@ namespace OPI
                         return _errMsg;
 
                     }
-
-
-
-                    bool isMailAuth = false;
-
-                    bool.TryParse(EMAIL_NOTIFICATION_IS_SMTP_AUTH, out isMailAuth);
-
-                    // With authentication off, the server name is not checked.
-                    if (!isMailAuth) return string.Empty;
 
 
 

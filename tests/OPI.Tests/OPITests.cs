@@ -84,6 +84,8 @@ public class OPITests
         EmailNotificationManager.EMAIL_NOTIFICATION_SMTP_SERVER = "bad server";
         Assert.Equal(I18n._("OPI.EmailNotification.ERRORSMTPSERVER"), EmailNotificationManager.Validate());
         EmailNotificationManager.EMAIL_NOTIFICATION_IS_SMTP_AUTH = "False";
+        Assert.Equal(I18n._("OPI.EmailNotification.ERRORSMTPSERVER"), EmailNotificationManager.Validate());
+        EmailNotificationManager.EMAIL_NOTIFICATION_SMTP_SERVER = "smtp.example.org";
         Assert.Equal("", EmailNotificationManager.Validate());
     }
 
@@ -104,8 +106,28 @@ public class OPITests
         Assert.Contains("Subject: E-mail de test", mail);
     }
 
-    // A bare SMTP server: answers every command, keeps the dialogue and the message text.
-    static string ReceiveOneMail(TcpListener listener)
+    [Fact]
+    public async Task StoredPasswordGoesOnlyOverStartTls()
+    {
+        I18n.Init("FR-FR", "FR-FR", I18nFile, "GESCOM");
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var received = Task.Run(() => ReceiveOneMail(listener, "250-localhost\r\n250-AUTH PLAIN LOGIN\r\n250 STARTTLS"));
+        UseMailSettings("from@example.org", "to@example.org", ((IPEndPoint)listener.LocalEndpoint).Port.ToString(), "True", "127.0.0.1");
+        EmailNotificationManager.EMAIL_NOTIFICATION_SMTP_USER = "gescom";
+        EmailNotificationManager.EMAIL_NOTIFICATION_SMTP_PWD = "secret";
+        Exception error = null;
+        EmailNotificationManager.SendTestMail(ref error);
+        Assert.Same(received, await Task.WhenAny(received, Task.Delay(10000)));
+        listener.Stop();
+        string dialogue = await received;
+        Assert.Contains("STARTTLS", dialogue);
+        Assert.DoesNotContain("AUTH", dialogue);
+    }
+
+    // A bare SMTP server: answers every command (EHLO with the given lines, STARTTLS with a refusal),
+    // keeps the dialogue and the message text.
+    static string ReceiveOneMail(TcpListener listener, string ehlo = "250 ok")
     {
         var log = new StringBuilder();
         using (var client = listener.AcceptTcpClient())
@@ -125,6 +147,8 @@ public class OPITests
                     writer.WriteLine("250 queued");
                 }
                 else if (line.StartsWith("QUIT", StringComparison.OrdinalIgnoreCase)) { writer.WriteLine("221 bye"); break; }
+                else if (line.StartsWith("EHLO", StringComparison.OrdinalIgnoreCase)) writer.WriteLine(ehlo);
+                else if (line.StartsWith("STARTTLS", StringComparison.OrdinalIgnoreCase)) writer.WriteLine("454 TLS not available");
                 else writer.WriteLine("250 ok");
             }
         }

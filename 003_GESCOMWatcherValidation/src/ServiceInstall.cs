@@ -28,7 +28,7 @@ namespace GESCOMWatcherValidation
                     Account = ServiceAccount.LocalSystem
                 };
                 // The service name is read from this executable's own config, so a missing key
-                // throws and the empty catch below leaves the installer with no child installers.
+                // throws and the catch below passes it on: the installation fails.
                 var config = ConfigurationManager.OpenExeConfiguration(GetType().Assembly.Location);
 
                 //Installer du service spécifié le type de démarrage, ainsi que lenom et la description qui seront visible dans les services window.
@@ -54,6 +54,7 @@ namespace GESCOMWatcherValidation
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -71,9 +72,9 @@ namespace GESCOMWatcherValidation
                 }
 
                 sc.Start();
-                // With no timeout this waits until the service reports Running, so a service that
-                // fails on start keeps the installer waiting.
-                sc.WaitForStatus(ServiceControllerStatus.Running);
+                // A service that fails on start is waited for 30 s at most; the timeout is logged
+                // below.
+                sc.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
                 sc.Refresh();
             }
             catch (Exception ex)
@@ -101,9 +102,10 @@ namespace GESCOMWatcherValidation
             }
             catch (Exception ex)
             {
-                // The exception is swallowed, so the install is not rolled back when base.Install
-                // fails.
+                // The exception is logged and passed on, so the framework rolls the install back
+                // when base.Install fails.
                 LogFileManager.Error("", typeof(ServiceInstall), ex);
+                throw;
             }
         }
 
@@ -140,8 +142,8 @@ namespace GESCOMWatcherValidation
         }
 
         /// <summary>
-        /// Uninstall follows the same pattern: set up logging, run the base step, log and swallow
-        /// any error.
+        /// Uninstall follows the same pattern: set up logging, run the base step, log any error and
+        /// pass it on.
         /// </summary>
         [SecurityPermission(SecurityAction.Demand)]
         public override void Uninstall(IDictionary savedState)
@@ -157,6 +159,7 @@ namespace GESCOMWatcherValidation
             catch (Exception ex)
             {
                 LogFileManager.Error("", typeof(ServiceInstall), ex);
+                throw;
             }
         }
     }

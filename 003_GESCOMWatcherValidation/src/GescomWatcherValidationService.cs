@@ -84,6 +84,7 @@ namespace GESCOMWatcherValidation
         protected override void OnStop()
         {
             StopTimer();
+            timerNotification.Stop();
             // The scan timer is disposed and nulled so that a later OnStart builds a new one.
             _timer.Dispose();
             _timer = null;
@@ -198,7 +199,9 @@ namespace GESCOMWatcherValidation
             catch (Exception ex)
             {
                 LogFileManager.Error("", typeof(GescomWatcherValidationService), ex);
-                InitializeTimer();
+                // Only this timer is started again: the scan timer may be stopped by a scan in
+                // progress.
+                timerNotification.Start();
             }
 
         }
@@ -270,8 +273,9 @@ namespace GESCOMWatcherValidation
                         if (_model == null)
                         {
                             LogFileManager.Error("", typeof(GescomWatcherValidationService), new Exception("Le modéle n'existe pas"));
-                            // This return ends the whole scan, not just the current file; the
-                            // remaining files wait for the next tick.
+                            // The file goes back to CANCEL, where it waited for validation. This
+                            // return ends the whole scan; the remaining files wait for the next tick.
+                            GESCOMUtility.MoveFile(newPath.Replace(validationFullPath, ValidationTempFullPath), newPath.Replace(validationFullPath, CANCELFullPath));
                             return;
                         }
 
@@ -560,6 +564,11 @@ namespace GESCOMWatcherValidation
                 var decimalSeparator = ",";
                 var decimalThousandSeparator = " ";
 
+                // An item with no FileIndex keeps no output or indexes of the previous item, so
+                // Classify fails on it and sends nothing.
+                _typeOutput = string.Empty;
+                _outputId = string.Empty;
+                _indexesValidation = null;
                 var dataTab = historyItem.FileIndex;
                 var tab = !string.IsNullOrEmpty(dataTab) ? dataTab.Split(splitSeparator.ToArray(), StringSplitOptions.None).ToList() : null;
                 if (tab == null) return;
@@ -600,15 +609,15 @@ namespace GESCOMWatcherValidation
                     if (_model != null)
                     {
                         if (type == PeldaRa.DMSType.DATE.ToString())
-                            formatDate = _model.Zones.FirstOrDefault(x => x.Value == nameIndex).DateFormat;
+                            formatDate = _model.Zones.FirstOrDefault(x => x.Value == nameIndex)?.DateFormat;
                         if (type == PeldaRa.DMSType.DECIMAL.ToString())
                         {
                             decimalSeparator = _model.Zones.FirstOrDefault(x => x.Value == nameIndex)?.DecimalSymbol;
                             decimalThousandSeparator = _model.Zones.FirstOrDefault(x => x.Value == nameIndex)?.DigitGroupingSymbol;
                         }
 
-                        isMultiple = _model.Zones.FirstOrDefault(x => x.Value == nameIndex).IsMultiple;
-                        isControl = _model.Zones.FirstOrDefault(x => x.Value == nameIndex).IsControl;
+                        isMultiple = _model.Zones.FirstOrDefault(x => x.Value == nameIndex)?.IsMultiple ?? false;
+                        isControl = _model.Zones.FirstOrDefault(x => x.Value == nameIndex)?.IsControl ?? false;
                     }
 
                     _indexesValidation.Add(new IndexValidationModel()

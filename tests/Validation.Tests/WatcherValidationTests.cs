@@ -82,18 +82,46 @@ namespace Validation.Tests
         }
 
         [Fact]
-        public void ScanOfARowWhoseModelIsMissingSendsNothingAndLeavesTheRow()
+        public void ScanOfARowWhoseModelIsMissingSendsNothingPutsThePdfBackInCancelAndLeavesTheRow()
         {
             string fileId = AddValidatedPdf("inconnu", "ModeleSupprime", StatusDocument.Error.ToString());
+            Directory.CreateDirectory(Path.Combine(_shared, GESCOMConst.CANCEL_FOLDER));
             var service = new GescomWatcherValidationService();
 
             Call(service, "AddExistingFiles");
 
             Assert.Null(Field(service, "_model"));
-            Assert.True(File.Exists(Path.Combine(_shared, GESCOMConst.ValidationTemp, "inconnu.pdf")));
+            Assert.False(File.Exists(Path.Combine(_shared, GESCOMConst.ValidationTemp, "inconnu.pdf")));
+            Assert.True(File.Exists(Path.Combine(_shared, GESCOMConst.CANCEL_FOLDER, "inconnu.pdf")));
             var row = DBHelperHistory.GetHistoryItem(fileId);
             Assert.Equal(StatusDocument.Error.ToString(), row.Status);
             Assert.Equal("x", row.InfoMessage);
+        }
+
+        [Fact]
+        public void AFailedNotificationCheckLeavesTheScanTimerStoppedByARunningScan()
+        {
+            var service = new GescomWatcherValidationService();
+            var preferences = GescomConfiguration.Instance.Preferences;
+            bool activated = preferences.IsNotificationActivated;
+            int timeLaps = preferences.NotificationTimeLaps;
+            Call(service, "InitializeTimer");
+            Call(service, "StopTimer");
+            try
+            {
+                // Notifications on with the interval left at 0: setting the timer's interval throws.
+                preferences.IsNotificationActivated = true;
+                preferences.NotificationTimeLaps = 0;
+                Call(service, "TimerNotification", null, null);
+
+                Assert.False(((System.Timers.Timer)Field(service, "_timer")).Enabled);
+            }
+            finally
+            {
+                preferences.IsNotificationActivated = activated;
+                preferences.NotificationTimeLaps = timeLaps;
+                Call(service, "OnStop");
+            }
         }
 
         [Fact]

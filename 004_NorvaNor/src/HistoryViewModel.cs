@@ -98,7 +98,7 @@ namespace NorvaNor
         private string _messageProgressSendFiles;
         private int _numberFilesToSend;
         /// <summary>
-        /// Filled on the UI thread and drained by the send worker.
+        /// Filled on the UI thread and drained by the send worker; both lock it while a run is busy.
         /// </summary>
         private Queue<HistoryItemModel> _filesToSend = new Queue<HistoryItemModel>();
         private string _nbCurrentDocSending;
@@ -332,9 +332,13 @@ namespace NorvaNor
                     return;
                 }
 
-                // Cleared here so the completion messages refer only to files from this call.
-                _listUsedFiles.Clear();
-                HelperHistory.FilesToValidate.Clear();
+                // Cleared when no run is busy, so the completion messages refer to the files of
+                // the run; a busy run's worker still adds to them.
+                if (BackgroundWorkerFileHistoryItems == null || !BackgroundWorkerFileHistoryItems.IsBusy)
+                {
+                    _listUsedFiles.Clear();
+                    HelperHistory.FilesToValidate.Clear();
+                }
 
                 // This query is deferred, so the checked state is read when the rows are enqueued
                 // below, after the watcher has stopped. Every checked child or standalone row is
@@ -357,8 +361,11 @@ namespace NorvaNor
                     BackgroundWorkerFileHistoryItems = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
 
 
-                // Handlers are attached for this run and detached again in RunWorkerCompleted.
+                // Handlers are attached for this run and detached again in RunWorkerCompleted;
+                // removing first keeps them attached once when a run is already busy.
+                BackgroundWorkerFileHistoryItems.DoWork -= BackgroundWorkerFileHistoryItems_DoWork;
                 BackgroundWorkerFileHistoryItems.DoWork += BackgroundWorkerFileHistoryItems_DoWork;
+                BackgroundWorkerFileHistoryItems.RunWorkerCompleted -= BackgroundWorkerFileHistoryItems_RunWorkerCompleted;
                 BackgroundWorkerFileHistoryItems.RunWorkerCompleted += BackgroundWorkerFileHistoryItems_RunWorkerCompleted;
 
                 if (!BackgroundWorkerFileHistoryItems.IsBusy)
@@ -381,11 +388,12 @@ namespace NorvaNor
                     LogFileManager.Info("test passage par ce code", GetType());
                     // While a run is busy, new rows join its queue and the total grows, so the bar
                     // stays relative to all files of the run.
-                    foreach (var item in listFilesToBeSent)
-                    {
-                        _numberFilesToSend++;
-                        _filesToSend.Enqueue(item);
-                    }
+                    lock (_filesToSend)
+                        foreach (var item in listFilesToBeSent)
+                        {
+                            _numberFilesToSend++;
+                            _filesToSend.Enqueue(item);
+                        }
                     if (HeaderChecked)
                         HeaderChecked = false;
 
@@ -1195,6 +1203,7 @@ namespace NorvaNor
                     }
                     var histItemsByParentId = new HistoryItemsByParentId(historyItem, histItemsChild);
                     var historyItemModel = new HistoryItemModel(histItemsByParentId);
+                    HistoryItemModels.CollectionChanged -= HistoryItemModelsOnCollectionChanged;
                     HistoryItemModels.CollectionChanged += HistoryItemModelsOnCollectionChanged;
                     if (!historyItemCanAlreadyExist)
                         HistoryItemModels.Add(historyItemModel);
@@ -1621,7 +1630,9 @@ namespace NorvaNor
                     return;
                 }
 
-                var itemToSend = _filesToSend.Dequeue();
+                HistoryItemModel itemToSend;
+                lock (_filesToSend)
+                    itemToSend = _filesToSend.Dequeue();
                 List<HistoryItem> histItems;
                 // When every output of the row is Cancelled, only its Cancelled history rows are
                 // fetched for resending. Otherwise the call is made with an empty status.
@@ -1992,12 +2003,12 @@ namespace NorvaNor
             try
             {
                 // Only a Stopped service is started; any other state is left alone. WaitForStatus
-                // has no timeout and blocks the caller until the service reports Running.
+                // blocks the caller until the service reports Running, 30 s at most.
                 var serviceController = GESCOMUtility.IsServiceInstalled(GESCOMConst.WATCHER_SERVICE_Validation_NAME);
                 if (serviceController != null && serviceController.Status == ServiceControllerStatus.Stopped)
                 {
                     serviceController.Start();
-                    serviceController.WaitForStatus(ServiceControllerStatus.Running);
+                    serviceController.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
                 }
             }
             catch (Exception ex)

@@ -23,18 +23,20 @@ namespace GESCOMProcessing.Core
                 {
                     var iSize_ = fileInfo_.Length;
                     // A retry uses up an attempt only when the file has not grown since it was
-                    // first measured, so a file still being written can retry without limit.
+                    // last measured, so a file still being written can retry without limit.
                     int attempts = 5;
                     do
                     {
                         try
                         {
-                            var document = GESCOMUtility.SplitDoc(pdfPath, pageNbr);
-                            var stripper = new PDFTextStripper();
-                            // Sorting by position gives reading order instead of the order the
-                            // content is stored in.
-                            stripper.setSortByPosition(true);
-                            textReaded = stripper.getText(document);
+                            using (var document = GESCOMUtility.SplitDoc(pdfPath, pageNbr))
+                            {
+                                var stripper = new PDFTextStripper();
+                                // Sorting by position gives reading order instead of the order the
+                                // content is stored in.
+                                stripper.setSortByPosition(true);
+                                textReaded = stripper.getText(document);
+                            }
                             break;
                         }
                         catch (Exception ex)
@@ -45,6 +47,10 @@ namespace GESCOMProcessing.Core
                             if (lFileSize <= iSize_)
                             {
                                 attempts--;
+                            }
+                            else
+                            {
+                                iSize_ = lFileSize;
                             }
 
                             LogFileManager.Error("", typeof(DocumentParser), ex);

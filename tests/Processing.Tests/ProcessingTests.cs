@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.ServiceProcess;
 using System.Threading;
+using System.Threading.Tasks;
 using GESCOMService;
 using GESCOMWatcherService;
 using PeldaRa;
@@ -106,6 +107,25 @@ namespace Processing.Tests
 
             Assert.False(ActivationAPI.Security.IsProductActivated());
             Assert.Null(service.GetType().GetField("_mainService", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service));
+        }
+    }
+
+    /// <summary>009's page reader, which retries while the file grows.</summary>
+    public class DocumentParserTests
+    {
+        [Fact]
+        public async Task DamagedPdfThatGrewOnceGivesUpAfterItsAttempts()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllText(path, "%PDF-1.4 damaged");
+            var parse = typeof(GESCOMProcessing.GESCOMProcess).Assembly.GetType("GESCOMProcessing.Core.DocumentParser").GetMethod("ParsePdf");
+
+            var text = Task.Run(() => parse.Invoke(null, new object[] { path, 1 }));
+            await Task.Delay(500);
+            File.AppendAllText(path, " grown");
+
+            Assert.Same(text, await Task.WhenAny(text, Task.Delay(30000)));
+            Assert.Null(await text);
         }
     }
 }

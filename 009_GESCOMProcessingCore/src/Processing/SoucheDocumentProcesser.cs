@@ -2,6 +2,7 @@ using OPI;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -98,6 +99,7 @@ namespace GESCOMProcessing.Core.Processing
                     if (indexes == null)
                         return;
                     var indexes1 = ProcessingFile(indexes, fileInputEventArgs);
+                    return;
                 }
 
                 // The leading pages without a reference are extracted into their own file, which
@@ -160,7 +162,7 @@ namespace GESCOMProcessing.Core.Processing
                                             // cut from compteur to sauterPage. ErrorMsg is then
                                             // set to PageError even after a normal split.
                                             Thread.Sleep(1000);
-                                            cutFile = tempPath + Path.GetFileNameWithoutExtension(fileInputEventArgs.FileName) + "_" + DateTime.Now.ToString("yyyyMMddhhmmss") + ".pdf";
+                                            cutFile = tempPath + Path.GetFileNameWithoutExtension(fileInputEventArgs.FileName) + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf";
                                             LogFileManager.Info("Split du document" + sauterPage, GetType());
                                             GESCOMUtility.ExtractPages(fileInputEventArgs.FullPath, cutFile, compteur, sauterPage);
                                             ArchiverDocument(indexes2, Path.GetFullPath(cutFile), Path.GetFileName(cutFile));
@@ -184,7 +186,7 @@ namespace GESCOMProcessing.Core.Processing
                                     if (!string.IsNullOrEmpty(prestaticRef))
                                     {
                                         Thread.Sleep(1000);
-                                        var cutFile = tempPath + Path.GetFileNameWithoutExtension(fileInputEventArgs.FileName) + "_" + DateTime.Now.ToString("yyyyMMddhhmmss") + ".pdf";
+                                        var cutFile = tempPath + Path.GetFileNameWithoutExtension(fileInputEventArgs.FileName) + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf";
                                         LogFileManager.Info("Split du document" + sauterPage, GetType());
                                         GESCOMUtility.ExtractPages(fileInputEventArgs.FullPath, cutFile, compteur, sauterPage);
                                         ArchiverDocument(indexes, Path.GetFullPath(cutFile), Path.GetFileName(cutFile));
@@ -203,7 +205,7 @@ namespace GESCOMProcessing.Core.Processing
                                 if (!string.IsNullOrEmpty(prestaticRef))
                                 {
                                     Thread.Sleep(1000);
-                                    var cutFile = tempPath + Path.GetFileNameWithoutExtension(fileInputEventArgs.FileName) + "_" + DateTime.Now.ToString("yyyyMMddhhmmss") + ".pdf";
+                                    var cutFile = tempPath + Path.GetFileNameWithoutExtension(fileInputEventArgs.FileName) + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf";
                                     LogFileManager.Info("Split du document" + sauterPage, GetType());
                                     GESCOMUtility.ExtractPages(fileInputEventArgs.FullPath, cutFile, compteur, sauterPage);
                                     ArchiverDocument(indexes, Path.GetFullPath(cutFile), Path.GetFileName(cutFile));
@@ -223,6 +225,7 @@ namespace GESCOMProcessing.Core.Processing
             catch (Exception ex)
             {
                 LogFileManager.Error("Erreur lors du processing du document", GetType(), ex);
+                ErrorMsg = ErrorMessage.Undefined;
             }
         }
 
@@ -359,11 +362,11 @@ namespace GESCOMProcessing.Core.Processing
             {
                 ErrorMsg = ErrorMessage.NoError;
 
-                // PrintDate is parsed with the current culture. A failure lands in the outer catch
-                // and returns null. Note that the split parts carry a ddMMyyyy… stamp here.
-                var printDateTime = DateTime.Parse(fileInputEventArgs.PrintDate);
-                var printDate = new Index("Date d'impression", printDateTime.ToString("yyyyMMddhhmmss"), "PrintDate");
-                var systemDate = new Index(I18n._("GESCOMUIL.Controls.Classement.FileAndFolderNaming.systemDate"), DateTime.Now.ToString("yyyyMMddhhmmss"), "SystemDate");
+                // PrintDate is the file's creation time, written "yyyy-MM-dd HH:mm:ss" by
+                // FileInputEventArgs.
+                var printDateTime = DateTime.ParseExact(fileInputEventArgs.PrintDate, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                var printDate = new Index("Date d'impression", printDateTime.ToString("yyyyMMddHHmmss"), "PrintDate");
+                var systemDate = new Index(I18n._("GESCOMUIL.Controls.Classement.FileAndFolderNaming.systemDate"), DateTime.Now.ToString("yyyyMMddHHmmss"), "SystemDate");
                 indexes.Add(printDate);
                 indexes.Add(systemDate);
 
@@ -454,11 +457,13 @@ namespace GESCOMProcessing.Core.Processing
                                 WindowStyle = ProcessWindowStyle.Hidden,
                                 UseShellExecute = false
                             };
-                            var p = new Process { StartInfo = pi };
-                            p.Start();
-                            // Waits for the archiver so that parts are handed over one at a time
-                            // and in page order.
-                            p.WaitForExit();
+                            using (var p = new Process { StartInfo = pi })
+                            {
+                                p.Start();
+                                // Waits for the archiver so that parts are handed over one at a time
+                                // and in page order.
+                                p.WaitForExit();
+                            }
                         }
                         else
                         {

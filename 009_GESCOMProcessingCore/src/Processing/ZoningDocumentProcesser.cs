@@ -181,15 +181,16 @@ namespace GESCOMProcessing.Core.Processing
 
         private void ArchiveDocument(string filePath, string fileName, FileInputEventArgs fileInputEventArgs, ZoneModel model)
         {
+            int logId = 0;
+            HistoryItem historyItem = null;
             try
             {
-                int logId;
                 int pageCount = GESCOMUtility.GetFilePageNumber(filePath);
                 FileInputEventArgs splitFile = new FileInputEventArgs(filePath, fileName, DateTime.Now.ToString("ddMMyyyyHHmmssffffff"))
                 {
                     ParentFileId = fileInputEventArgs.ParentFileId
                 };
-                HistoryItem historyItem = new HistoryItem
+                historyItem = new HistoryItem
                 {
                     FileId = splitFile.FileId,
                     Title = splitFile.FileName,
@@ -340,6 +341,8 @@ namespace GESCOMProcessing.Core.Processing
             catch (Exception ex)
             {
                 LogFileManager.Error("Erreur lors de l'archivage du document splitté", GetType(), ex);
+                if (historyItem != null)
+                    EndProcessingWithError(historyItem, logId, GESCOMEnum.StatusDocument.Error.ToString(), null, filePath);
             }
         }
 
@@ -395,7 +398,7 @@ namespace GESCOMProcessing.Core.Processing
         }
 
         /// <summary>
-        /// Returns null on failure, which the caller treats the same as no output.
+        /// A failure is logged and passed on, so the caller records the document in error.
         /// </summary>
         private List<ProcessedFileEventArgs> ProcessingFileWithAutoWF(ZoneModel model, FileInputEventArgs fileInputEventArgs)
         {
@@ -408,7 +411,7 @@ namespace GESCOMProcessing.Core.Processing
             catch (Exception ex)
             {
                 LogFileManager.Error("Erreur lors du processing du document", GetType(), ex);
-                return null;
+                throw;
             }
         }
     }

@@ -32,11 +32,12 @@ public class SM2Tests
     }
 
     [Fact]
-    public void CipherEncryptsItsFixedMessageAsC1C2C3Hex()
+    public void CipherEncryptsTheCallersTextAsC1C2C3Hex()
     {
-        // 65-byte point 04||x||y, 14 bytes for "IXBERO Network", 32-byte SM3 digest.
-        string cipherText = sm2dll.commfun.cipher("ignored");
-        Assert.Equal(2 * (65 + 14 + 32), cipherText.Length);
+        // 65-byte point 04||x||y, the 12 bytes of "Facture 1001", 32-byte SM3 digest (no private key pairs with
+        // cipher's fixed public key, so the length shows which text was enciphered).
+        string cipherText = sm2dll.commfun.cipher("Facture 1001");
+        Assert.Equal(2 * (65 + 12 + 32), cipherText.Length);
         Assert.StartsWith("04", cipherText);
     }
 

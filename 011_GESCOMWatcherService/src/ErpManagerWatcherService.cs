@@ -51,7 +51,7 @@ namespace GESCOMWatcherService
             }
             set
             {
-                FilesInDisk = value;
+                // The list is read from the shared folder on each get: there is nothing to keep.
             }
         }
         private List<string> filesInWait = new List<string>();
@@ -64,6 +64,8 @@ namespace GESCOMWatcherService
 
         private System.Messaging.MessageQueue mq;
         private System.Timers.Timer _timer;
+        private readonly object _sync = new object();
+        private volatile bool _stopped;
         private IContainer components = null;
 
         public ErpManagerWatcherService()
@@ -107,9 +109,10 @@ namespace GESCOMWatcherService
         private void TimerOnElapsed(object sender, ElapsedEventArgs elapsedEventArgs)
         {
           
+            lock (_sync)
             try
             {
-                if (string.IsNullOrEmpty(watcherPath) || !Directory.Exists(watcherPath)) return;
+                if (_stopped || string.IsNullOrEmpty(watcherPath) || !Directory.Exists(watcherPath)) return;
 
                 StopTimer();
 
@@ -136,7 +139,7 @@ namespace GESCOMWatcherService
             }
             finally
             {
-                InitializeTimer();
+                if (!_stopped) InitializeTimer();
             }
         }
 
@@ -181,6 +184,7 @@ namespace GESCOMWatcherService
 
                 else
                 {
+                    _stopped = false;
                     InitializeTimer();
 
                 }
@@ -261,8 +265,12 @@ namespace GESCOMWatcherService
 
         protected override void OnStop()
         {
-            StopTimer();
-            FilesInWait.Clear();
+            _stopped = true;
+            lock (_sync)
+            {
+                StopTimer();
+                FilesInWait.Clear();
+            }
         }
 
         protected override void Dispose(bool disposing)

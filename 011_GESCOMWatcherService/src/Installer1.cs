@@ -36,7 +36,7 @@ namespace GESCOMWatcherService
             GESCOMUtility.InitLog4net(binPath, fileExeConfig.FilePath);
 
             base.Install(stateSaver);
-            ServiceController sc = new ServiceController(serviceInstaller1.ServiceName);
+            using ServiceController sc = new ServiceController(serviceInstaller1.ServiceName);
             try
             {
                 //Check if service Msmq for windows exist
@@ -45,7 +45,7 @@ namespace GESCOMWatcherService
                 try
                 {
                     IntPtr ptrDll = LoadLibrary("Mqrt.dll");
-                    if (ptrDll == IntPtr.Zero || ptrDll.ToInt32() == 0)
+                    if (ptrDll == IntPtr.Zero || ptrDll.ToInt64() == 0)
                     {
                         result = false;
                     }
@@ -172,12 +172,13 @@ namespace GESCOMWatcherService
                 
 
             sc.Start();
-            var filingWatcherService = new ServiceControllerExtended.ServiceControllerEx(sc.ServiceName);
+            using var filingWatcherService = new ServiceControllerExtended.ServiceControllerEx(sc.ServiceName);
             filingWatcherService.StartupType = ServiceStartMode.Automatic.ToString();
             }
             catch (Exception ex)
             {
                 LogFileManager.Error("", typeof(Installer1), ex);
+                throw;
             }
         }
 

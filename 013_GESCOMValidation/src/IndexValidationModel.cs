@@ -212,7 +212,7 @@ namespace GESCOMValidation
         }
 
         /// <summary>
-        /// Holds the message from the last validation. Setting it directly raises no notification.
+        /// Holds the message from the last validation. Setting it raises IsValid.
         /// </summary>
         public string Error
         {
@@ -224,6 +224,7 @@ namespace GESCOMValidation
             set
             {
                 _error = value;
+                OnPropertyChanged("IsValid");
             }
         }
 
@@ -333,9 +334,6 @@ namespace GESCOMValidation
                                 }
                             }
                         }
-                        // Raised only when a non-empty value passes every line. Early returns and
-                        // empty values do not raise it.
-                        OnPropertyChanged("IsValid");
                     }
                 }
 

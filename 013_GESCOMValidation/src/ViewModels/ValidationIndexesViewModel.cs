@@ -557,6 +557,7 @@ namespace GESCOMValidation.ViewModels
             catch (Exception ex)
             {
                 LogFileManager.Error("", GetType(), ex);
+                throw;
             }
         }
 
@@ -588,6 +589,7 @@ namespace GESCOMValidation.ViewModels
             catch (Exception ex)
             {
                 LogFileManager.Error("", GetType(), ex);
+                throw;
             }
         }
 
@@ -643,8 +645,8 @@ namespace GESCOMValidation.ViewModels
 
         /// <summary>
         /// Loads the item at the head of the queue: it reads the model, rebuilds the rows from
-        /// fields 9 onward, and shows page 1. Navigation stays hidden until the page has been
-        /// drawn.
+        /// fields 9 onward, and shows page 1. Navigation stays hidden until the display of that
+        /// page ends.
         /// </summary>
         private void LoadFileAndIndex()
         {
@@ -726,9 +728,9 @@ namespace GESCOMValidation.ViewModels
                             {
                                 idSearchZoneCoordinates = modelZoneIndex.KeyWordSearchZoneCoordinates;
                             }
-                            dmsCategory = _model.Zones.FirstOrDefault(x => x.Value == nameIndex).ERPCategory;
-                            zoneIsMultiple = _model.Zones.FirstOrDefault(x => x.Value == nameIndex).IsMultiple;
-                            zoneIsControl = _model.Zones.FirstOrDefault(x => x.Value == nameIndex).IsControl;
+                            dmsCategory = _model.Zones.FirstOrDefault(x => x.Value == nameIndex)?.ERPCategory ?? dmsCategory;
+                            zoneIsMultiple = _model.Zones.FirstOrDefault(x => x.Value == nameIndex)?.IsMultiple ?? false;
+                            zoneIsControl = _model.Zones.FirstOrDefault(x => x.Value == nameIndex)?.IsControl ?? false;
                         }
 
                         IndexValidationModel validationModel = new IndexValidationModel
@@ -818,7 +820,7 @@ namespace GESCOMValidation.ViewModels
 
         /// <summary>
         /// The validation panel and the navigation are disabled and the loading overlay is shown.
-        /// DoDisplayWork restores them only after the page has been displayed.
+        /// DoDisplayWork restores them once the page is displayed or its display has failed.
         /// </summary>
         private void DisplayDocument(int numPage)
         {
@@ -885,16 +887,19 @@ namespace GESCOMValidation.ViewModels
                         // The flag is reset so that a later page change does not redraw the
                         // highlight.
                         _drawZonesFromViewButton = false;
-                        IsEnabledUctValidation = true;
-                        _navigationViewModel.IsEnabledNavigation = true;
-                        if (_navigationViewModel.NavigationVisibility == Visibility.Hidden)
-                            _navigationViewModel.NavigationVisibility = Visibility.Visible;
-                        GridLoadingVisibility = Visibility.Collapsed;
                     }
                 }
                 catch(Exception ex)
                 {
                     LogFileManager.Info("DoDisplayWork ", GetType(), ex);
+                }
+                finally
+                {
+                    IsEnabledUctValidation = true;
+                    _navigationViewModel.IsEnabledNavigation = true;
+                    if (_navigationViewModel.NavigationVisibility == Visibility.Hidden)
+                        _navigationViewModel.NavigationVisibility = Visibility.Visible;
+                    GridLoadingVisibility = Visibility.Collapsed;
                 }
 
             }));

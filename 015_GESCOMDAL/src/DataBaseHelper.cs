@@ -723,18 +723,17 @@ namespace GESCOMDAL
                 DateTime tmpDate;
                 List<T_ERP_DATA> tErpDataList = new List<T_ERP_DATA>();
                 // Every line after the header must split into at least 8 fields, or parts[7]
-                // throws and the whole file is abandoned before anything is inserted. A date that
-                // does not parse becomes the current time instead of null. The CSV writes a null
-                // date as an empty field, so a row that had no StartDate comes back dated to the
-                // moment of import.
+                // throws and the whole file is abandoned before anything is inserted. The CSV
+                // writes a null date as an empty field, which does not parse and is read back as
+                // null.
                 using (IEnumerator<T_ERP_DATA> enumerator = ((IEnumerable<string[]>) ((IEnumerable<string>) File.ReadAllLines(filePath, Encoding.GetEncoding(1252))).Skip<string>(1).Select<string, string[]>((Func<string, string[]>) (line => line.Split(';')))).Select<string[], T_ERP_DATA>((Func<string[], T_ERP_DATA>) (parts => new T_ERP_DATA()
                 {
                     Employer = parts[0] == "" ? null : parts[0], // the CSV writes a null employer as an empty field
                     SerialNumber = parts[1],
                     NameSurname = parts[2],
-                    StartDate = new DateTime?(DateTime.TryParse(parts[3], out tmpDate) ? tmpDate : DateTime.Now),
-                    EndDate = new DateTime?(DateTime.TryParse(parts[4], out tmpDate) ? tmpDate : DateTime.Now),
-                    PayementDate = new DateTime?(DateTime.TryParse(parts[5], out tmpDate) ? tmpDate : DateTime.Now),
+                    StartDate = DateTime.TryParse(parts[3], out tmpDate) ? new DateTime?(tmpDate) : new DateTime?(),
+                    EndDate = DateTime.TryParse(parts[4], out tmpDate) ? new DateTime?(tmpDate) : new DateTime?(),
+                    PayementDate = DateTime.TryParse(parts[5], out tmpDate) ? new DateTime?(tmpDate) : new DateTime?(),
                     Email = parts[6],
                     ElectronicAccept = parts[7]
                 })).GetEnumerator())

@@ -72,6 +72,12 @@ namespace DAL.Tests
             Assert.False(helper.IsEmployeeExistErp("M001", "Marie Curie", "ACME"));
             Assert.False(File.Exists(csv));
             Assert.Contains("M002;Marie Curie;", File.ReadAllText(GESCOMConst.ERP_CSV_DATA_FILE_BACKUP));
+            // a date the ERP leaves empty stays empty
+            using (var connection = new SQLiteConnection(GESCOMConst.SQLITE_CONNECTION_STRING))
+            {
+                connection.Open();
+                Assert.Equal(1L, new SQLiteCommand("SELECT COUNT(*) FROM T_ERP_DATA WHERE SerialNumber = 'M001' AND StartDate IS NOT NULL AND EndDate IS NULL", connection).ExecuteScalar());
+            }
         }
 
         [Fact]

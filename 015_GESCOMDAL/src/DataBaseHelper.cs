@@ -66,7 +66,7 @@ namespace GESCOMDAL
                 }
                 catch (Exception ex)
                 {
-                    // A failed purge is only logged. PopulateErpTable goes on to import, so new
+                    // A failed purge is only logged. The CSV load goes on to insert, so new
                     // rows can end up beside the old ones.
                     OPI.LogFileManager.Error("An error occured while purging T_ERP_DATA", this.GetType(), ex);
                 }
@@ -74,8 +74,8 @@ namespace GESCOMDAL
         }
 
         /// <summary>
-        /// Full import: empty T_ERP_DATA, run the configured query, write the rows to csvFile, then
-        /// load that file back into T_ERP_DATA. Returns true only when every stage succeeds;
+        /// Full import: run the configured query, write the rows to csvFile, then replace the rows of
+        /// T_ERP_DATA with that file's. Returns true only when every stage succeeds;
         /// error_message then becomes empty, otherwise it holds a localized message for the stage
         /// that stopped the run.
         /// </summary>
@@ -85,11 +85,6 @@ namespace GESCOMDAL
             bool flag = false;
             try
             {
-                LogFileManager.Info(nameof (PurgeErpData), typeof (DataBaseHelper));
-                // The purge runs before the query. If the query or a later stage fails, T_ERP_DATA
-                // is left empty rather than holding the previous import, and
-                // IsDoubleVerificationEnabled then returns false.
-                this.PurgeErpData();
                 LogFileManager.Info(nameof (ExecuteErpDataRequest), typeof (DataBaseHelper));
                 List<T_ERP_DATA> source = DataBaseHelper.ExecuteErpDataRequest(erpDataConfiguration);
                 // null means the query itself threw, and is reported as a request error. An empty
@@ -680,9 +675,9 @@ namespace GESCOMDAL
         }
 
         /// <summary>
-        /// Chooses the parser from the field count of the first data row. The result is false only
-        /// when that count is neither 5 nor 8, or when the file cannot be read. A failure inside
-        /// the chosen parser is logged there and does not change the return value.
+        /// Chooses the parser from the field count of the first data row. The result is false when
+        /// that count is neither 5 nor 8, when the file cannot be read, or when the chosen parser
+        /// fails (its failure is logged there).
         /// </summary>
         public bool InsertDataFromCsv(string filePath)
         {
@@ -698,16 +693,13 @@ namespace GESCOMDAL
                 switch (length)
                 {
                     case 5:
-                        this.InsertDataFromLightCsv(filePath);
-                        break;
+                        return this.InsertDataFromLightCsv(filePath);
                     case 8:
-                        this.InsertDataFromFullCsv(filePath);
-                        break;
+                        return this.InsertDataFromFullCsv(filePath);
                     default:
                         LogFileManager.Error("Nombre de colonnes des données ERP importées ne correspondent pas à notre table T_ERP_DATA ", typeof (DataBaseHelper));
                         return false;
                 }
-                return true;
             }
             catch (Exception ex)
             {
@@ -716,7 +708,7 @@ namespace GESCOMDAL
             }
         }
 
-        private void InsertDataFromFullCsv(string filePath)
+        private bool InsertDataFromFullCsv(string filePath)
         {
             try
             {
@@ -744,10 +736,12 @@ namespace GESCOMDAL
                         tErpDataList.Add(current);
                     }
                 }
-                // Rows are inserted only after the whole file has parsed, so a malformed line
-                // leaves T_ERP_DATA with nothing from this file. Each InsertErpData call saves on
-                // its own and logs its own failure, so one bad row does not stop the remaining
-                // rows.
+                // The previous import is purged and the rows inserted only after the whole file
+                // has parsed, so a malformed line leaves T_ERP_DATA as it was. Each InsertErpData
+                // call saves on its own and logs its own failure, so one bad row does not stop the
+                // remaining rows.
+                LogFileManager.Info(nameof (PurgeErpData), typeof (DataBaseHelper));
+                this.PurgeErpData();
                 foreach (T_ERP_DATA tErpData in tErpDataList)
                     this.InsertErpData(tErpData);
                 if (!Directory.Exists(Path.GetDirectoryName(GESCOMConst.ERP_CSV_DATA_FILE_BACKUP)))
@@ -758,14 +752,16 @@ namespace GESCOMDAL
                 // and it replaces any earlier backup. If the load throws before this point, the
                 // file stays at filePath.
                 File.Move(filePath, GESCOMConst.ERP_CSV_DATA_FILE_BACKUP);
+                return true;
             }
             catch (Exception ex)
             {
                 LogFileManager.Error("Une erreur est survenue lors de l'extraction des données de l'ERP du fichier csv", typeof (DataBaseHelper), ex);
+                return false;
             }
         }
 
-        private void InsertDataFromLightCsv(string filePath)
+        private bool InsertDataFromLightCsv(string filePath)
         {
             int num = 0;
             try
@@ -788,6 +784,8 @@ namespace GESCOMDAL
                     // failing line.
                     ++num;
                 }
+                LogFileManager.Info(nameof (PurgeErpData), typeof (DataBaseHelper));
+                this.PurgeErpData();
                 foreach (T_ERP_DATA erpData in tErpDataList)
                     this.InsertErpData(erpData);
                 if (!Directory.Exists(Path.GetDirectoryName(GESCOMConst.ERP_CSV_DATA_FILE_BACKUP)))
@@ -795,12 +793,14 @@ namespace GESCOMDAL
                 if (File.Exists(GESCOMConst.ERP_CSV_DATA_FILE_BACKUP))
                     File.Delete(GESCOMConst.ERP_CSV_DATA_FILE_BACKUP);
                 File.Move(filePath, GESCOMConst.ERP_CSV_DATA_FILE_BACKUP);
+                return true;
             }
             catch (Exception ex)
             {
                 // num + 2 turns the count into a 1-based file line that includes the header. For
                 // example, if the third data row fails, num is 2 and the log names line 4.
                 LogFileManager.Error($"Une erreur est survenue lors de l'extraction des données de l'ERP du fichier csv, erreur au niveau de la ligne = {num + 2}", typeof (DataBaseHelper), ex);
+                return false;
             }
         }
 

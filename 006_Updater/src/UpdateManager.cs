@@ -59,7 +59,7 @@ namespace Updater
 
         }
 
-        public void InitUpdate()
+        public bool InitUpdate()
         {
             try
             {
@@ -80,15 +80,18 @@ namespace Updater
 
                         MergeUpdateInfo(updateInformation);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-                        LogFileManager.Error("Anable to init update", GetType(), null);
+                        LogFileManager.Error("Anable to init update", GetType(), ex);
+                        return false;
                     }
                 }
+                return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                LogFileManager.Error("Anable to init update", GetType(), null);
+                LogFileManager.Error("Anable to init update", GetType(), ex);
+                return false;
             }
         }
         private void MergeUpdateInfo(UpdateInformation updateInformation)
@@ -144,7 +147,7 @@ namespace Updater
             }
         }
 
-        public void InstallUpdate(bool isBackUp, string pathUpdate, string appPath)
+        public bool InstallUpdate(bool isBackUp, string pathUpdate, string appPath)
         {
             try
             {
@@ -162,10 +165,12 @@ namespace Updater
                 };
 
                 process.Start();
+                return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                LogFileManager.Error("Anable to istall update", GetType(), null);
+                LogFileManager.Error("Anable to istall update", GetType(), ex);
+                return false;
             }
         }
 

@@ -17,10 +17,13 @@ class Program
             return;
         }
         Console.WriteLine("new versions: " + string.Join(", ", manager.UpdateInformation.AvailableVersions.Select(v => v.Number)));
-        manager.InitUpdate();
+        if (!manager.InitUpdate())
+        {
+            Console.WriteLine("update information unreadable");
+            return;
+        }
         Console.WriteLine("files: " + string.Join(", ", manager.UpdateInformation.ApplicationFiles.Select(f => f.DownloadPath)));
         Console.WriteLine("downloaded: " + manager.Download(args[2]));
-        manager.InstallUpdate(true, args[2], args[3]);
-        Console.WriteLine("updater started");
+        Console.WriteLine("updater started: " + manager.InstallUpdate(true, args[2], args[3]));
     }
 }

@@ -21,6 +21,7 @@ namespace Zones.Tests
             var model = ZoneModel.GetModelByName("Facture");
 
             Assert.True(model.IsValidDocument(Pdf.Example, 1));
+            Assert.True(model.IsValidDocument(Pdf.Example));
             Assert.Equal("1001", model.VariableValue);
             Assert.Equal(ErrorMessage.None, ProcessManager.GetIndexValues(Pdf.Example, model, false, 1));
             Assert.Equal("DUPONT SA", Sample(model, "Client"));
@@ -35,7 +36,31 @@ namespace Zones.Tests
             Assert.Equal("Montant", output.Indexes[3].Name);
             Assert.Equal("DECIMAL", output.Indexes[3].Description);
 
-            Assert.False(model.IsValidDocument(Pdf.Make((1, 50, 50, "DEVIS")), 1));
+            string devis = Pdf.Make((1, 50, 50, "DEVIS"));
+            Assert.False(model.IsValidDocument(devis, 1));
+            Assert.False(model.IsValidDocument(devis));
+        }
+
+        [Fact]
+        public void CompositeTemplateIsKeptWhenAReferencedValueIsMissing()
+        {
+            var model = new ZoneModel { Name = "T" };
+            model.Zones.Add(new ZoneIndex { Value = "Code", ERPCategory = DMSCategory.STATIC, ERPType = DMSType.VARCHAR, Sample = "C1" });
+            model.Zones.Add(new ZoneIndex { Value = "Nom", ERPCategory = DMSCategory.STATIC, ERPType = DMSType.VARCHAR, Sample = null });
+            model.Zones.Add(new ZoneIndex { Value = "Ref", ERPCategory = DMSCategory.Composite, ERPType = DMSType.VARCHAR, ERPComposition = "<<Code>>-<<Nom>>" });
+
+            ProcessManager.GetIndexValues(Pdf.Example, model, false, 1);
+            Assert.Equal("<<Code>>-<<Nom>>", model.Zones[2].ERPComposition);
+        }
+
+        [Fact]
+        public void AddedRegexSearchZoneIsAChange()
+        {
+            var before = new ZoneIndex { Value = "Lots", Regex = @"\d+,\d{2}" };
+            var after = new ZoneIndex { Value = "Lots", Regex = @"\d+,\d{2}", RegexSearchZone = new VisualArea { X = 40, Y = 285, Width = 300, Height = 20 } };
+
+            Assert.False(before.Equals(after, out bool regexChanged));
+            Assert.True(regexChanged);
         }
 
         [Fact]

@@ -242,10 +242,9 @@ namespace PeldaRa.Input
                            !(zoneIndex.Page == Page);
                 }
                 // Regex-setting change flag, set before any other comparison so it holds a value
-                // even when the caller only checks it. A search zone counts as changed only when
-                // this copy has one: if this side is null and the other is not, the flag stays
-                // false. The inner null test can never be true once the outer one passes.
-                isRegexConfigurationchanged = (!Regex.Equals(zoneIndex.Regex) || !RegexSearchMode.Equals(zoneIndex.RegexSearchMode) || (!zoneIndex.IsMultiple.Equals(IsMultiple)) || (RegexSearchZone != null && (RegexSearchZone == null || !RegexSearchZone.Equals(zoneIndex.RegexSearchZone))));
+                // even when the caller only checks it. A search zone added or removed on either
+                // side counts as a change.
+                isRegexConfigurationchanged = (!Regex.Equals(zoneIndex.Regex) || !RegexSearchMode.Equals(zoneIndex.RegexSearchMode) || (!zoneIndex.IsMultiple.Equals(IsMultiple)) || (RegexSearchZone != null ? !RegexSearchZone.Equals(zoneIndex.RegexSearchZone) : zoneIndex.RegexSearchZone != null));
 
                 // Runs before the comparison and changes this instance. When both copies are
                 // multi-zone and the zone counts differ, this copy takes the other's zones and

@@ -477,8 +477,8 @@ namespace PeldaRa.Input
         }
 
         /// <summary>
-        /// Checks only zones of TypeZone Identificateur and uses the first rectangle of each. With
-        /// no such zones the result is true.
+        /// Checks only zones of TypeZone Identificateur, on the first page, and uses the first
+        /// rectangle of each. With no such zones the result is true.
         /// </summary>
         public bool IsValidDocument(string filePath)
         {
@@ -504,9 +504,10 @@ namespace PeldaRa.Input
                 {
                     try
                     {
+                        using var document = org.apache.pdfbox.pdmodel.PDDocument.load(new java.io.File(filePath));
                         var pdfStripper = new org.apache.pdfbox.text.PDFTextStripper();
                         pdfStripper.setSortByPosition(true);
-                        var currentPage = pdfStripper.getCurrentPage();
+                        var currentPage = document.getPage(0);
                         var PDFStripperByArea = new org.apache.pdfbox.text.PDFTextStripperByArea();
                         PDFStripperByArea.setSortByPosition(true);
                         var iterator = 0;

@@ -401,6 +401,7 @@ namespace PeldaRa.Process
         private static string GetvalueFromCompositeIndex(ZoneIndex index, List<ZoneIndex> zones)
         {
             string result = string.Empty;
+            string erpCompositeTemp = index.ERPComposition;
             try
             {
                 // Composite zones and zones whose TypeZone is the enum default are left out, so a
@@ -408,7 +409,6 @@ namespace PeldaRa.Process
                 var simpleZones =
                     new List<ZoneIndex>(zones.Where(item => item.ERPCategory != DMSCategory.Composite && item.TypeZone != default(TypeZone)));
 
-                string erpCompositeTemp = index.ERPComposition;
                 bool sampleIsEmptyForZone = true;
 
                 // On met les valeurs dans la composition
@@ -435,13 +435,14 @@ namespace PeldaRa.Process
                 if (!sampleIsEmptyForZone)
                     result = index.ERPComposition;
 
-                // ERPComposition is edited in place and put back here, so the template is intact
-                // for the next document.
+                // ERPComposition is edited in place and put back here (or after a failure), so the
+                // template is intact for the next document.
                 index.ERPComposition = erpCompositeTemp;
             }
             catch (Exception ex)
             {
                 LogFileManager.Error(string.Empty, typeof(GESCOMUtility), ex);
+                index.ERPComposition = erpCompositeTemp;
             }
 
             return result;
@@ -561,7 +562,7 @@ namespace PeldaRa.Process
             catch (Exception ex)
             {
                 LogFileManager.Error(string.Empty, typeof(ProcessManager), ex);
-                isValid = false;
+                isValidType = false;
             }
             if (!isValidType)
             {

@@ -157,5 +157,32 @@ namespace Portal.Tests
             Assert.False(status.SendResponse);
             Assert.Equal("PeldaRa.Output.FolderDeletedFromConfiguration", status.LastError);
         }
+
+        [Fact]
+        public void GetDocumentInfo_InternalErrorNamesTheServerAsked()
+        {
+            // a server that answers with an internal error, asked before any Send
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            using (var server = new HttpListener())
+            {
+                server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                server.Start();
+                server.BeginGetContext(r =>
+                {
+                    var response = server.EndGetContext(r).Response;
+                    var body = System.Text.Encoding.UTF8.GetBytes("{\"code\":\"INTERNAL_ERROR\",\"message\":\"store unreadable\"}");
+                    response.StatusCode = 500;
+                    response.OutputStream.Write(body, 0, body.Length);
+                    response.Close();
+                }, null);
+                var rest = new PortalRest();
+
+                Assert.Null(rest.GetDocumentInfo(new PortalRest("http://127.0.0.1", port.ToString(), "gescom", "secret", "8"), new ObProxy(), "1"));
+                Assert.Equal(string.Format(I18n._("INTERNAL_ERROR_ErrorConnectingToServer"), "http://127.0.0.1"), rest.LastError);
+            }
+        }
     }
 }

@@ -758,9 +758,7 @@ namespace PeldaRa.Portal
                 switch (obException.code)
                     {
                     case "INTERNAL_ERROR":
-                        // This message is formatted with the address of the portal set by Send,
-                        // not of the portal passed in.
-                        this.LastError = string.Format(I18n._("INTERNAL_ERROR_ErrorConnectingToServer"), this._outputPortal.IPAddress);
+                        this.LastError = string.Format(I18n._("INTERNAL_ERROR_ErrorConnectingToServer"), portal.IPAddress);
                         break;
                     case "DOCUMENT_NOTFOUND":
                         this.LastError = I18n._("NorvaNor.Controls.HistoryManagerUserControl.msg.FileNotExistOnDMS");
@@ -975,9 +973,10 @@ namespace PeldaRa.Portal
                 }
             catch (Exception ex)
                 {
-                // The failure is only logged at debug level, and the types built so far are still
-                // returned.
-                LogFileManager.Debug("error retrieve all document types :", typeof(PortalRest), ex);
+                // The failure is reported by a null result and LastError.
+                LogFileManager.Error("error retrieve all document types :", typeof(PortalRest), ex);
+                this.LastError = ex.Message;
+                listGespiZoneModel = null;
                 }
 
             return listGespiZoneModel;

@@ -23,6 +23,8 @@ namespace PeldaRa
                 if (_nbPages != value)
                 {
                     _nbPages = value;
+                    if (_numCurrentPage > _nbPages && _nbPages >= 1)
+                        _numCurrentPage = _nbPages;
                     RaisePropertyChanged(() => NbPages);
                     RaisePropertyChanged(() => IsEnabledNumCurrentPage);
                     RaisePropertyChanged(() => NumCurrentPage);

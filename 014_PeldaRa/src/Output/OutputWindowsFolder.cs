@@ -126,6 +126,7 @@ namespace PeldaRa.Output
             catch(Exception ex)
             {
                 LogFileManager.Error("", this.GetType(), ex);
+                return false;
             }
             return true;
         }

@@ -94,9 +94,8 @@ namespace PeldaRa.Process
             OutputType outputType, 
             string portalDocType)
         {
-            // This constructor leaves PortalFileName null, so reading PortalDirectory on an
-            // instance built here throws NullReferenceException.
             this._fileInput = fileInput;
+            this.PortalFileName = string.Empty;
             this.Indexes = new List<Index>();
             this.Indexes.AddRange(indexes);
             this.ModelName = portalDocType;
@@ -183,11 +182,11 @@ namespace PeldaRa.Process
                     this.PortalFileName = this.PortalFileName.Remove(0, 1);
                 }
 
-                // When no backslash is left, the whole file name is returned as the directory,
-                // e.g. "doc.pdf".
+                // When no backslash is left, the file is at the root and the directory is empty,
+                // e.g. for "doc.pdf".
                 if (PortalFileName.Contains(@"\"))
                     return this.PortalFileName.Remove(this.PortalFileName.LastIndexOf(@"\"));
-                return this.PortalFileName;
+                return string.Empty;
                 
             }
         }

@@ -121,8 +121,8 @@ namespace GESCOMService
                 service1 = new ServiceInstaller();
                 service1.StartType = ServiceStartMode.Automatic;
                 // The name is also kept in serviceName so that Install can find and stop a running
-                // copy before it reinstalls. If any of the three settings is absent, the catch
-                // swallows the exception and neither installer is added to Installers.
+                // copy before it reinstalls. If any of the three settings is absent, the exception
+                // goes on to the installer framework, which then fails the setup.
                 service1.ServiceName = serviceName = configuration.AppSettings.Settings[@"ServiceName"].Value;
                 service1.DisplayName = configuration.AppSettings.Settings[@"DisplayName"].Value;
                 service1.Description = configuration.AppSettings.Settings[@"Description"].Value;
@@ -135,7 +135,7 @@ namespace GESCOMService
             }
             catch (Exception ex)
             {
-
+                throw;
             }
 
 
@@ -162,13 +162,13 @@ namespace GESCOMService
                 p.Kill();
             }
             LogFileManager.Info("install ...", typeof(ServiceInstall), null);
-            // WaitForStatus has no timeout here, so setup blocks until the running service has
-            // actually stopped.
+            // WaitForStatus waits up to 30 seconds for the running service to stop; past that it
+            // throws and the setup fails.
             ServiceController s = GESCOMUtility.IsServiceInstalled(serviceName);
             if(s != null && s.Status == ServiceControllerStatus.Running && s.CanStop)
             {
                 s.Stop();
-                s.WaitForStatus(ServiceControllerStatus.Stopped);
+                s.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                 s.Refresh();
                 LogFileManager.Info("stop " + serviceName, typeof(ServiceInstall), null);
             }
@@ -191,7 +191,7 @@ namespace GESCOMService
             if (s != null && s.Status == ServiceControllerStatus.Running && s.CanStop)
             {
                 s.Stop();
-                s.WaitForStatus(ServiceControllerStatus.Stopped);
+                s.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                 s.Refresh();
                 LogFileManager.Info("stop " + svcName2, typeof(ServiceInstall), null);
             }
@@ -210,7 +210,7 @@ namespace GESCOMService
             if (s != null && s.Status == ServiceControllerStatus.Running && s.CanStop)
             {
                 s.Stop();
-                s.WaitForStatus(ServiceControllerStatus.Stopped);
+                s.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                 s.Refresh();
                 LogFileManager.Info("stop " + svcName3, typeof(ServiceInstall), null);
             }
@@ -234,8 +234,8 @@ namespace GESCOMService
             }
 
 
-            // Registration errors are logged but not rethrown, so the setup host treats the
-            // install as successful even if base.Install failed.
+            // Registration errors are logged and rethrown, so the setup host rolls the install
+            // back when base.Install failed.
             try
             {
                 base.Install(stateSaver);
@@ -243,6 +243,7 @@ namespace GESCOMService
             catch (Exception ex)
             {
                 LogFileManager.Error("", typeof(ServiceInstall), ex);
+                throw;
             }
 
         }
@@ -297,6 +298,7 @@ namespace GESCOMService
             catch (Exception ex)
             {
                 LogFileManager.Error("", typeof(ServiceInstall), ex);
+                throw;
             }
         }
 
@@ -360,7 +362,7 @@ namespace GESCOMService
                     if (svc.Status != ServiceControllerStatus.Stopped)
                     {
                         svc.Stop();
-                        svc.WaitForStatus(ServiceControllerStatus.Stopped);
+                        svc.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                         svc.Refresh();
                         LogFileManager.Info("stop " + svcName, typeof(ServiceInstall), null);
                     }

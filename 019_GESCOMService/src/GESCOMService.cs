@@ -88,7 +88,7 @@ namespace GESCOMService
 
         protected override void OnShutdown()
         {
-
+            OnStop();
         }
 
         protected override void OnPause()
@@ -114,13 +114,13 @@ namespace GESCOMService
                 // Logging is set up first so that errors from the later steps can be written.
                 GESCOMUtility.InitLog4net(GESCOMConst.BIN_FOLDER, GESCOMConst.BIN_FOLDER + "\\GESCOMService.exe.config");
 
+                // charger la configuration du client config de GESCOMUIL.exe   
+                OPISettings.loadConfigByFileName(GESCOMConst.BIN_FOLDER + "\\GESCOMUIL.exe");
+
                 I18n.Init(GescomConfiguration.Instance.Preferences.Langue,
                     GESCOMConst.DefaultLang,
                     GESCOMConst.I18N_FILE,
                     OPISettings.get("ProductName"));
-
-                // charger la configuration du client config de GESCOMUIL.exe   
-                OPISettings.loadConfigByFileName(GESCOMConst.BIN_FOLDER + "\\GESCOMUIL.exe");
 
                 InitActivationAPI();
             }

@@ -32,6 +32,8 @@ namespace GESCOMService
 
         private static bool _isDatabaseConnected;
 
+        private static int _fileNumber;
+
         private const int MaxNumberRetryConnectdb = 12;
         private const int TimeBeforeRetry = 10; //in second
 
@@ -53,23 +55,21 @@ namespace GESCOMService
             _gescomInput.OnNewFile += GescomInputOnNewFile;
 
             SharedFolder sf = GescomConfiguration.Instance.SharedFolder;
-            // If NetUseWithCredentials returns false, the folder is not checked and startup goes
-            // on.
+            // Whether or not NetUseWithCredentials succeeds, the folder is checked before startup
+            // goes on.
             if(sf.UseRemoteFolder.AuthorizedRemoteFolder)
             {
                 //connexion forcée au partage distant
                 OPI.LogFileManager.Info("NetUseWithCredentials ", typeof(SharedFolder), null);
                 using (UNCAccessWithCredentials impersonation = new UNCAccessWithCredentials())
                 {
-                    if (impersonation.NetUseWithCredentials(sf.Path, sf.UseRemoteFolder.Login, sf.UseRemoteFolder.Domain, sf.UseRemoteFolder.Pwd))
+                    impersonation.NetUseWithCredentials(sf.Path, sf.UseRemoteFolder.Login, sf.UseRemoteFolder.Domain, sf.UseRemoteFolder.Pwd);
+                    if (!new DirectoryInfo(sf.Path).Exists)
                     {
-                        if (!new DirectoryInfo(sf.Path).Exists)
-                        {
-                            // The service is asked to stop before the exception is thrown, because
-                            // OnStart would otherwise still leave it registered as starting.
-                            StopService();                            
-                            throw new Exception("Cannot start service, failed watching folder");
-                        }
+                        // The service is asked to stop before the exception is thrown, because
+                        // OnStart would otherwise still leave it registered as starting.
+                        StopService();                            
+                        throw new Exception("Cannot start service, failed watching folder");
                     }
                 }
             }
@@ -190,9 +190,10 @@ namespace GESCOMService
                     {
                         int logId = -1;
                         // Gives 20 digits: day, month and four-digit year, then hours, minutes,
-                        // seconds and six fraction digits. Because the day comes first, sorting
-                        // these ids as text does not give time order.
-                        fileToTreat.FileId = DateTime.Now.ToString("ddMMyyyyHHmmssffffff");
+                        // seconds and six fraction digits; this process's count of files follows,
+                        // so two workers in the same clock tick get different ids. Because the day
+                        // comes first, sorting these ids as text does not give time order.
+                        fileToTreat.FileId = DateTime.Now.ToString("ddMMyyyyHHmmssffffff") + Interlocked.Increment(ref _fileNumber);
                         int pageNumber = GESCOMUtility.GetFilePageNumber(fileToTreat.FullPath);
                         HistoryItem hiHistoryItem = new HistoryItem
                         {
@@ -235,10 +236,12 @@ namespace GESCOMService
                 _fileToProcess.Clear();
                 _fileToOutput.Clear();
                 _isRuning = false;
-                MessageQueue msmqQueue = new MessageQueue(@".\Private$\RalvoNorQueue");
-                if (MessageQueue.Exists(msmqQueue.Path))
+                using (MessageQueue msmqQueue = new MessageQueue(@".\Private$\RalvoNorQueue"))
                 {
-                    msmqQueue.GetAllMessages();
+                    if (MessageQueue.Exists(msmqQueue.Path))
+                    {
+                        msmqQueue.GetAllMessages();
+                    }
                 }
 
             }

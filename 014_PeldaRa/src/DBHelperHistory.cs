@@ -483,8 +483,7 @@ namespace PeldaRa
         /// </summary>
         public static int AddHistoryItem(HistoryItem historyItem)
         {
-            // If the insert fails after the Id has been read, that Id is still returned, because
-            // logId was already set. The method returns -1 only when the failure happens earlier.
+            // If the insert fails, the method returns -1, even when the Id had already been read.
             int logId = -1;
             // A part whose parent is itself is stored with a null parent, so it is listed as a
             // top-level entry.
@@ -535,6 +534,7 @@ namespace PeldaRa
             catch (Exception ex)
             {
                 LogFileManager.Error("", typeof(DBHelperHistory), ex);
+                logId = -1;
             }
             return logId;
         }
@@ -1158,7 +1158,7 @@ namespace PeldaRa
                     if (!string.IsNullOrEmpty(filter.NumberOfPagesTo.ToString())) listWhereConditions.Add("NumberOfPages <= '" + filter.NumberOfPagesTo + "'");
                     if (!string.IsNullOrEmpty(filter.Output) && filter.Output != "StatusDoc.All") listWhereConditions.Add("RootPathOrDmsAdress like '" + filter.Output.Replace("'", "''") + "'");
                     if (!string.IsNullOrEmpty(filter.InfoMessage) && filter.InfoMessage != "StatusDoc.All") listWhereConditions.Add("InfoMessage like '" + filter.InfoMessage.Replace("'", "''") + "'");
-                    if (!string.IsNullOrEmpty(filter.Model) && filter.Model != "StatusDoc.All") listWhereConditions.Add("Model like '" + filter.Model.Replace("'", "''") + "'");
+                    if (!string.IsNullOrEmpty(filter.Model) && filter.Model != "StatusDoc.All") listWhereConditions.Add("Model like '" + filter.Model.Replace("'", "''") + "' or ParentFileId is null and IsFileSplitted = 'true' and FileId in (Select ParentFileId from T_historic where Model like '" + filter.Model.Replace("'", "''") + "') AND " + string.Join(" AND ", listWhereConditions.ToArray()));
                 }
                 
                 if (listWhereConditions.Count > 0)

@@ -16,12 +16,12 @@ namespace PeldaRa.Tests
     {
         private static string NewId() => Guid.NewGuid().ToString("N");
 
-        private static int Add(string fileId, string status, string parentFileId = null, string title = "doc.pdf", string infoMessage = "x")
+        private static int Add(string fileId, string status, string parentFileId = null, string title = "doc.pdf", string infoMessage = "x", string model = "Facture")
         {
             return DBHelperHistory.AddHistoryItem(new HistoryItem
             {
                 FileId = fileId, Title = title, ParentFileId = parentFileId, Author = "test", PrintDate = "2024-03-01 10:00:00",
-                Status = status, InfoMessage = infoMessage, OutputType = OutputType.Archive.ToString(), NumberOfPages = "2", Model = "Facture"
+                Status = status, InfoMessage = infoMessage, OutputType = OutputType.Archive.ToString(), NumberOfPages = "2", Model = model
             });
         }
 
@@ -102,6 +102,19 @@ namespace PeldaRa.Tests
             Assert.Equal("2", DBHelperHistory.GetNumberOfPages("2", null, filter));
             var page2 = DBHelperHistory.GetHistoryItems(DBHelperHistory.GetHistoryItemsRequest(null, "2", "2", "FileId", true, filter));
             Assert.Single(page2.Select(r => r.FileId).Distinct());
+        }
+
+        [Fact]
+        public void ModelFilterCountsTheSplitParentsItLists()
+        {
+            string title = NewId(), model = NewId(), parent = NewId();
+            Add(parent, StatusDocument.Success.ToString(), null, title, model: "");
+            Add(NewId(), StatusDocument.InputArchived.ToString(), parent, title, model: model);
+            Add(NewId(), StatusDocument.InputArchived.ToString(), null, title, model: model);
+            var filter = new FilterObject { Title = title, Model = model };
+
+            Assert.Equal(2, DBHelperHistory.GetHistoryItems(DBHelperHistory.GetHistoryItemsRequest(null, "1", "10", "FileId", true, filter)).Count);
+            Assert.Equal("2", DBHelperHistory.GetNumberOfPages("1", null, filter));
         }
 
         [Fact]

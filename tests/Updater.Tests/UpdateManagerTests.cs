@@ -72,6 +72,20 @@ public class UpdateManagerTests
     }
 
     [Fact]
+    public void VersionsCompareByNumberNotByText()
+    {
+        using (var server = new UpdateServer())
+        {
+            server.Put("versions.xml", "<ApplicationVersions><Versions><Version><Number>1.2</Number></Version><Version><Number>1.10</Number></Version>"
+                + "<Version><Number>1.9</Number></Version></Versions></ApplicationVersions>");
+            var manager = new UpdateManager(server.Url);
+            Assert.True(manager.CheckForUpdate("1.2"));
+            Assert.Equal(new[] { "1.10", "1.9" }, manager.UpdateInformation.AvailableVersions.Select(v => v.Number));
+        }
+        Assert.Equal("1.10", new ApplicationVersions(Versions("1.2", "1.10", "1.9")).GetLastVersion());
+    }
+
+    [Fact]
     public void CheckForUpdateWithoutServerIsFalse()
     {
         Assert.False(new UpdateManager("http://127.0.0.1:1").CheckForUpdate("1.0"));

@@ -67,11 +67,10 @@ namespace PeldaRa.Update
         /// </returns>
         public string GetLastVersion()
         {
-            // Numbers are compared as strings, not as versions: "1.10" sorts before "1.9", so
-            // "1.9" is returned as the last version. An empty Versions list makes Last() throw
-            // InvalidOperationException.
+            // Numbers are compared as versions, part by part: "1.10" sorts after "1.9". An empty
+            // Versions list makes Last() throw InvalidOperationException.
             var versionsNumber = this.Versions.Select(version => version.Number).ToList();
-            versionsNumber.Sort();
+            versionsNumber.Sort((a, b) => new System.Version(a).CompareTo(new System.Version(b)));
             return versionsNumber.Last();
         }
 
@@ -87,11 +86,11 @@ namespace PeldaRa.Update
         public List<ApplicationVersion> GetNewVersions(string currentVersion)
         {
             // Keeps only versions whose Number compares strictly greater than currentVersion,
-            // using the same string ordering as GetLastVersion, so an equal number is excluded. A
-            // null currentVersion compares below any non-null Number, so every version is
-            // returned. The result is ordered newest first.
-            var newVersions = this.Versions.Where(version => string.Compare(currentVersion, version.Number) < 0);
-            return newVersions.OrderByDescending(version => version.Number).ToList();
+            // using the same version ordering as GetLastVersion, so an equal number is excluded. A
+            // null currentVersion compares below any Number, so every version is returned. The
+            // result is ordered newest first.
+            var newVersions = this.Versions.Where(version => currentVersion == null || new System.Version(currentVersion) < new System.Version(version.Number));
+            return newVersions.OrderByDescending(version => new System.Version(version.Number)).ToList();
         }
 
         /// <summary>
@@ -138,13 +137,13 @@ namespace PeldaRa.Update
         {
             try
             {
-                // Failures are only logged, so the caller gets no signal that the file was not
-                // written.
+                // Failures are logged and rethrown, so the caller knows the file was not written.
                 OPI.ObjectXMLSerializer<ApplicationVersions>.Save(this, this._path);
             }
             catch (System.Exception ex)
             {
                 OPI.LogFileManager.Error("unable to save information", this.GetType(), ex);
+                throw;
             }
         }
 

@@ -480,7 +480,7 @@ namespace PeldaRa
 
         private static string EscapeLiteral(string value, DataBaseType dataBaseType)
         {
-            var escaped = value.Trim();
+            var escaped = (value ?? string.Empty).Trim();
             if (dataBaseType == DataBaseType.MYSQL)
                 escaped = escaped.Replace("\\", "\\\\");
             return escaped.Replace("'", "''");

@@ -39,6 +39,7 @@ namespace PeldaRa.Tests
             MariaDb("CREATE DATABASE IF NOT EXISTS gescom_erp; " +
                     "CREATE USER IF NOT EXISTS 'gescom'@'localhost' IDENTIFIED BY ''; CREATE USER IF NOT EXISTS 'gescom'@'127.0.0.1' IDENTIFIED BY ''; " +
                     "GRANT SELECT ON gescom_erp.* TO 'gescom'@'localhost'; GRANT SELECT ON gescom_erp.* TO 'gescom'@'127.0.0.1'; " +
+                    "CREATE USER IF NOT EXISTS 'gescom_pw'@'localhost' IDENTIFIED BY 'Pw-1'; GRANT SELECT ON gescom_erp.* TO 'gescom_pw'@'localhost'; " +
                     "CREATE TABLE IF NOT EXISTS gescom_erp.customer (code VARCHAR(20), name VARCHAR(50)); DELETE FROM gescom_erp.customer; " +
                     "INSERT INTO gescom_erp.customer VALUES ('O''NEIL', 'Tom O Neil'), ('C-2', 'Other');");
         }
@@ -79,6 +80,11 @@ namespace PeldaRa.Tests
 
             Assert.True(SqlHelper.TestConnection(config));
             Assert.Equal("Tom O Neil", SqlHelper.ExecuteRequest(config, Request, Zones(), DataBaseType.ODBC));
+
+            // TestConnection and TestRequest take the password as typed, not encrypted
+            var typed = new DataBaseConfiguration { DataBaseType = DataBaseType.ODBC, DataBase = "GescomErp", UserName = "gescom_pw", PassWord = "Pw-1" };
+            Assert.True(SqlHelper.TestConnection(typed));
+            Assert.True(SqlHelper.TestRequest(typed, "SELECT name FROM customer", DataBaseType.ODBC));
         }
     }
 }

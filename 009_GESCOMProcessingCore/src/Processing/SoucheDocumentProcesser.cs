@@ -2,7 +2,6 @@ using OPI;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -363,8 +362,9 @@ namespace GESCOMProcessing.Core.Processing
                 ErrorMsg = ErrorMessage.NoError;
 
                 // PrintDate is the file's creation time, written "yyyy-MM-dd HH:mm:ss" by
-                // FileInputEventArgs.
-                var printDateTime = DateTime.ParseExact(fileInputEventArgs.PrintDate, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                // FileInputEventArgs, which any culture parses. A failure lands in the outer catch
+                // and returns null.
+                var printDateTime = DateTime.Parse(fileInputEventArgs.PrintDate);
                 var printDate = new Index("Date d'impression", printDateTime.ToString("yyyyMMddHHmmss"), "PrintDate");
                 var systemDate = new Index(I18n._("GESCOMUIL.Controls.Classement.FileAndFolderNaming.systemDate"), DateTime.Now.ToString("yyyyMMddHHmmss"), "SystemDate");
                 indexes.Add(printDate);

@@ -64,23 +64,11 @@ public class UpdateManagerTests
         using (var server = new UpdateServer())
         {
             server.Put("versions.xml", "<ApplicationVersions><Versions><Version><Number>1.0</Number></Version><Version><Number>1.1</Number></Version>"
-                + "<Version><Number>1.3</Number></Version><Version><Number>1.2</Number></Version></Versions></ApplicationVersions>");
-            var manager = new UpdateManager(server.Url);
-            Assert.True(manager.CheckForUpdate("1.1"));
-            Assert.Equal(new[] { "1.3", "1.2" }, manager.UpdateInformation.AvailableVersions.Select(v => v.Number));
-        }
-    }
-
-    [Fact]
-    public void VersionsCompareByNumberNotByText()
-    {
-        using (var server = new UpdateServer())
-        {
-            server.Put("versions.xml", "<ApplicationVersions><Versions><Version><Number>1.2</Number></Version><Version><Number>1.10</Number></Version>"
-                + "<Version><Number>1.9</Number></Version></Versions></ApplicationVersions>");
+                + "<Version><Number>1.3</Number></Version><Version><Number>1.2</Number></Version><Version><Number>1.10</Number></Version></Versions></ApplicationVersions>");
             var manager = new UpdateManager(server.Url);
             Assert.True(manager.CheckForUpdate("1.2"));
-            Assert.Equal(new[] { "1.10", "1.9" }, manager.UpdateInformation.AvailableVersions.Select(v => v.Number));
+            // Numbers compare part by part: 1.10 is newer than 1.3 and than 1.2.
+            Assert.Equal(new[] { "1.10", "1.3" }, manager.UpdateInformation.AvailableVersions.Select(v => v.Number));
         }
         Assert.Equal("1.10", new ApplicationVersions(Versions("1.2", "1.10", "1.9")).GetLastVersion());
     }

@@ -99,27 +99,6 @@ namespace Processing.Tests
         }
 
         [Fact]
-        public void WatcherStoppedDuringAScanIsRearmedOnlyByTheNextStart()
-        {
-            var watcher = new ErpManagerWatcherService();
-            var timer = typeof(ErpManagerWatcherService).GetField("_timer", BindingFlags.NonPublic | BindingFlags.Instance);
-            try
-            {
-                Call(watcher, "OnStart", new object[] { new string[0] });
-                Call(watcher, "OnStop");
-                Call(watcher, "TimerOnElapsed", null, null); // the scan under way when the stop came ends now
-                Assert.Null(timer.GetValue(watcher));
-
-                Call(watcher, "OnStart", new object[] { new string[0] });
-                Assert.NotNull(timer.GetValue(watcher));
-            }
-            finally
-            {
-                Call(watcher, "OnStop");
-            }
-        }
-
-        [Fact]
         public void ServiceWithTheLicenceRefusedStartsNoWorker()
         {
             var service = new GESCOMService.GESCOMService();

@@ -23,7 +23,7 @@ CREATE TABLE IF NOT EXISTS T_HISTORIC (
 );
 CREATE INDEX IF NOT EXISTS IX_T_HISTORIC_FileId ON T_HISTORIC (FileId);
 CREATE INDEX IF NOT EXISTS IX_T_HISTORIC_ParentFileId ON T_HISTORIC (ParentFileId);
--- ERP staff data and consistency data of GESCOMDAL (ErpManagerEntities, 015_GESCOMDAL/Model).
+-- ERP staff data and consistency data of GESCOMDAL (ErpManagerEntities, GESCOMDAL/Model).
 CREATE TABLE IF NOT EXISTS T_ERP_DATA (
     Id INTEGER NOT NULL PRIMARY KEY,
     Employer TEXT,

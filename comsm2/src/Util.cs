@@ -160,8 +160,7 @@ namespace com.sm2
 		{
 			if (b == null)
 			{
-				string message_ = "Argument b ( byte array ) is null! ";
-				throw new IllegalArgumentException(message_);
+				throw new IllegalArgumentException("Argument b ( byte array ) is null! ");
 			}
 			string text = "";
 			for (int i = 0; i < b.Length; i++)
@@ -296,10 +295,9 @@ namespace com.sm2
 		[LineNumberTable(130), MethodImpl(MethodImplOptions.NoInlining)]
 		public static byte charToByte(char c)
 		{
-			int ch = c;
 			// Only uppercase digits are found. Any other character gives IndexOf -1, which comes
 			// back as 0xFF.
-			return (byte)(sbyte)("0123456789ABCDEF".IndexOf((char)ch));
+			return (byte)(sbyte)("0123456789ABCDEF".IndexOf(c));
 		}
 
 		[LineNumberTable(134), MethodImpl(MethodImplOptions.NoInlining)]
@@ -364,8 +362,7 @@ namespace com.sm2
 			int num = data.Length;
 			if ((num & 1) != 0)
 			{
-				string message_ = "Odd number of characters.";
-				throw new RuntimeException(message_);
+				throw new RuntimeException("Odd number of characters.");
 			}
 			byte[] array = new byte[num >> 1];
 			int num2 = 0;
@@ -389,12 +386,11 @@ namespace com.sm2
 			}), MethodImpl(MethodImplOptions.NoInlining)]
 		protected internal static int toDigit(char ch, int index)
 		{
-			int ch2 = ch;
-			int num = Character.digit((char) ch2, 16);
+			int num = Character.digit(ch, 16);
 			if (num == -1)
 			{
 				string message_ =
-					new StringBuilder().append("Illegal hexadecimal character ").append((char)ch2).append(
+					new StringBuilder().append("Illegal hexadecimal character ").append(ch).append(
 					                                                                                       " at index ")
 						.append(index).toString();
 				throw new RuntimeException(message_);

@@ -143,7 +143,7 @@ namespace com.sm2
 					int num2 = i * 2;
 					// The first character of each pair is the high nibble. For example "1A" gives
 					// 0x1A.
-					array2[i] = (byte)((sbyte)charToByte(array[num2]) << 4 | (sbyte)charToByte(array[num2 + 1]));
+					array2[i] = (byte)(charToByte(array[num2]) << 4 | charToByte(array[num2 + 1]));
 				}
 				result = array2;
 			}
@@ -297,7 +297,7 @@ namespace com.sm2
 		{
 			// Only uppercase digits are found. Any other character gives IndexOf -1, which comes
 			// back as 0xFF.
-			return (byte)(sbyte)("0123456789ABCDEF".IndexOf(c));
+			return (byte)"0123456789ABCDEF".IndexOf(c);
 		}
 
 		[LineNumberTable(134), MethodImpl(MethodImplOptions.NoInlining)]

@@ -65,33 +65,33 @@ namespace com.sm2
 			}
 			else
 			{
-				byte[] array2;
+				byte[] bytes;
 				// A positive value whose magnitude fills 32 bytes with the top bit set gets a
 				// leading 0x00 sign byte from toByteArray, giving 33 bytes. Dropping it keeps the
 				// fixed width.
 				if (n.toByteArray().Length == 33)
 				{
-					array2 = new byte[32];
-					ByteCodeHelper.arraycopy_primitive_1(n.toByteArray(), 1, array2, 0, 32);
+					bytes = new byte[32];
+					ByteCodeHelper.arraycopy_primitive_1(n.toByteArray(), 1, bytes, 0, 32);
 				}
 				else if (n.toByteArray().Length == 32)
 				{
-					array2 = n.toByteArray();
+					bytes = n.toByteArray();
 				}
 				else
 				{
 					// Shorter values are left-padded with zeros. For example 255 gives toByteArray
 					// {0x00, 0xFF}, so the result is 31 zero bytes followed by 0xFF. The value
 					// must fit in 32 unsigned bytes.
-					array2 = new byte[32];
+					bytes = new byte[32];
 					for (int i = 0; i < 32 - n.toByteArray().Length; i++)
 					{
-						array2[i] = 0;
+						bytes[i] = 0;
 					}
-					ByteCodeHelper.arraycopy_primitive_1(n.toByteArray(), 0, array2, 32 - n.toByteArray().Length,
+					ByteCodeHelper.arraycopy_primitive_1(n.toByteArray(), 0, bytes, 32 - n.toByteArray().Length,
 					                                     n.toByteArray().Length);
 				}
-				result = array2;
+				result = bytes;
 			}
 			return result;
 		}
@@ -137,15 +137,15 @@ namespace com.sm2
 				string text = hexString.ToUpper();
 				int num = text.Length / 2;
 				char[] array = text.ToCharArray();
-				byte[] array2 = new byte[num];
+				byte[] bytes = new byte[num];
 				for (int i = 0; i < num; i++)
 				{
-					int num2 = i * 2;
+					int pos = i * 2;
 					// The first character of each pair is the high nibble. For example "1A" gives
 					// 0x1A.
-					array2[i] = (byte)(charToByte(array[num2]) << 4 | charToByte(array[num2 + 1]));
+					bytes[i] = (byte)(charToByte(array[pos]) << 4 | charToByte(array[pos + 1]));
 				}
-				result = array2;
+				result = bytes;
 			}
 			else
 			{
@@ -165,14 +165,14 @@ namespace com.sm2
 			string text = "";
 			for (int i = 0; i < b.Length; i++)
 			{
-				string text2 = Integer.toHexString(b[i]);
-				if (text2.Length == 1)
+				string hex = Integer.toHexString(b[i]);
+				if (hex.Length == 1)
 				{
-					text = new StringBuilder().append(text).append("0").append(text2).toString();
+					text = new StringBuilder().append(text).append("0").append(hex).toString();
 				}
 				else
 				{
-					text = new StringBuilder().append(text).append(text2).toString();
+					text = new StringBuilder().append(text).append(hex).toString();
 				}
 			}
 			return text.ToUpper();
@@ -195,20 +195,20 @@ namespace com.sm2
 				throw new IllegalArgumentException();
 			}
 			char[] array = hex.ToCharArray();
-			byte[] array2 = new byte[hex.Length / 2];
-			int num2 = 0;
+			byte[] bytes = new byte[hex.Length / 2];
+			int j = 0;
 			for (int i = 0; i < hex.Length; i++)
 			{
-				int num3 =
+				int value =
 					Integer.parseInt(new StringBuilder().append("").append(array[i]).append(array[i + 1]).toString(),
 					                16) & 255;
-				array2[num2] = (byte)new Integer(num3).byteValue();
+				bytes[j] = (byte)new Integer(value).byteValue();
 				// This second increment, together with the loop's own, moves i two characters per
 				// output byte.
 				i++;
-				num2++;
+				j++;
 			}
-			return array2;
+			return bytes;
 		}
 
 		[LineNumberTable(new byte[]
@@ -322,13 +322,13 @@ namespace com.sm2
 			int num = data.Length;
 			char[] array = new char[num << 1];
 			int i = 0;
-			int num2 = 0;
+			int j = 0;
 			while (i < num)
 			{
 				// High nibble first, so the output always has twice as many characters as the
 				// input has bytes.
-				array[num2++] = toDigits[(240 & data[i]) >> 4];
-				array[num2++] = toDigits[15 & data[i]];
+				array[j++] = toDigits[(240 & data[i]) >> 4];
+				array[j++] = toDigits[15 & data[i]];
 				i++;
 			}
 			return array;
@@ -365,17 +365,17 @@ namespace com.sm2
 				throw new RuntimeException("Odd number of characters.");
 			}
 			byte[] array = new byte[num >> 1];
-			int num2 = 0;
-			int num3 = 0;
-			while (num3 < num)
+			int j = 0;
+			int i = 0;
+			while (i < num)
 			{
 				// toDigit accepts both letter cases, and the index it reports is the character
 				// position.
-				int num4 = toDigit(data[num3], num3) << 4;
-				num3++;
-				num4 |= toDigit(data[num3], num3);
-				num3++;
-				array[num2++] = (byte)(num4 & 255);
+				int value = toDigit(data[i], i) << 4;
+				i++;
+				value |= toDigit(data[i], i);
+				i++;
+				array[j++] = (byte)(value & 255);
 			}
 			return array;
 		}
@@ -389,11 +389,11 @@ namespace com.sm2
 			int num = Character.digit(ch, 16);
 			if (num == -1)
 			{
-				string message_ =
+				string message =
 					new StringBuilder().append("Illegal hexadecimal character ").append(ch).append(
 					                                                                                       " at index ")
 						.append(index).toString();
-				throw new RuntimeException(message_);
+				throw new RuntimeException(message);
 			}
 			return num;
 		}
@@ -412,8 +412,8 @@ namespace com.sm2
 				int ch = content[i];
 				// No padding, so the width varies per character. 'A' gives "41", a newline gives
 				// "a", and characters above 0xFF give three or four digits.
-				string text2 = Integer.toHexString(ch);
-				text = new StringBuilder().append(text).append(text2).toString();
+				string hex = Integer.toHexString(ch);
+				text = new StringBuilder().append(text).append(hex).toString();
 			}
 			return text;
 		}
@@ -452,8 +452,8 @@ namespace com.sm2
 			int num = hex.Length;
 			for (int i = 0; i < num; i++)
 			{
-				int num2 = hex[i];
-				switch (num2)
+				int ch = hex[i];
+				switch (ch)
 				{
 					// The cases are the character codes of '0' to '9' and 'A' to 'F'. Each digit
 					// becomes four bits, and any other character is skipped without output.
@@ -519,26 +519,26 @@ namespace com.sm2
 		{
 			hex = hex.ToUpper();
 			int num = hex.Length;
-			int num2 = 0;
+			int result = 0;
 			// Walks from the last character, giving each digit the weight 16 to the power of its
 			// distance from the end. For example "1F" gives 15 + 1*16 = 31.
 			for (int i = num; i > 0; i--)
 			{
 				int ch = hex[i - 1];
-				int num4;
+				int digit;
 				if (ch >= 48 && ch <= 57)
 				{
-					num4 = ch - 48;
+					digit = ch - 48;
 				}
 				else
 				{
 					// This maps 'A' (65) to 10. Characters that are not hex digits are not
 					// checked.
-					num4 = ch - 55;
+					digit = ch - 55;
 				}
-				num2 = ByteCodeHelper.d2i(num2 + Math.pow(16.0, num - i)*num4);
+				result = ByteCodeHelper.d2i(result + Math.pow(16.0, num - i)*digit);
 			}
-			return num2;
+			return result;
 		}
 
 		[LineNumberTable(new byte[]
@@ -552,10 +552,10 @@ namespace com.sm2
 			int num = content.Length / 2;
 			for (int i = 0; i < num; i++)
 			{
-				string text2 = content.Substring(i * 2, 2);
-				int ch = (ushort) hexStringToAlgorism(text2);
-				string text3 = ((char)ch).ToString();
-				text = new StringBuilder().append(text).append(text3).toString();
+				string hex = content.Substring(i * 2, 2);
+				int ch = (ushort) hexStringToAlgorism(hex);
+				string character = ((char)ch).ToString();
+				text = new StringBuilder().append(text).append(character).toString();
 			}
 			return text;
 		}
@@ -598,16 +598,16 @@ namespace com.sm2
 		public static int binaryToAlgorism(string binary)
 		{
 			int num = binary.Length;
-			int num2 = 0;
+			int result = 0;
 			for (int i = num; i > 0; i--)
 			{
 				int ch = binary[i - 1];
-				int num3 = ch - 48;
+				int digit = ch - 48;
 				// Each character is read as ch - '0', so only '0' and '1' give a true result. For
 				// example "101" gives 5.
-				num2 = ByteCodeHelper.d2i(num2 + Math.pow(2.0, num - i)*num3);
+				result = ByteCodeHelper.d2i(result + Math.pow(2.0, num - i)*digit);
 			}
-			return num2;
+			return result;
 		}
 
 		[LineNumberTable(new byte[]

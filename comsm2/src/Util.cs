@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using com.sm2;
 using IKVM.Attributes;
 using IKVM.Runtime;
 using java.lang;

@@ -14,7 +14,7 @@ namespace IXBEROInterFace
 
         bool thread_run = false;
 
-        List<DataRepead> LDP = null;
+        List<DataRepead> repliesQueue = null;
 
         public bool startEEPROM()
         {
@@ -30,7 +30,7 @@ namespace IXBEROInterFace
         {
             SP1 = MSP;
             RFBuf = new RFFrames();
-            LDP = new List<DataRepead>();
+            repliesQueue = new List<DataRepead>();
 
             EVClass = evclass;
         }
@@ -74,13 +74,13 @@ namespace IXBEROInterFace
         /// </summary>
         public int getRepeadValue(string type)
         {
-            lock (LDP)
+            lock (repliesQueue)
             {
-                DataRepead dr = LDP.Find(ldp => ldp.type == type);
+                DataRepead dr = repliesQueue.Find(reply => reply.type == type);
                 if (dr != null)
                 {
                     int retr = dr.value;
-                    LDP.Remove(dr);
+                    repliesQueue.Remove(dr);
                     return retr;
                 }
                 else return -1;
@@ -89,13 +89,13 @@ namespace IXBEROInterFace
 
         public byte[] getRepeadBuf(string type)
         {
-            lock (LDP)
+            lock (repliesQueue)
             {
-                DataRepead dr = LDP.Find(ldp => ldp.type == type);
+                DataRepead dr = repliesQueue.Find(reply => reply.type == type);
                 if (dr != null)
                 {
                     byte[] retr = dr.buf;
-                    LDP.Remove(dr);
+                    repliesQueue.Remove(dr);
                     return retr;
                 }
                 else return null;
@@ -105,11 +105,11 @@ namespace IXBEROInterFace
         public bool checkRepead(string type)
         {
 
-            lock (LDP)
+            lock (repliesQueue)
             {
-                DataRepead dr = LDP.Find(ldp => ldp.type == type);
+                DataRepead dr = repliesQueue.Find(reply => reply.type == type);
                 if (dr != null) {
-                    LDP.Remove(dr);
+                    repliesQueue.Remove(dr);
                     return true;
                 }
                 else return false;
@@ -221,7 +221,7 @@ namespace IXBEROInterFace
                         if (Frame != null)//有东西收到后
                         {
                             // "ev" frames are passed on, "hand" frames are dropped, and every
-                            // other type is queued in LDP for the getRepead and checkRepead
+                            // other type is queued in repliesQueue for the getRepead and checkRepead
                             // methods.
                             DataRepead dr = new DataRepead(Frame);
                             if (dr.type == "ev")
@@ -229,7 +229,7 @@ namespace IXBEROInterFace
                                 EVClass.EvDat(dr.value.ToString());
                             }
                             else if (dr.type == "hand") { }
-                            else lock (LDP) LDP.Add(dr);
+                            else lock (repliesQueue) repliesQueue.Add(dr);
 
                             if (SC == 0)
                             {
@@ -266,15 +266,15 @@ namespace IXBEROInterFace
                         tick = 0;
                         // Only the oldest queued entry is checked, so at most one entry is dropped
                         // per round.
-                        lock (LDP)
+                        lock (repliesQueue)
                         {
-                            if (LDP != null && LDP.Count > 0)
+                            if (repliesQueue != null && repliesQueue.Count > 0)
                             {
-                                if (LDP.Count > 0)
+                                if (repliesQueue.Count > 0)
                                 {
-                                    if (getNowTimeStamp() - LDP[0].stamp > 3) //当存在时间超过3秒的帧未处理，将这个帧删除
+                                    if (getNowTimeStamp() - repliesQueue[0].stamp > 3) //当存在时间超过3秒的帧未处理，将这个帧删除
                                     {
-                                        LDP.RemoveAt(0);
+                                        repliesQueue.RemoveAt(0);
                                     }
                                 }
                             }

@@ -119,7 +119,7 @@ namespace IXBEROInterFace
 
 
         /// <summary>
-        /// Polls received frames and tracks the link state in SC: 0 is disconnected, 1 is
+        /// Polls received frames and tracks the link state in linkState: 0 is disconnected, 1 is
         /// connected. SERCON and SERCLS are each sent once per change, not on every frame or
         /// timeout.
         /// </summary>
@@ -129,7 +129,7 @@ namespace IXBEROInterFace
             int tick1 = 0;
             int tick2 = 0;
 
-            int SC=0;
+            int linkState=0;
 
             //发操作上线指令打开通道
             if (EVClass.GetDeviceType() == "NORMAL")
@@ -179,10 +179,10 @@ namespace IXBEROInterFace
                         }
                         // Any frame, handshake included, counts as proof of connection and resets
                         // the silence count in tick1.
-                        if (SC == 0)
+                        if (linkState == 0)
                         {
                             EVClass.O_Send("SERCON");
-                            SC = 1;
+                            linkState = 1;
                         }
                         tick1=0;
                     }
@@ -201,10 +201,10 @@ namespace IXBEROInterFace
                         if (tick1 > 5)
                         {
                             tick1 = 0;
-                            if (SC == 1)
+                            if (linkState == 1)
                             {
                                 EVClass.O_Send("SERCLS");
-                                SC = 0;
+                                linkState = 0;
                             }
                         }
                     }
@@ -231,7 +231,7 @@ namespace IXBEROInterFace
                             else if (dr.type == "hand") { }
                             else lock (repliesQueue) repliesQueue.Add(dr);
 
-                            if (SC == 0)
+                            if (linkState == 0)
                             {
                                 // An "scr" frame marks the link as connected without announcing
                                 // SERCON.
@@ -239,7 +239,7 @@ namespace IXBEROInterFace
                                 {
                                     EVClass.O_Send("SERCON");
                                 }
-                                SC = 1;
+                                linkState = 1;
                             }
                             tick1 = 0;
                         }
@@ -294,11 +294,11 @@ namespace IXBEROInterFace
                             if (tick1 > 5)
                             {
                                 tick1 = 0;
-                                if (SC == 1)
+                                if (linkState == 1)
                                 {
 
                                     EVClass.O_Send("SERCLS");
-                                    SC = 0;
+                                    linkState = 0;
                                 }
                             }
                         }

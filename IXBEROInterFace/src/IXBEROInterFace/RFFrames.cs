@@ -343,7 +343,7 @@ namespace IXBEROInterFace
             {
                 // These four types carry a one-byte value in data[2], matching the three-byte
                 // frames from getFrame.
-                value = (int)data[2];
+                value = data[2];
             }
             stamp = getNowTimeStamp();
 

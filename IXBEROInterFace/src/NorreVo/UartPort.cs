@@ -639,11 +639,11 @@ namespace NorreVo
         public void DownStaffPic(byte[,] staffmes)
         {
             jindushow = 0;
-            ShowDlg((double)0,"正在下载图片......");
+            ShowDlg(0,"正在下载图片......");
 
             buildIclFile();
 
-            ShowDlg((double)1.0, "正在下载图片......");
+            ShowDlg(1.0, "正在下载图片......");
         }
 
         /// <summary>
@@ -778,7 +778,7 @@ namespace NorreVo
 
             // Rounds up to the next multiple of 128 for the 128-byte upload frames, always adding
             // at least one byte: 1000 becomes 1024, and 1024 becomes 1152.
-            headval = (uint)Calllen / 128;
+            headval = Calllen / 128;
             Calllen = (headval + 1) * 128;
             picdat = new byte[Calllen];
             picdat[0] = (byte)'D';
@@ -802,7 +802,7 @@ namespace NorreVo
             // 10-byte prefix, so the table order here (A, F, P) must match the order the records
             // are written below.
             headval = (uint)(i + 104) * 4 + 16;
-            tidx = (uint)16;
+            tidx = 16;
             // All 100 A slots are written, with zero for absent files. Advlen is filled densely
             // and Adv is indexed by file number; the two agree because the scan stopped at the
             // first missing file.
@@ -908,7 +908,7 @@ namespace NorreVo
                     picdat[tidx] = (byte)(Advlen[n] - 623);
                     tidx++;
                     getFileByte(Adv[n], out bfile);
-                    Array.Copy(bfile, 0, picdat, tidx, (long)bfile.Length);
+                    Array.Copy(bfile, 0, picdat, tidx, bfile.Length);
                     tidx += (uint)(bfile.Length);
                 }
                 else
@@ -941,7 +941,7 @@ namespace NorreVo
                     picdat[tidx] = (byte)(zPresslen[n] - 623);
                     tidx++;
                     getFileByte(Zfpath[n], out bfile);
-                    Array.Copy(bfile, 0, picdat, tidx, (long)bfile.Length);
+                    Array.Copy(bfile, 0, picdat, tidx, bfile.Length);
                     tidx += (uint)(bfile.Length);
                 }
 
@@ -973,7 +973,7 @@ namespace NorreVo
                     picdat[tidx] = (byte)(Prelen[n] - 623);
                     tidx++;
                     getFileByte(Fpath[n], out bfile);
-                    Array.Copy(bfile,0,picdat,tidx,(long)(bfile.Length));
+                    Array.Copy(bfile,0,picdat,tidx,bfile.Length);
                     tidx += (uint)(bfile.Length);
                 }
                 else

@@ -172,8 +172,7 @@ namespace IXBEROInterFace
                             {
                                 if (msg[0] == "ev")
                                 {
-                                    string evmsg = msg[1];
-                                    EVClass.EvDat(evmsg);
+                                    EVClass.EvDat(msg[1]);
                                 }
                             }
                         }

@@ -105,8 +105,6 @@ namespace IXBEROInterFace
         public byte[] getFrame()
         {
             int i=0;
-            
-            int iworklen = work.Count;
 
             // While a raw read is armed, frame parsing is skipped and the whole buffer is returned
             // once it holds at least TestRead bytes.
@@ -122,8 +120,7 @@ namespace IXBEROInterFace
                     i = 0;
                     foreach (byte b in work)
                     {
-                        byte c = b;
-                        tr.Add(c);
+                        tr.Add(b);
                     }
                     work.Clear();
                     TestRead = 0;
@@ -137,9 +134,8 @@ namespace IXBEROInterFace
             i = 0;
             // Scans for the first complete frame; any bytes before it are discarded together with
             // the frame, while an incomplete frame leaves the buffer untouched for the next call.
-            foreach (byte b in work)
+            foreach (byte c in work)
             {
-                byte c = b;
                 if (c == 0x55)
                 {
                     if ((work.Count - i) < 2)
@@ -329,8 +325,7 @@ namespace IXBEROInterFace
                              "reset"
                          };
             type = "buf";
-            int ddd = ds.GetLength(0);
-            for (int i = 0; i < ddd; i++)
+            for (int i = 0; i < ds.GetLength(0); i++)
             {
                 // data must hold at least two bytes; shorter arrays throw here.
                 if (data[0] == ds[i, 0] && data[1] == ds[i, 1])

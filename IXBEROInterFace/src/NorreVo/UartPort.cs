@@ -981,8 +981,7 @@ namespace NorreVo
             }
             // The CRC covers byte 8 to the end of the padded buffer, zero padding included, so it
             // must run after all records are copied. It is stored low byte first at 6 and 7.
-            byte[] crcdat=new byte[2];
-            crcdat = GetModbusCrc16(picdat, 8);
+            byte[] crcdat = GetModbusCrc16(picdat, 8);
             picdat[6] = crcdat[0];
             picdat[7] = crcdat[1];
 

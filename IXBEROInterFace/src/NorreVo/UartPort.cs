@@ -687,7 +687,6 @@ namespace NorreVo
             // control bytes.
             uint Calllen = 16;
             uint[] zPresslen = new uint[4];
-            byte zPicZum = 0;
             uint[] Prelen = new uint[100];
             byte PreNum = 0;
             uint[] Advlen = new uint[100];
@@ -697,7 +696,6 @@ namespace NorreVo
             byte[] bfile;
             uint flen = 0;
             n = 0;
-            zPicZum = 0;
             string[] fname1,fname2;
             FileStream fd;
             string spath,zpath;
@@ -719,7 +717,6 @@ namespace NorreVo
                     fd.Close();
                     Calllen += flen;
                     zPresslen[n] = flen;
-                    zPicZum++;
                     PreNum++;
                     Zfpath[n] = fname2[n];
                 }

@@ -1357,9 +1357,9 @@ namespace NorreVo
             System.Drawing.Imaging.ImageFormat tFormat = tmpImg.RawFormat;
 
             System.Drawing.Imaging.EncoderParameters CParam = new System.Drawing.Imaging.EncoderParameters();
-            long[] c_quently = new long[] { 30 };
-            System.Drawing.Imaging.EncoderParameter DomCompResult = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, c_quently);
-            CParam.Param[0] = DomCompResult;
+            long[] quality = new long[] { 30 };
+            System.Drawing.Imaging.EncoderParameter qualityParam = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, quality);
+            CParam.Param[0] = qualityParam;
             try
             {
                 System.Drawing.Imaging.ImageCodecInfo[] ici = System.Drawing.Imaging.ImageCodecInfo.GetImageEncoders();

@@ -1055,12 +1055,12 @@ namespace NorreVo
                     int iPos1 = 0x33;
                     for (int i = 0; i < 5; i++)
                     {
-                        byte[] sss = new byte[9];
+                        byte[] staffRecord = new byte[9];
                         for (int j = 0; j < 9; j++)
                         {
-                            sss[j] = strRead[iPos1 + i * 10 + j];
+                            staffRecord[j] = strRead[iPos1 + i * 10 + j];
                         }
-                        tmpstr[i] = sss;
+                        tmpstr[i] = staffRecord;
                         String sstr = System.Text.Encoding.ASCII.GetString(tmpstr[i]);
                         Console.WriteLine("行" + i.ToString() + ":" + sstr);
                         rStaff.Add(sstr);

@@ -14,7 +14,7 @@ namespace IXBEROInterFace
 
         bool thread_run = false;
 
-        List<DataRepead> LDP = null;
+        List<DataRepead> repliesQueue = null;
 
         public bool startEEPROM()
         {
@@ -30,7 +30,7 @@ namespace IXBEROInterFace
         {
             SP1 = MSP;
             RFBuf = new RFFrames();
-            LDP = new List<DataRepead>();
+            repliesQueue = new List<DataRepead>();
 
             EVClass = evclass;
         }
@@ -74,13 +74,13 @@ namespace IXBEROInterFace
         /// </summary>
         public int getRepeadValue(string type)
         {
-            lock (LDP)
+            lock (repliesQueue)
             {
-                DataRepead dr = LDP.Find(ldp => ldp.type == type);
+                DataRepead dr = repliesQueue.Find(reply => reply.type == type);
                 if (dr != null)
                 {
                     int retr = dr.value;
-                    LDP.Remove(dr);
+                    repliesQueue.Remove(dr);
                     return retr;
                 }
                 else return -1;
@@ -89,13 +89,13 @@ namespace IXBEROInterFace
 
         public byte[] getRepeadBuf(string type)
         {
-            lock (LDP)
+            lock (repliesQueue)
             {
-                DataRepead dr = LDP.Find(ldp => ldp.type == type);
+                DataRepead dr = repliesQueue.Find(reply => reply.type == type);
                 if (dr != null)
                 {
                     byte[] retr = dr.buf;
-                    LDP.Remove(dr);
+                    repliesQueue.Remove(dr);
                     return retr;
                 }
                 else return null;
@@ -105,11 +105,11 @@ namespace IXBEROInterFace
         public bool checkRepead(string type)
         {
 
-            lock (LDP)
+            lock (repliesQueue)
             {
-                DataRepead dr = LDP.Find(ldp => ldp.type == type);
+                DataRepead dr = repliesQueue.Find(reply => reply.type == type);
                 if (dr != null) {
-                    LDP.Remove(dr);
+                    repliesQueue.Remove(dr);
                     return true;
                 }
                 else return false;
@@ -119,7 +119,7 @@ namespace IXBEROInterFace
 
 
         /// <summary>
-        /// Polls received frames and tracks the link state in SC: 0 is disconnected, 1 is
+        /// Polls received frames and tracks the link state in linkState: 0 is disconnected, 1 is
         /// connected. SERCON and SERCLS are each sent once per change, not on every frame or
         /// timeout.
         /// </summary>
@@ -129,7 +129,7 @@ namespace IXBEROInterFace
             int tick1 = 0;
             int tick2 = 0;
 
-            int SC=0;
+            int linkState=0;
 
             //发操作上线指令打开通道
             if (EVClass.GetDeviceType() == "NORMAL")
@@ -172,17 +172,16 @@ namespace IXBEROInterFace
                             {
                                 if (msg[0] == "ev")
                                 {
-                                    string evmsg = msg[1];
-                                    EVClass.EvDat(evmsg);
+                                    EVClass.EvDat(msg[1]);
                                 }
                             }
                         }
                         // Any frame, handshake included, counts as proof of connection and resets
                         // the silence count in tick1.
-                        if (SC == 0)
+                        if (linkState == 0)
                         {
                             EVClass.O_Send("SERCON");
-                            SC = 1;
+                            linkState = 1;
                         }
                         tick1=0;
                     }
@@ -201,10 +200,10 @@ namespace IXBEROInterFace
                         if (tick1 > 5)
                         {
                             tick1 = 0;
-                            if (SC == 1)
+                            if (linkState == 1)
                             {
                                 EVClass.O_Send("SERCLS");
-                                SC = 0;
+                                linkState = 0;
                             }
                         }
                     }
@@ -221,7 +220,7 @@ namespace IXBEROInterFace
                         if (Frame != null)//有东西收到后
                         {
                             // "ev" frames are passed on, "hand" frames are dropped, and every
-                            // other type is queued in LDP for the getRepead and checkRepead
+                            // other type is queued in repliesQueue for the getRepead and checkRepead
                             // methods.
                             DataRepead dr = new DataRepead(Frame);
                             if (dr.type == "ev")
@@ -229,9 +228,9 @@ namespace IXBEROInterFace
                                 EVClass.EvDat(dr.value.ToString());
                             }
                             else if (dr.type == "hand") { }
-                            else lock (LDP) LDP.Add(dr);
+                            else lock (repliesQueue) repliesQueue.Add(dr);
 
-                            if (SC == 0)
+                            if (linkState == 0)
                             {
                                 // An "scr" frame marks the link as connected without announcing
                                 // SERCON.
@@ -239,7 +238,7 @@ namespace IXBEROInterFace
                                 {
                                     EVClass.O_Send("SERCON");
                                 }
-                                SC = 1;
+                                linkState = 1;
                             }
                             tick1 = 0;
                         }
@@ -266,15 +265,15 @@ namespace IXBEROInterFace
                         tick = 0;
                         // Only the oldest queued entry is checked, so at most one entry is dropped
                         // per round.
-                        lock (LDP)
+                        lock (repliesQueue)
                         {
-                            if (LDP != null && LDP.Count > 0)
+                            if (repliesQueue != null && repliesQueue.Count > 0)
                             {
-                                if (LDP.Count > 0)
+                                if (repliesQueue.Count > 0)
                                 {
-                                    if (getNowTimeStamp() - LDP[0].stamp > 3) //当存在时间超过3秒的帧未处理，将这个帧删除
+                                    if (getNowTimeStamp() - repliesQueue[0].stamp > 3) //当存在时间超过3秒的帧未处理，将这个帧删除
                                     {
-                                        LDP.RemoveAt(0);
+                                        repliesQueue.RemoveAt(0);
                                     }
                                 }
                             }
@@ -294,11 +293,11 @@ namespace IXBEROInterFace
                             if (tick1 > 5)
                             {
                                 tick1 = 0;
-                                if (SC == 1)
+                                if (linkState == 1)
                                 {
 
                                     EVClass.O_Send("SERCLS");
-                                    SC = 0;
+                                    linkState = 0;
                                 }
                             }
                         }

@@ -639,11 +639,11 @@ namespace NorreVo
         public void DownStaffPic(byte[,] staffmes)
         {
             jindushow = 0;
-            ShowDlg((double)0,"正在下载图片......");
+            ShowDlg(0,"正在下载图片......");
 
             buildIclFile();
 
-            ShowDlg((double)1.0, "正在下载图片......");
+            ShowDlg(1.0, "正在下载图片......");
         }
 
         /// <summary>
@@ -687,7 +687,6 @@ namespace NorreVo
             // control bytes.
             uint Calllen = 16;
             uint[] zPresslen = new uint[4];
-            byte zPicZum = 0;
             uint[] Prelen = new uint[100];
             byte PreNum = 0;
             uint[] Advlen = new uint[100];
@@ -697,7 +696,6 @@ namespace NorreVo
             byte[] bfile;
             uint flen = 0;
             n = 0;
-            zPicZum = 0;
             string[] fname1,fname2;
             FileStream fd;
             string spath,zpath;
@@ -719,7 +717,6 @@ namespace NorreVo
                     fd.Close();
                     Calllen += flen;
                     zPresslen[n] = flen;
-                    zPicZum++;
                     PreNum++;
                     Zfpath[n] = fname2[n];
                 }
@@ -778,7 +775,7 @@ namespace NorreVo
 
             // Rounds up to the next multiple of 128 for the 128-byte upload frames, always adding
             // at least one byte: 1000 becomes 1024, and 1024 becomes 1152.
-            headval = (uint)Calllen / 128;
+            headval = Calllen / 128;
             Calllen = (headval + 1) * 128;
             picdat = new byte[Calllen];
             picdat[0] = (byte)'D';
@@ -802,7 +799,7 @@ namespace NorreVo
             // 10-byte prefix, so the table order here (A, F, P) must match the order the records
             // are written below.
             headval = (uint)(i + 104) * 4 + 16;
-            tidx = (uint)16;
+            tidx = 16;
             // All 100 A slots are written, with zero for absent files. Advlen is filled densely
             // and Adv is indexed by file number; the two agree because the scan stopped at the
             // first missing file.
@@ -908,7 +905,7 @@ namespace NorreVo
                     picdat[tidx] = (byte)(Advlen[n] - 623);
                     tidx++;
                     getFileByte(Adv[n], out bfile);
-                    Array.Copy(bfile, 0, picdat, tidx, (long)bfile.Length);
+                    Array.Copy(bfile, 0, picdat, tidx, bfile.Length);
                     tidx += (uint)(bfile.Length);
                 }
                 else
@@ -941,7 +938,7 @@ namespace NorreVo
                     picdat[tidx] = (byte)(zPresslen[n] - 623);
                     tidx++;
                     getFileByte(Zfpath[n], out bfile);
-                    Array.Copy(bfile, 0, picdat, tidx, (long)bfile.Length);
+                    Array.Copy(bfile, 0, picdat, tidx, bfile.Length);
                     tidx += (uint)(bfile.Length);
                 }
 
@@ -973,7 +970,7 @@ namespace NorreVo
                     picdat[tidx] = (byte)(Prelen[n] - 623);
                     tidx++;
                     getFileByte(Fpath[n], out bfile);
-                    Array.Copy(bfile,0,picdat,tidx,(long)(bfile.Length));
+                    Array.Copy(bfile,0,picdat,tidx,bfile.Length);
                     tidx += (uint)(bfile.Length);
                 }
                 else
@@ -981,8 +978,7 @@ namespace NorreVo
             }
             // The CRC covers byte 8 to the end of the padded buffer, zero padding included, so it
             // must run after all records are copied. It is stored low byte first at 6 and 7.
-            byte[] crcdat=new byte[2];
-            crcdat = GetModbusCrc16(picdat, 8);
+            byte[] crcdat = GetModbusCrc16(picdat, 8);
             picdat[6] = crcdat[0];
             picdat[7] = crcdat[1];
 
@@ -1059,12 +1055,12 @@ namespace NorreVo
                     int iPos1 = 0x33;
                     for (int i = 0; i < 5; i++)
                     {
-                        byte[] sss = new byte[9];
+                        byte[] staffRecord = new byte[9];
                         for (int j = 0; j < 9; j++)
                         {
-                            sss[j] = strRead[iPos1 + i * 10 + j];
+                            staffRecord[j] = strRead[iPos1 + i * 10 + j];
                         }
-                        tmpstr[i] = sss;
+                        tmpstr[i] = staffRecord;
                         String sstr = System.Text.Encoding.ASCII.GetString(tmpstr[i]);
                         Console.WriteLine("行" + i.ToString() + ":" + sstr);
                         rStaff.Add(sstr);
@@ -1361,9 +1357,9 @@ namespace NorreVo
             System.Drawing.Imaging.ImageFormat tFormat = tmpImg.RawFormat;
 
             System.Drawing.Imaging.EncoderParameters CParam = new System.Drawing.Imaging.EncoderParameters();
-            long[] c_quently = new long[] { 30 };
-            System.Drawing.Imaging.EncoderParameter DomCompResult = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, c_quently);
-            CParam.Param[0] = DomCompResult;
+            long[] quality = new long[] { 30 };
+            System.Drawing.Imaging.EncoderParameter qualityParam = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, quality);
+            CParam.Param[0] = qualityParam;
             try
             {
                 System.Drawing.Imaging.ImageCodecInfo[] ici = System.Drawing.Imaging.ImageCodecInfo.GetImageEncoders();

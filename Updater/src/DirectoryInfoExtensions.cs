@@ -2,7 +2,7 @@ using System.IO;
 
 namespace Updater
 {
-    public static class MyExtensions
+    public static class DirectoryInfoExtensions
     {
         public static void CreateDirectory(this DirectoryInfo dirInfo)
         {

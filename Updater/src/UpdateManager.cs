@@ -98,16 +98,14 @@ namespace Updater
         {
             try
             {
-                foreach (var itemFile in updateInformation.Dependencies)
+                foreach (var file in updateInformation.Dependencies)
                 {
-                    var file = itemFile;
                     var count = UpdateInformation.Dependencies.Where(dep=> file.FileName == dep.FileName).Count();
                     if (count == 0)
                         UpdateInformation.Dependencies.Add(file);
                 }
-                foreach (var itemFile in updateInformation.ApplicationFiles)
+                foreach (var file in updateInformation.ApplicationFiles)
                 {
-                    var file = itemFile;
                     var count = UpdateInformation.ApplicationFiles.Where(applicationFiletemp=> applicationFiletemp.FileName == file.FileName).Count();
                     if (count == 0)
                         UpdateInformation.ApplicationFiles.Add(file);

@@ -106,7 +106,7 @@ namespace Updater
                 }
                 foreach (var file in updateInformation.ApplicationFiles)
                 {
-                    var count = UpdateInformation.ApplicationFiles.Where(applicationFiletemp=> applicationFiletemp.FileName == file.FileName).Count();
+                    var count = UpdateInformation.ApplicationFiles.Where(applicationFile=> applicationFile.FileName == file.FileName).Count();
                     if (count == 0)
                         UpdateInformation.ApplicationFiles.Add(file);
                 }

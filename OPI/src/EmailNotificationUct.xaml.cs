@@ -242,13 +242,13 @@ namespace OPI
 
                         {
 
-                            MessageBox.Show(errorMsg.InnerException.Message.ToString(), errorMsg.Message.ToString(), MessageBoxButton.OK, MessageBoxImage.Hand);
+                            MessageBox.Show(errorMsg.InnerException.Message, errorMsg.Message, MessageBoxButton.OK, MessageBoxImage.Hand);
 
                         }
 
                         else
 
-                            MessageBox.Show(errorMsg.Message.ToString(), I18n._("erreur"), MessageBoxButton.OK, MessageBoxImage.Hand);
+                            MessageBox.Show(errorMsg.Message, I18n._("erreur"), MessageBoxButton.OK, MessageBoxImage.Hand);
 
                     }
 
@@ -268,7 +268,7 @@ namespace OPI
 
             {
 
-                MessageBox.Show(ex.ToString(), ex.Message.ToString(), MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBox.Show(ex.ToString(), ex.Message, MessageBoxButton.OK, MessageBoxImage.Hand);
 
                 LogFileManager.Error("", this.GetType(), ex);
 

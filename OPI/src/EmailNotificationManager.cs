@@ -326,11 +326,11 @@ namespace OPI
 
 
         /// <summary>
-        /// Sends the localized test message. errorMsg is replaced only when an exception is caught.
+        /// Sends the localized test message. error is replaced only when an exception is caught.
         /// When notifications are off, the method returns false and leaves the caller's value as it
         /// was.
         /// </summary>
-        public static bool SendTestMail(ref Exception errorMsg)
+        public static bool SendTestMail(ref Exception error)
 
         {
 
@@ -398,7 +398,7 @@ namespace OPI
 
                 LogFileManager.Error("", typeof(EmailNotificationManager), ex);
 
-                errorMsg = ex;
+                error = ex;
 
                 return false;
 

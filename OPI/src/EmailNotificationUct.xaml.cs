@@ -230,25 +230,25 @@ namespace OPI
 
                     // Placeholder with no inner exception. It is shown only when SendTestMail
                     // returns false without throwing, which happens when notifications are off.
-                    Exception errorMsg = new Exception();
+                    Exception error = new Exception();
 
-                    if (!OPI.EmailNotificationManager.SendTestMail(ref errorMsg))
+                    if (!OPI.EmailNotificationManager.SendTestMail(ref error))
 
                     {
 
                         // When an inner exception exists, its message becomes the box text and the
                         // outer message the caption.
-                        if (errorMsg.InnerException != null)
+                        if (error.InnerException != null)
 
                         {
 
-                            MessageBox.Show(errorMsg.InnerException.Message, errorMsg.Message, MessageBoxButton.OK, MessageBoxImage.Hand);
+                            MessageBox.Show(error.InnerException.Message, error.Message, MessageBoxButton.OK, MessageBoxImage.Hand);
 
                         }
 
                         else
 
-                            MessageBox.Show(errorMsg.Message, I18n._("erreur"), MessageBoxButton.OK, MessageBoxImage.Hand);
+                            MessageBox.Show(error.Message, I18n._("erreur"), MessageBoxButton.OK, MessageBoxImage.Hand);
 
                     }
 

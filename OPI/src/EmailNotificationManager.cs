@@ -423,8 +423,6 @@ namespace OPI
 
             {
 
-                string _errMsg = string.Empty;
-
                 bool isMailOK = false;
 
                 bool.TryParse(EMAIL_NOTIFICATION_IS_USED_EMAIL, out isMailOK);
@@ -439,9 +437,7 @@ namespace OPI
 
                     {
 
-                        _errMsg = I18n._("OPI.EmailNotification.ERRORSENDER");
-
-                        return _errMsg;
+                        return I18n._("OPI.EmailNotification.ERRORSENDER");
 
                     }
 
@@ -449,9 +445,7 @@ namespace OPI
 
                     {
 
-                        _errMsg = I18n._("OPI.EmailNotification.ERRORRECIPIENT");
-
-                        return _errMsg;
+                        return I18n._("OPI.EmailNotification.ERRORRECIPIENT");
 
                     }
 
@@ -464,9 +458,7 @@ namespace OPI
 
                     {
 
-                        _errMsg = I18n._("OPI.EmailNotification.ERRORPORT");
-
-                        return _errMsg;
+                        return I18n._("OPI.EmailNotification.ERRORPORT");
 
                     }
 
@@ -477,9 +469,7 @@ namespace OPI
 
                     {
 
-                        _errMsg = I18n._("OPI.EmailNotification.ERRORSMTPSERVER");                       
-
-                        return _errMsg;
+                        return I18n._("OPI.EmailNotification.ERRORSMTPSERVER");
 
                     }
 

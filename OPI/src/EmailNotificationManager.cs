@@ -15,7 +15,6 @@ using System.Text;
 
 
 
-using System.Data.SqlClient;
 
 
 

@@ -39,7 +39,6 @@ using System.Windows.Media.Imaging;
 
 
 
-using System.Net.Mail;
 
 using CommonControls;
 

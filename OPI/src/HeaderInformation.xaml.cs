@@ -8,7 +8,6 @@ using System.Windows.Controls;
 
 
 
-using OPI;
 
 
 

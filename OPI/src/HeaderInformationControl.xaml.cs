@@ -10,7 +10,6 @@ using System.Windows.Media;
 
 
 
-using OPI;
 
 
 

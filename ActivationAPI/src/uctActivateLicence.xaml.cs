@@ -446,8 +446,8 @@ namespace ActivationAPI
                 
                 groupBox.Header = I18n._("ActivationAPI.ActivationMethod");
 
-                var Color00 = (Color)System.Windows.Media.ColorConverter.ConvertFromString(OPIConst.ForegroundGroupbox);
-                groupBox.Foreground = new SolidColorBrush(Color00);
+                var foregroundColor = (Color)System.Windows.Media.ColorConverter.ConvertFromString(OPIConst.ForegroundGroupbox);
+                groupBox.Foreground = new SolidColorBrush(foregroundColor);
 
                 radOnline.Content = I18n._("ActivationAPI.Onlineactivation");
                 radManual.Content = I18n._("ActivationAPI.Manualactivation");

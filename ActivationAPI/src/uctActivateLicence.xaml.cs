@@ -5,8 +5,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using OPI;
 using GESCOM_Common;
-using System.Windows.Markup;
-using System.Windows.Baml2006;
 using System.Windows.Input;
 namespace ActivationAPI
 {

@@ -5,8 +5,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using OPI;
 using GESCOM_Common;
-using System.Windows.Markup;
-using System.Windows.Baml2006;
 using System.Windows.Input;
 namespace ActivationAPI
 {
@@ -446,8 +444,8 @@ namespace ActivationAPI
                 
                 groupBox.Header = I18n._("ActivationAPI.ActivationMethod");
 
-                var Color00 = (Color)System.Windows.Media.ColorConverter.ConvertFromString(OPIConst.ForegroundGroupbox);
-                groupBox.Foreground = new SolidColorBrush(Color00);
+                var foregroundColor = (Color)System.Windows.Media.ColorConverter.ConvertFromString(OPIConst.ForegroundGroupbox);
+                groupBox.Foreground = new SolidColorBrush(foregroundColor);
 
                 radOnline.Content = I18n._("ActivationAPI.Onlineactivation");
                 radManual.Content = I18n._("ActivationAPI.Manualactivation");

@@ -15,7 +15,6 @@ using System.Text;
 
 
 
-using System.Data.SqlClient;
 
 
 
@@ -326,11 +325,11 @@ namespace OPI
 
 
         /// <summary>
-        /// Sends the localized test message. errorMsg is replaced only when an exception is caught.
+        /// Sends the localized test message. error is replaced only when an exception is caught.
         /// When notifications are off, the method returns false and leaves the caller's value as it
         /// was.
         /// </summary>
-        public static bool SendTestMail(ref Exception errorMsg)
+        public static bool SendTestMail(ref Exception error)
 
         {
 
@@ -398,7 +397,7 @@ namespace OPI
 
                 LogFileManager.Error("", typeof(EmailNotificationManager), ex);
 
-                errorMsg = ex;
+                error = ex;
 
                 return false;
 
@@ -423,8 +422,6 @@ namespace OPI
 
             {
 
-                string _errMsg = string.Empty;
-
                 bool isMailOK = false;
 
                 bool.TryParse(EMAIL_NOTIFICATION_IS_USED_EMAIL, out isMailOK);
@@ -439,9 +436,7 @@ namespace OPI
 
                     {
 
-                        _errMsg = I18n._("OPI.EmailNotification.ERRORSENDER");
-
-                        return _errMsg;
+                        return I18n._("OPI.EmailNotification.ERRORSENDER");
 
                     }
 
@@ -449,9 +444,7 @@ namespace OPI
 
                     {
 
-                        _errMsg = I18n._("OPI.EmailNotification.ERRORRECIPIENT");
-
-                        return _errMsg;
+                        return I18n._("OPI.EmailNotification.ERRORRECIPIENT");
 
                     }
 
@@ -464,9 +457,7 @@ namespace OPI
 
                     {
 
-                        _errMsg = I18n._("OPI.EmailNotification.ERRORPORT");
-
-                        return _errMsg;
+                        return I18n._("OPI.EmailNotification.ERRORPORT");
 
                     }
 
@@ -477,9 +468,7 @@ namespace OPI
 
                     {
 
-                        _errMsg = I18n._("OPI.EmailNotification.ERRORSMTPSERVER");                       
-
-                        return _errMsg;
+                        return I18n._("OPI.EmailNotification.ERRORSMTPSERVER");
 
                     }
 

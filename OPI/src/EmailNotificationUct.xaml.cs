@@ -39,7 +39,6 @@ using System.Windows.Media.Imaging;
 
 
 
-using System.Net.Mail;
 
 using CommonControls;
 
@@ -230,25 +229,25 @@ namespace OPI
 
                     // Placeholder with no inner exception. It is shown only when SendTestMail
                     // returns false without throwing, which happens when notifications are off.
-                    Exception errorMsg = new Exception();
+                    Exception error = new Exception();
 
-                    if (!OPI.EmailNotificationManager.SendTestMail(ref errorMsg))
+                    if (!OPI.EmailNotificationManager.SendTestMail(ref error))
 
                     {
 
                         // When an inner exception exists, its message becomes the box text and the
                         // outer message the caption.
-                        if (errorMsg.InnerException != null)
+                        if (error.InnerException != null)
 
                         {
 
-                            MessageBox.Show(errorMsg.InnerException.Message.ToString(), errorMsg.Message.ToString(), MessageBoxButton.OK, MessageBoxImage.Hand);
+                            MessageBox.Show(error.InnerException.Message, error.Message, MessageBoxButton.OK, MessageBoxImage.Hand);
 
                         }
 
                         else
 
-                            MessageBox.Show(errorMsg.Message.ToString(), I18n._("erreur"), MessageBoxButton.OK, MessageBoxImage.Hand);
+                            MessageBox.Show(error.Message, I18n._("erreur"), MessageBoxButton.OK, MessageBoxImage.Hand);
 
                     }
 
@@ -268,7 +267,7 @@ namespace OPI
 
             {
 
-                MessageBox.Show(ex.ToString(), ex.Message.ToString(), MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBox.Show(ex.ToString(), ex.Message, MessageBoxButton.OK, MessageBoxImage.Hand);
 
                 LogFileManager.Error("", this.GetType(), ex);
 

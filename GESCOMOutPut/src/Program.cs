@@ -24,7 +24,7 @@ namespace GESCOMOutPut
             string histoLogFileId = args[2];
             string histoLogId = args[3];
             string histoTitle = args[4];
-            bool isHivernate = bool.Parse(args[8]);
+            bool fromValidation = bool.Parse(args[8]);
             
             // If the output type matches none of the three names, _sendStatus keeps its
             // default-constructed value and the history is still written from it.
@@ -93,12 +93,12 @@ namespace GESCOMOutPut
 
             hi.Model = args[5];
 
-            DBHelperHistory.UpdateHistoryItem(hi, isHivernate);
+            DBHelperHistory.UpdateHistoryItem(hi, fromValidation);
 
             // The item is read back by FileId after the update, and the parent status is refreshed
             // only when a parent id is set.
             string parentFileId = DBHelperHistory.GetHistoryItem(hi.FileId)?.ParentFileId;
-            if (!string.IsNullOrEmpty(parentFileId)) HelperHistory.UpdateParentItemStatusAndEndProcessing(parentFileId, isHivernate, isHivernate);
+            if (!string.IsNullOrEmpty(parentFileId)) HelperHistory.UpdateParentItemStatusAndEndProcessing(parentFileId, fromValidation, fromValidation);
 
             LogFileManager.Debug("Fin de GESCOMOutput.exe", typeof (Program), null);
           }
@@ -112,7 +112,7 @@ namespace GESCOMOutPut
 
         /// <summary>
         /// Senders receive the full args array and begin reading at index 8, which is also the
-        /// hibernate flag read above.
+        /// from-validation flag read above.
         /// </summary>
         private static int _startIndexForArgs = 8;
 

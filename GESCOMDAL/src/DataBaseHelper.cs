@@ -26,7 +26,7 @@ namespace GESCOMDAL
     {
         private ErpManagerEntities _model;
 
-        private static string DataBaseConnectionString => string.Format("metadata=res://*/ErpManagerModel.csdl|res://*/ErpManagerModel.ssdl|res://*/ErpManagerModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source={0}ErpManager.db\"", (object) GESCOMConst.HISTORIC_FOLDER);
+        private static string DataBaseConnectionString => string.Format("metadata=res://*/ErpManagerModel.csdl|res://*/ErpManagerModel.ssdl|res://*/ErpManagerModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source={0}ErpManager.db\"", GESCOMConst.HISTORIC_FOLDER);
 
         /// <summary>
         /// If building the context throws, the error is only logged and _model stays null. Every
@@ -173,13 +173,13 @@ namespace GESCOMDAL
                 this._model.T_CONSISTENCY_DATA.Add(entity);
                 this._model.SaveChanges();
                 LogFileManager.Info("Insertion d'un nouveau employé dans la table de cohérence: ", typeof(DataBaseHelper));
-                LogFileManager.Info("Id: " + (object) entity.Id, typeof (DataBaseHelper));
+                LogFileManager.Info("Id: " + entity.Id, typeof (DataBaseHelper));
                 LogFileManager.Info("SerialNumber: " + entity.SerialNumber, typeof (DataBaseHelper));
                 LogFileManager.Info("NameSurname: " + entity.NameSurname, typeof (DataBaseHelper));
                 LogFileManager.Info("ElectronicAccept: " + entity.ElectronicAccept, typeof (DataBaseHelper));
                 LogFileManager.Info("Employer: " + entity.Employer, typeof (DataBaseHelper));
-                LogFileManager.Info("InitialValidation: " + (object) entity.InitialValidation, typeof (DataBaseHelper));
-                LogFileManager.Info("ValidationDate: " + (object) entity.ValidationDate, typeof (DataBaseHelper));
+                LogFileManager.Info("InitialValidation: " + entity.InitialValidation, typeof (DataBaseHelper));
+                LogFileManager.Info("ValidationDate: " + entity.ValidationDate, typeof (DataBaseHelper));
             }
             catch (Exception ex)
             {
@@ -192,7 +192,7 @@ namespace GESCOMDAL
         /// </summary>
         public long GetMaxCoherenceId()
         {
-            T_CONSISTENCY_DATA consistencyData = this._model.T_CONSISTENCY_DATA.OrderByDescending<T_CONSISTENCY_DATA, long>((Expression<Func<T_CONSISTENCY_DATA, long>>) (c => c.Id)).FirstOrDefault<T_CONSISTENCY_DATA>();
+            T_CONSISTENCY_DATA consistencyData = this._model.T_CONSISTENCY_DATA.OrderByDescending(c => c.Id).FirstOrDefault();
             return consistencyData != null ? consistencyData.Id : 0L;
         }
 
@@ -201,7 +201,7 @@ namespace GESCOMDAL
         /// </summary>
         public long GetMaxErpDataId()
         {
-            T_ERP_DATA tErpData = this._model.T_ERP_DATA.OrderByDescending<T_ERP_DATA, long>((Expression<Func<T_ERP_DATA, long>>) (c => c.Id)).FirstOrDefault<T_ERP_DATA>();
+            T_ERP_DATA tErpData = this._model.T_ERP_DATA.OrderByDescending(c => c.Id).FirstOrDefault();
             return tErpData != null ? tErpData.Id : 0L;
         }
 
@@ -211,7 +211,7 @@ namespace GESCOMDAL
         /// </summary>
         public List<string> GetMatriculeForName(string name, string employer)
         {
-            return (string.IsNullOrEmpty(employer) ? this._model.T_CONSISTENCY_DATA.Where<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.NameSurname == name)).ToList<T_CONSISTENCY_DATA>() : this._model.T_CONSISTENCY_DATA.Where<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.NameSurname == name && (c.Employer == employer || c.Employer == null))).ToList<T_CONSISTENCY_DATA>()).Select<T_CONSISTENCY_DATA, string>((Func<T_CONSISTENCY_DATA, string>) (consistencyData => consistencyData.SerialNumber)).ToList<string>();
+            return (string.IsNullOrEmpty(employer) ? this._model.T_CONSISTENCY_DATA.Where(c => c.NameSurname == name).ToList() : this._model.T_CONSISTENCY_DATA.Where(c => c.NameSurname == name && (c.Employer == employer || c.Employer == null)).ToList()).Select(consistencyData => consistencyData.SerialNumber).ToList();
         }
 
         /// <summary>
@@ -219,7 +219,7 @@ namespace GESCOMDAL
         /// </summary>
         public bool IsMatriculeExist(string matricule, string employer)
         {
-            return string.IsNullOrEmpty(employer) ? this._model.T_CONSISTENCY_DATA.Any<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.SerialNumber == matricule)) : this._model.T_CONSISTENCY_DATA.Any<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.SerialNumber == matricule && (c.Employer == employer || c.Employer == null)));
+            return string.IsNullOrEmpty(employer) ? this._model.T_CONSISTENCY_DATA.Any(c => c.SerialNumber == matricule) : this._model.T_CONSISTENCY_DATA.Any(c => c.SerialNumber == matricule && (c.Employer == employer || c.Employer == null));
         }
 
         /// <summary>
@@ -227,7 +227,7 @@ namespace GESCOMDAL
         /// </summary>
         public bool IsNameExist(string name, string employer)
         {
-            return string.IsNullOrEmpty(employer) ? this._model.T_CONSISTENCY_DATA.Any<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.NameSurname == name)) : this._model.T_CONSISTENCY_DATA.Any<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.NameSurname == name && (c.Employer == employer || c.Employer == null)));
+            return string.IsNullOrEmpty(employer) ? this._model.T_CONSISTENCY_DATA.Any(c => c.NameSurname == name) : this._model.T_CONSISTENCY_DATA.Any(c => c.NameSurname == name && (c.Employer == employer || c.Employer == null));
         }
 
         /// <summary>
@@ -241,27 +241,27 @@ namespace GESCOMDAL
             T_CONSISTENCY_DATA tConsistencyData;
             if (string.IsNullOrEmpty(employer))
             {
-                tConsistencyData = this._model.T_CONSISTENCY_DATA.Where<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.SerialNumber == matricule)).FirstOrDefault<T_CONSISTENCY_DATA>();
+                tConsistencyData = this._model.T_CONSISTENCY_DATA.Where(c => c.SerialNumber == matricule).FirstOrDefault();
             }
             else
             {
-                T_CONSISTENCY_DATA consistencyData1 = this._model.T_CONSISTENCY_DATA.FirstOrDefault<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.SerialNumber == matricule && c.Employer == employer));
+                T_CONSISTENCY_DATA consistencyData1 = this._model.T_CONSISTENCY_DATA.FirstOrDefault(c => c.SerialNumber == matricule && c.Employer == employer);
                 T_CONSISTENCY_DATA consistencyData2 = consistencyData1;
                 if (consistencyData1 == null)
-                    consistencyData2 = this._model.T_CONSISTENCY_DATA.FirstOrDefault<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.SerialNumber == matricule && c.Employer == null));
+                    consistencyData2 = this._model.T_CONSISTENCY_DATA.FirstOrDefault(c => c.SerialNumber == matricule && c.Employer == null);
                 tConsistencyData = consistencyData2;
             }
             if (tConsistencyData != null)
             {
                 LogFileManager.Info("Mise à jour de la table de cohérence", typeof (DataBaseHelper));
                 LogFileManager.Info("Données avant mise à jour: ", typeof (DataBaseHelper));
-                LogFileManager.Info("Id: " + (object) tConsistencyData.Id, typeof (DataBaseHelper));
+                LogFileManager.Info("Id: " + tConsistencyData.Id, typeof (DataBaseHelper));
                 LogFileManager.Info("SerialNumber: " + tConsistencyData.SerialNumber, typeof (DataBaseHelper));
                 LogFileManager.Info("NameSurname: " + tConsistencyData.NameSurname, typeof (DataBaseHelper));
                 LogFileManager.Info("ElectronicAccept: " + tConsistencyData.ElectronicAccept, typeof (DataBaseHelper));
                 LogFileManager.Info("Employer: " + tConsistencyData.Employer, typeof (DataBaseHelper));
-                LogFileManager.Info("InitialValidation: " + (object) tConsistencyData.InitialValidation, typeof (DataBaseHelper));
-                LogFileManager.Info("ValidationDate: " + (object) tConsistencyData.ValidationDate, typeof (DataBaseHelper));
+                LogFileManager.Info("InitialValidation: " + tConsistencyData.InitialValidation, typeof (DataBaseHelper));
+                LogFileManager.Info("ValidationDate: " + tConsistencyData.ValidationDate, typeof (DataBaseHelper));
                 // ValidationDate moves to now only when the consent value actually changes.
                 // Rewriting the same value keeps the earlier date.
                 tConsistencyData.ValidationDate = !string.Equals(tConsistencyData.ElectronicAccept, accept) ? new DateTime?(DateTime.Now) : tConsistencyData.ValidationDate;
@@ -272,13 +272,13 @@ namespace GESCOMDAL
                 tConsistencyData.Employer = employer;
                 this._model.SaveChanges();
                 LogFileManager.Info("Données apres mise à jour: ", typeof (DataBaseHelper));
-                LogFileManager.Info("Id: " + (object) tConsistencyData.Id, typeof (DataBaseHelper));
+                LogFileManager.Info("Id: " + tConsistencyData.Id, typeof (DataBaseHelper));
                 LogFileManager.Info("SerialNumber: " + tConsistencyData.SerialNumber, typeof (DataBaseHelper));
                 LogFileManager.Info("NameSurname: " + name, typeof (DataBaseHelper));
                 LogFileManager.Info("ElectronicAccept: " + accept, typeof (DataBaseHelper));
                 LogFileManager.Info("Employer: " + employer, typeof (DataBaseHelper));
-                LogFileManager.Info("InitialValidation: " + (object) tConsistencyData.InitialValidation, typeof (DataBaseHelper));
-                LogFileManager.Info("ValidationDate: " + (object) tConsistencyData.ValidationDate, typeof (DataBaseHelper));
+                LogFileManager.Info("InitialValidation: " + tConsistencyData.InitialValidation, typeof (DataBaseHelper));
+                LogFileManager.Info("ValidationDate: " + tConsistencyData.ValidationDate, typeof (DataBaseHelper));
             }
             else
                 this.InsertCoherence(matricule, employer, name, accept, true);
@@ -290,7 +290,7 @@ namespace GESCOMDAL
         /// </summary>
         public List<string> GetCoherenceColumns()
         {
-            return ((IEnumerable<PropertyInfo>) typeof (T_CONSISTENCY_DATA).GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)).Where<PropertyInfo>((Func<PropertyInfo, bool>) (t => t.Name != "Id" && t.Name != "InitialValidation" && t.Name != "ValidationDate")).Select<PropertyInfo, string>((Func<PropertyInfo, string>) (p => p.Name)).ToList<string>();
+            return typeof (T_CONSISTENCY_DATA).GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly).Where(t => t.Name != "Id" && t.Name != "InitialValidation" && t.Name != "ValidationDate").Select(p => p.Name).ToList();
         }
 
         /// <summary>
@@ -346,7 +346,7 @@ namespace GESCOMDAL
             catch (Exception ex)
             {
                 LogFileManager.Error("Une erreur est survenue lors de l'execution de la requete", typeof (DataBaseHelper), ex);
-                return (List<T_ERP_DATA>) null;
+                return null;
             }
         }
 
@@ -655,12 +655,12 @@ namespace GESCOMDAL
                     // InsertDataFromFullCsv and InsertDataFromLightCsv.
                     using (StreamWriter streamWriter = new StreamWriter(filePath, false, Encoding.GetEncoding(1252)))
                     {
-                        string str = string.Join(";", ((IEnumerable<PropertyInfo>) properties).Where<PropertyInfo>((Func<PropertyInfo, bool>) (p => p.Name != "Id")).Select<PropertyInfo, string>((Func<PropertyInfo, string>) (p => p.Name)));
+                        string str = string.Join(";", properties.Where(p => p.Name != "Id").Select(p => p.Name));
                         streamWriter.WriteLine(str);
                         foreach (T_ERP_DATA t_erp_data in erpData)
                         {
                             T_ERP_DATA item = t_erp_data;
-                            string line = string.Join<object>(";", ((IEnumerable<PropertyInfo>) properties).Where<PropertyInfo>((Func<PropertyInfo, bool>) (p => p.Name != "Id")).Select<PropertyInfo, object>((Func<PropertyInfo, object>) (p => p.GetValue((object) item, (object[]) null))));
+                            string line = string.Join(";", properties.Where(p => p.Name != "Id").Select(p => p.GetValue(item, null)));
                             streamWriter.WriteLine(line);
                         }
                     }
@@ -689,7 +689,7 @@ namespace GESCOMDAL
                 // makes First throw, which is logged and returns false. Fields are split on ';'
                 // with no quoting, so a value that contains ';' adds fields. For example, a name
                 // "A;B" turns a 5-field row into 6, and the row goes to the default branch.
-                int length = ((IEnumerable<string>) File.ReadLines(filePath).Skip<string>(1).Take<string>(1).First<string>().Split(';')).Count<string>();
+                int length = File.ReadLines(filePath).Skip(1).Take(1).First().Split(';').Count();
                 switch (length)
                 {
                     case 5:
@@ -718,7 +718,7 @@ namespace GESCOMDAL
                 // throws and the whole file is abandoned before anything is inserted. The CSV
                 // writes a null date as an empty field, which does not parse and is read back as
                 // null.
-                using (IEnumerator<T_ERP_DATA> enumerator = ((IEnumerable<string[]>) ((IEnumerable<string>) File.ReadAllLines(filePath, Encoding.GetEncoding(1252))).Skip<string>(1).Select<string, string[]>((Func<string, string[]>) (line => line.Split(';')))).Select<string[], T_ERP_DATA>((Func<string[], T_ERP_DATA>) (parts => new T_ERP_DATA()
+                using (IEnumerator<T_ERP_DATA> enumerator = File.ReadAllLines(filePath, Encoding.GetEncoding(1252)).Skip(1).Select(line => line.Split(';')).Select(parts => new T_ERP_DATA()
                 {
                     Employer = parts[0] == "" ? null : parts[0], // the CSV writes a null employer as an empty field
                     SerialNumber = parts[1],
@@ -728,7 +728,7 @@ namespace GESCOMDAL
                     PayementDate = DateTime.TryParse(parts[5], out tmpDate) ? new DateTime?(tmpDate) : new DateTime?(),
                     Email = parts[6],
                     ElectronicAccept = parts[7]
-                })).GetEnumerator())
+                }).GetEnumerator())
                 {
                     while (enumerator.MoveNext())
                     {
@@ -770,14 +770,14 @@ namespace GESCOMDAL
                 List<T_ERP_DATA> tErpDataList = new List<T_ERP_DATA>();
                 // Unlike the full format, blank lines are skipped here. Each remaining line needs
                 // at least 5 fields, or parts[4] throws.
-                foreach (T_ERP_DATA erpData in ((IEnumerable<string[]>)((IEnumerable<string>) File.ReadAllLines(filePath, Encoding.GetEncoding(1252))).Skip<string>(1).Where<string>((Func<string, bool>)(line => !string.IsNullOrEmpty(line))).Select<string, string[]>((Func<string, string[]>)(line => line.Split(';')))).Select<string[], T_ERP_DATA>((Func<string[], T_ERP_DATA>)(parts => new T_ERP_DATA()
+                foreach (T_ERP_DATA erpData in File.ReadAllLines(filePath, Encoding.GetEncoding(1252)).Skip(1).Where(line => !string.IsNullOrEmpty(line)).Select(line => line.Split(';')).Select(parts => new T_ERP_DATA()
                 {
                     Employer = parts[0],
                     SerialNumber = parts[1],
                     NameSurname = parts[2],
                     Email = parts[3],
                     ElectronicAccept = parts[4]
-                })))
+                }))
                 {
                     tErpDataList.Add(erpData);
                     // num counts rows parsed so far, which is used to point the error log at the
@@ -838,7 +838,7 @@ namespace GESCOMDAL
         {
             try
             {
-                return string.IsNullOrEmpty(employer) ? this._model.T_ERP_DATA.Any<T_ERP_DATA>((Expression<Func<T_ERP_DATA, bool>>) (c => c.SerialNumber == matricule && c.NameSurname == name)) : this._model.T_ERP_DATA.Any<T_ERP_DATA>((Expression<Func<T_ERP_DATA, bool>>) (c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == employer)) || this._model.T_ERP_DATA.Any<T_ERP_DATA>((Expression<Func<T_ERP_DATA, bool>>) (c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == null));
+                return string.IsNullOrEmpty(employer) ? this._model.T_ERP_DATA.Any(c => c.SerialNumber == matricule && c.NameSurname == name) : this._model.T_ERP_DATA.Any(c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == employer) || this._model.T_ERP_DATA.Any(c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == null);
             }
             catch (Exception ex)
             {
@@ -855,7 +855,7 @@ namespace GESCOMDAL
         {
             try
             {
-                T_ERP_DATA erpDataAccepted = string.IsNullOrEmpty(employer) ? this._model.T_ERP_DATA.FirstOrDefault<T_ERP_DATA>((Expression<Func<T_ERP_DATA, bool>>) (c => c.SerialNumber == matricule && c.NameSurname == name)) : (this._model.T_ERP_DATA.Any<T_ERP_DATA>((Expression<Func<T_ERP_DATA, bool>>) (c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == employer)) ? this._model.T_ERP_DATA.FirstOrDefault<T_ERP_DATA>((Expression<Func<T_ERP_DATA, bool>>) (c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == employer)) : this._model.T_ERP_DATA.FirstOrDefault<T_ERP_DATA>((Expression<Func<T_ERP_DATA, bool>>) (c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == null)));
+                T_ERP_DATA erpDataAccepted = string.IsNullOrEmpty(employer) ? this._model.T_ERP_DATA.FirstOrDefault(c => c.SerialNumber == matricule && c.NameSurname == name) : (this._model.T_ERP_DATA.Any(c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == employer) ? this._model.T_ERP_DATA.FirstOrDefault(c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == employer) : this._model.T_ERP_DATA.FirstOrDefault(c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == null));
                 if (erpDataAccepted != null)
                     return erpDataAccepted.ElectronicAccept;
             }
@@ -863,7 +863,7 @@ namespace GESCOMDAL
             {
                 LogFileManager.Error("", typeof (DataBaseHelper), ex);
             }
-            return (string) null;
+            return null;
         }
     }
 }

@@ -245,11 +245,7 @@ namespace GESCOMDAL
             }
             else
             {
-                T_CONSISTENCY_DATA consistencyData1 = this._model.T_CONSISTENCY_DATA.FirstOrDefault(c => c.SerialNumber == matricule && c.Employer == employer);
-                T_CONSISTENCY_DATA consistencyData2 = consistencyData1;
-                if (consistencyData1 == null)
-                    consistencyData2 = this._model.T_CONSISTENCY_DATA.FirstOrDefault(c => c.SerialNumber == matricule && c.Employer == null);
-                tConsistencyData = consistencyData2;
+                tConsistencyData = this._model.T_CONSISTENCY_DATA.FirstOrDefault(c => c.SerialNumber == matricule && c.Employer == employer) ?? this._model.T_CONSISTENCY_DATA.FirstOrDefault(c => c.SerialNumber == matricule && c.Employer == null);
             }
             if (tConsistencyData != null)
             {
@@ -648,8 +644,7 @@ namespace GESCOMDAL
                     Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                 if (erpData != null && erpData.Any<T_ERP_DATA>())
                 {
-                    Type type = typeof (T_ERP_DATA);
-                    PropertyInfo[] properties = type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                    PropertyInfo[] properties = typeof (T_ERP_DATA).GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
                     // false overwrites any existing file rather than appending to it. The encoding
                     // must stay the same as the one used when the file is read back in
                     // InsertDataFromFullCsv and InsertDataFromLightCsv.
@@ -657,9 +652,8 @@ namespace GESCOMDAL
                     {
                         string str = string.Join(";", properties.Where(p => p.Name != "Id").Select(p => p.Name));
                         streamWriter.WriteLine(str);
-                        foreach (T_ERP_DATA t_erp_data in erpData)
+                        foreach (T_ERP_DATA item in erpData)
                         {
-                            T_ERP_DATA item = t_erp_data;
                             string line = string.Join(";", properties.Where(p => p.Name != "Id").Select(p => p.GetValue(item, null)));
                             streamWriter.WriteLine(line);
                         }
@@ -718,7 +712,7 @@ namespace GESCOMDAL
                 // throws and the whole file is abandoned before anything is inserted. The CSV
                 // writes a null date as an empty field, which does not parse and is read back as
                 // null.
-                using (IEnumerator<T_ERP_DATA> enumerator = File.ReadAllLines(filePath, Encoding.GetEncoding(1252)).Skip(1).Select(line => line.Split(';')).Select(parts => new T_ERP_DATA()
+                foreach (T_ERP_DATA current in File.ReadAllLines(filePath, Encoding.GetEncoding(1252)).Skip(1).Select(line => line.Split(';')).Select(parts => new T_ERP_DATA()
                 {
                     Employer = parts[0] == "" ? null : parts[0], // the CSV writes a null employer as an empty field
                     SerialNumber = parts[1],
@@ -728,13 +722,9 @@ namespace GESCOMDAL
                     PayementDate = DateTime.TryParse(parts[5], out tmpDate) ? new DateTime?(tmpDate) : new DateTime?(),
                     Email = parts[6],
                     ElectronicAccept = parts[7]
-                }).GetEnumerator())
+                }))
                 {
-                    while (enumerator.MoveNext())
-                    {
-                        T_ERP_DATA current = enumerator.Current;
-                        tErpDataList.Add(current);
-                    }
+                    tErpDataList.Add(current);
                 }
                 // The previous import is purged and the rows inserted only after the whole file
                 // has parsed, so a malformed line leaves T_ERP_DATA as it was. Each InsertErpData

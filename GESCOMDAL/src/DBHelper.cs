@@ -61,7 +61,7 @@ namespace GESCOMDAL
         {
             try
             {
-                DataTable loadbt;
+                DataTable dataTable;
                 // The connection string is read on every call, so a configuration change applies
                 // to the next query.
                 using (var Sqlconnection = new SqlConnection(GescomConfiguration.Instance.DataBaseConnexion))
@@ -78,12 +78,12 @@ namespace GESCOMDAL
                     Sqlconnection.Open();
                     using (var SqldataAdapter = new SqlDataAdapter() { SelectCommand = sqlCommand })
                     {
-                        loadbt = new DataTable();
+                        dataTable = new DataTable();
                         // Fill returns an empty table, not null, when the query matches no rows.
-                        SqldataAdapter.Fill(loadbt);
+                        SqldataAdapter.Fill(dataTable);
                     }
                     Sqlconnection.Close();
-                    return loadbt;
+                    return dataTable;
                 }
             }
             catch (SqlException SqlException)

@@ -82,24 +82,24 @@ namespace GESCOMDAL
         public bool PopulateErpTable(string csvFile, ErpDataConfiguration erpDataConfiguration, out string error_message)
         {
             error_message = OPI.I18n._("GESCOMUIL.Controls.Indexation.SqlRequestConfiguration.ImportError");
-            bool flag = false;
+            bool imported = false;
             try
             {
                 LogFileManager.Info(nameof (ExecuteErpDataRequest), typeof (DataBaseHelper));
-                List<T_ERP_DATA> source = DataBaseHelper.ExecuteErpDataRequest(erpDataConfiguration);
+                List<T_ERP_DATA> erpData = DataBaseHelper.ExecuteErpDataRequest(erpDataConfiguration);
                 // null means the query itself threw, and is reported as a request error. An empty
                 // list means it ran but yielded no usable rows, which includes a result set whose
                 // column count is neither 5 nor 8.
-                if (source != null)
+                if (erpData != null)
                 {
-                    if (source.Any<T_ERP_DATA>())
+                    if (erpData.Any())
                     {
                         LogFileManager.Info("CreateCsvFromErpData", typeof (DataBaseHelper));
                         // Short-circuit: the CSV is read back only if it was written.
-                        if (DataBaseHelper.CreateCsvFromErpData(source, csvFile) && this.InsertDataFromCsv(csvFile))
+                        if (DataBaseHelper.CreateCsvFromErpData(erpData, csvFile) && this.InsertDataFromCsv(csvFile))
                         {
                             error_message = string.Empty;
-                            flag = true;
+                            imported = true;
                         }
                     }
                     else
@@ -118,7 +118,7 @@ namespace GESCOMDAL
             {
                 LogFileManager.Error("Une erreur est survenue lors de la population de la table de l'ERP", typeof (DataBaseHelper), ex);
             }
-            return flag;
+            return imported;
         }
 
         /// <summary>
@@ -683,8 +683,8 @@ namespace GESCOMDAL
                 // makes First throw, which is logged and returns false. Fields are split on ';'
                 // with no quoting, so a value that contains ';' adds fields. For example, a name
                 // "A;B" turns a 5-field row into 6, and the row goes to the default branch.
-                int length = File.ReadLines(filePath).Skip(1).Take(1).First().Split(';').Count();
-                switch (length)
+                int fieldCount = File.ReadLines(filePath).Skip(1).Take(1).First().Split(';').Count();
+                switch (fieldCount)
                 {
                     case 5:
                         return this.InsertDataFromLightCsv(filePath);
@@ -753,7 +753,7 @@ namespace GESCOMDAL
 
         private bool InsertDataFromLightCsv(string filePath)
         {
-            int num = 0;
+            int parsedRows = 0;
             try
             {
                 LogFileManager.Info(nameof(InsertDataFromLightCsv), typeof(DataBaseHelper));
@@ -770,9 +770,9 @@ namespace GESCOMDAL
                 }))
                 {
                     tErpDataList.Add(erpData);
-                    // num counts rows parsed so far, which is used to point the error log at the
+                    // parsedRows counts rows parsed so far, which is used to point the error log at the
                     // failing line.
-                    ++num;
+                    ++parsedRows;
                 }
                 LogFileManager.Info(nameof (PurgeErpData), typeof (DataBaseHelper));
                 this.PurgeErpData();
@@ -787,9 +787,9 @@ namespace GESCOMDAL
             }
             catch (Exception ex)
             {
-                // num + 2 turns the count into a 1-based file line that includes the header. For
-                // example, if the third data row fails, num is 2 and the log names line 4.
-                LogFileManager.Error($"Une erreur est survenue lors de l'extraction des données de l'ERP du fichier csv, erreur au niveau de la ligne = {num + 2}", typeof (DataBaseHelper), ex);
+                // parsedRows + 2 turns the count into a 1-based file line that includes the header. For
+                // example, if the third data row fails, parsedRows is 2 and the log names line 4.
+                LogFileManager.Error($"Une erreur est survenue lors de l'extraction des données de l'ERP du fichier csv, erreur au niveau de la ligne = {parsedRows + 2}", typeof (DataBaseHelper), ex);
                 return false;
             }
         }

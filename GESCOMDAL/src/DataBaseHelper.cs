@@ -76,12 +76,12 @@ namespace GESCOMDAL
         /// <summary>
         /// Full import: run the configured query, write the rows to csvFile, then replace the rows of
         /// T_ERP_DATA with that file's. Returns true only when every stage succeeds;
-        /// error_message then becomes empty, otherwise it holds a localized message for the stage
+        /// errorMessage then becomes empty, otherwise it holds a localized message for the stage
         /// that stopped the run.
         /// </summary>
-        public bool PopulateErpTable(string csvFile, ErpDataConfiguration erpDataConfiguration, out string error_message)
+        public bool PopulateErpTable(string csvFile, ErpDataConfiguration erpDataConfiguration, out string errorMessage)
         {
-            error_message = OPI.I18n._("GESCOMUIL.Controls.Indexation.SqlRequestConfiguration.ImportError");
+            errorMessage = OPI.I18n._("GESCOMUIL.Controls.Indexation.SqlRequestConfiguration.ImportError");
             bool imported = false;
             try
             {
@@ -98,20 +98,20 @@ namespace GESCOMDAL
                         // Short-circuit: the CSV is read back only if it was written.
                         if (DataBaseHelper.CreateCsvFromErpData(erpData, csvFile) && this.InsertDataFromCsv(csvFile))
                         {
-                            error_message = string.Empty;
+                            errorMessage = string.Empty;
                             imported = true;
                         }
                     }
                     else
                     {
-                        error_message = OPI.I18n._("GESCOMUIL.Controls.Indexation.SqlRequestConfiguration.EmptyERPDataError");
+                        errorMessage = OPI.I18n._("GESCOMUIL.Controls.Indexation.SqlRequestConfiguration.EmptyERPDataError");
                         LogFileManager.Error("La requête ne retoune pas des données ERP à importer.", typeof (DataBaseHelper));
                     }
                 }
                 else
                 {
                     LogFileManager.Info("NULL ERP data", typeof (DataBaseHelper));
-                    error_message = OPI.I18n._("GESCOMUIL.Controls.Indexation.SqlRequestConfiguration.RequestError");
+                    errorMessage = OPI.I18n._("GESCOMUIL.Controls.Indexation.SqlRequestConfiguration.RequestError");
                 }
             }
             catch (Exception ex)

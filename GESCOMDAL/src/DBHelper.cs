@@ -86,13 +86,13 @@ namespace GESCOMDAL
                     return dataTable;
                 }
             }
-            catch (SqlException SqlException)
+            catch (SqlException ex)
             {
-                throw new GESCOMException("GESCOMDAL.Message.SQLError", SqlException);
+                throw new GESCOMException("GESCOMDAL.Message.SQLError", ex);
             }
-            catch (Exception Exception)
+            catch (Exception ex)
             {
-                throw new GESCOMException("GESCOMDAL.Message.GenericError", Exception);
+                throw new GESCOMException("GESCOMDAL.Message.GenericError", ex);
             }
         }
     }

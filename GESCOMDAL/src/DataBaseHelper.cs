@@ -26,7 +26,7 @@ namespace GESCOMDAL
     {
         private ErpManagerEntities _model;
 
-        private static string DataBaseConnectionString => string.Format("metadata=res://*/ErpManagerModel.csdl|res://*/ErpManagerModel.ssdl|res://*/ErpManagerModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source={0}ErpManager.db\"", (object) GESCOMConst.HISTORIC_FOLDER);
+        private static string DataBaseConnectionString => string.Format("metadata=res://*/ErpManagerModel.csdl|res://*/ErpManagerModel.ssdl|res://*/ErpManagerModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source={0}ErpManager.db\"", GESCOMConst.HISTORIC_FOLDER);
 
         /// <summary>
         /// If building the context throws, the error is only logged and _model stays null. Every
@@ -76,49 +76,49 @@ namespace GESCOMDAL
         /// <summary>
         /// Full import: run the configured query, write the rows to csvFile, then replace the rows of
         /// T_ERP_DATA with that file's. Returns true only when every stage succeeds;
-        /// error_message then becomes empty, otherwise it holds a localized message for the stage
+        /// errorMessage then becomes empty, otherwise it holds a localized message for the stage
         /// that stopped the run.
         /// </summary>
-        public bool PopulateErpTable(string csvFile, ErpDataConfiguration erpDataConfiguration, out string error_message)
+        public bool PopulateErpTable(string csvFile, ErpDataConfiguration erpDataConfiguration, out string errorMessage)
         {
-            error_message = OPI.I18n._("GESCOMUIL.Controls.Indexation.SqlRequestConfiguration.ImportError");
-            bool flag = false;
+            errorMessage = OPI.I18n._("GESCOMUIL.Controls.Indexation.SqlRequestConfiguration.ImportError");
+            bool imported = false;
             try
             {
                 LogFileManager.Info(nameof (ExecuteErpDataRequest), typeof (DataBaseHelper));
-                List<T_ERP_DATA> source = DataBaseHelper.ExecuteErpDataRequest(erpDataConfiguration);
+                List<T_ERP_DATA> erpData = DataBaseHelper.ExecuteErpDataRequest(erpDataConfiguration);
                 // null means the query itself threw, and is reported as a request error. An empty
                 // list means it ran but yielded no usable rows, which includes a result set whose
                 // column count is neither 5 nor 8.
-                if (source != null)
+                if (erpData != null)
                 {
-                    if (source.Any<T_ERP_DATA>())
+                    if (erpData.Any())
                     {
                         LogFileManager.Info("CreateCsvFromErpData", typeof (DataBaseHelper));
                         // Short-circuit: the CSV is read back only if it was written.
-                        if (DataBaseHelper.CreateCsvFromErpData(source, csvFile) && this.InsertDataFromCsv(csvFile))
+                        if (DataBaseHelper.CreateCsvFromErpData(erpData, csvFile) && this.InsertDataFromCsv(csvFile))
                         {
-                            error_message = string.Empty;
-                            flag = true;
+                            errorMessage = string.Empty;
+                            imported = true;
                         }
                     }
                     else
                     {
-                        error_message = OPI.I18n._("GESCOMUIL.Controls.Indexation.SqlRequestConfiguration.EmptyERPDataError");
+                        errorMessage = OPI.I18n._("GESCOMUIL.Controls.Indexation.SqlRequestConfiguration.EmptyERPDataError");
                         LogFileManager.Error("La requête ne retoune pas des données ERP à importer.", typeof (DataBaseHelper));
                     }
                 }
                 else
                 {
                     LogFileManager.Info("NULL ERP data", typeof (DataBaseHelper));
-                    error_message = OPI.I18n._("GESCOMUIL.Controls.Indexation.SqlRequestConfiguration.RequestError");
+                    errorMessage = OPI.I18n._("GESCOMUIL.Controls.Indexation.SqlRequestConfiguration.RequestError");
                 }
             }
             catch (Exception ex)
             {
                 LogFileManager.Error("Une erreur est survenue lors de la population de la table de l'ERP", typeof (DataBaseHelper), ex);
             }
-            return flag;
+            return imported;
         }
 
         /// <summary>
@@ -173,13 +173,13 @@ namespace GESCOMDAL
                 this._model.T_CONSISTENCY_DATA.Add(entity);
                 this._model.SaveChanges();
                 LogFileManager.Info("Insertion d'un nouveau employé dans la table de cohérence: ", typeof(DataBaseHelper));
-                LogFileManager.Info("Id: " + (object) entity.Id, typeof (DataBaseHelper));
+                LogFileManager.Info("Id: " + entity.Id, typeof (DataBaseHelper));
                 LogFileManager.Info("SerialNumber: " + entity.SerialNumber, typeof (DataBaseHelper));
                 LogFileManager.Info("NameSurname: " + entity.NameSurname, typeof (DataBaseHelper));
                 LogFileManager.Info("ElectronicAccept: " + entity.ElectronicAccept, typeof (DataBaseHelper));
                 LogFileManager.Info("Employer: " + entity.Employer, typeof (DataBaseHelper));
-                LogFileManager.Info("InitialValidation: " + (object) entity.InitialValidation, typeof (DataBaseHelper));
-                LogFileManager.Info("ValidationDate: " + (object) entity.ValidationDate, typeof (DataBaseHelper));
+                LogFileManager.Info("InitialValidation: " + entity.InitialValidation, typeof (DataBaseHelper));
+                LogFileManager.Info("ValidationDate: " + entity.ValidationDate, typeof (DataBaseHelper));
             }
             catch (Exception ex)
             {
@@ -192,7 +192,7 @@ namespace GESCOMDAL
         /// </summary>
         public long GetMaxCoherenceId()
         {
-            T_CONSISTENCY_DATA consistencyData = this._model.T_CONSISTENCY_DATA.OrderByDescending<T_CONSISTENCY_DATA, long>((Expression<Func<T_CONSISTENCY_DATA, long>>) (c => c.Id)).FirstOrDefault<T_CONSISTENCY_DATA>();
+            T_CONSISTENCY_DATA consistencyData = this._model.T_CONSISTENCY_DATA.OrderByDescending(c => c.Id).FirstOrDefault();
             return consistencyData != null ? consistencyData.Id : 0L;
         }
 
@@ -201,7 +201,7 @@ namespace GESCOMDAL
         /// </summary>
         public long GetMaxErpDataId()
         {
-            T_ERP_DATA tErpData = this._model.T_ERP_DATA.OrderByDescending<T_ERP_DATA, long>((Expression<Func<T_ERP_DATA, long>>) (c => c.Id)).FirstOrDefault<T_ERP_DATA>();
+            T_ERP_DATA tErpData = this._model.T_ERP_DATA.OrderByDescending(c => c.Id).FirstOrDefault();
             return tErpData != null ? tErpData.Id : 0L;
         }
 
@@ -211,7 +211,7 @@ namespace GESCOMDAL
         /// </summary>
         public List<string> GetMatriculeForName(string name, string employer)
         {
-            return (string.IsNullOrEmpty(employer) ? this._model.T_CONSISTENCY_DATA.Where<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.NameSurname == name)).ToList<T_CONSISTENCY_DATA>() : this._model.T_CONSISTENCY_DATA.Where<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.NameSurname == name && (c.Employer == employer || c.Employer == null))).ToList<T_CONSISTENCY_DATA>()).Select<T_CONSISTENCY_DATA, string>((Func<T_CONSISTENCY_DATA, string>) (consistencyData => consistencyData.SerialNumber)).ToList<string>();
+            return (string.IsNullOrEmpty(employer) ? this._model.T_CONSISTENCY_DATA.Where(c => c.NameSurname == name).ToList() : this._model.T_CONSISTENCY_DATA.Where(c => c.NameSurname == name && (c.Employer == employer || c.Employer == null)).ToList()).Select(consistencyData => consistencyData.SerialNumber).ToList();
         }
 
         /// <summary>
@@ -219,7 +219,7 @@ namespace GESCOMDAL
         /// </summary>
         public bool IsMatriculeExist(string matricule, string employer)
         {
-            return string.IsNullOrEmpty(employer) ? this._model.T_CONSISTENCY_DATA.Any<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.SerialNumber == matricule)) : this._model.T_CONSISTENCY_DATA.Any<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.SerialNumber == matricule && (c.Employer == employer || c.Employer == null)));
+            return string.IsNullOrEmpty(employer) ? this._model.T_CONSISTENCY_DATA.Any(c => c.SerialNumber == matricule) : this._model.T_CONSISTENCY_DATA.Any(c => c.SerialNumber == matricule && (c.Employer == employer || c.Employer == null));
         }
 
         /// <summary>
@@ -227,7 +227,7 @@ namespace GESCOMDAL
         /// </summary>
         public bool IsNameExist(string name, string employer)
         {
-            return string.IsNullOrEmpty(employer) ? this._model.T_CONSISTENCY_DATA.Any<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.NameSurname == name)) : this._model.T_CONSISTENCY_DATA.Any<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.NameSurname == name && (c.Employer == employer || c.Employer == null)));
+            return string.IsNullOrEmpty(employer) ? this._model.T_CONSISTENCY_DATA.Any(c => c.NameSurname == name) : this._model.T_CONSISTENCY_DATA.Any(c => c.NameSurname == name && (c.Employer == employer || c.Employer == null));
         }
 
         /// <summary>
@@ -241,27 +241,23 @@ namespace GESCOMDAL
             T_CONSISTENCY_DATA tConsistencyData;
             if (string.IsNullOrEmpty(employer))
             {
-                tConsistencyData = this._model.T_CONSISTENCY_DATA.Where<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.SerialNumber == matricule)).FirstOrDefault<T_CONSISTENCY_DATA>();
+                tConsistencyData = this._model.T_CONSISTENCY_DATA.Where(c => c.SerialNumber == matricule).FirstOrDefault();
             }
             else
             {
-                T_CONSISTENCY_DATA consistencyData1 = this._model.T_CONSISTENCY_DATA.FirstOrDefault<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.SerialNumber == matricule && c.Employer == employer));
-                T_CONSISTENCY_DATA consistencyData2 = consistencyData1;
-                if (consistencyData1 == null)
-                    consistencyData2 = this._model.T_CONSISTENCY_DATA.FirstOrDefault<T_CONSISTENCY_DATA>((Expression<Func<T_CONSISTENCY_DATA, bool>>) (c => c.SerialNumber == matricule && c.Employer == null));
-                tConsistencyData = consistencyData2;
+                tConsistencyData = this._model.T_CONSISTENCY_DATA.FirstOrDefault(c => c.SerialNumber == matricule && c.Employer == employer) ?? this._model.T_CONSISTENCY_DATA.FirstOrDefault(c => c.SerialNumber == matricule && c.Employer == null);
             }
             if (tConsistencyData != null)
             {
                 LogFileManager.Info("Mise à jour de la table de cohérence", typeof (DataBaseHelper));
                 LogFileManager.Info("Données avant mise à jour: ", typeof (DataBaseHelper));
-                LogFileManager.Info("Id: " + (object) tConsistencyData.Id, typeof (DataBaseHelper));
+                LogFileManager.Info("Id: " + tConsistencyData.Id, typeof (DataBaseHelper));
                 LogFileManager.Info("SerialNumber: " + tConsistencyData.SerialNumber, typeof (DataBaseHelper));
                 LogFileManager.Info("NameSurname: " + tConsistencyData.NameSurname, typeof (DataBaseHelper));
                 LogFileManager.Info("ElectronicAccept: " + tConsistencyData.ElectronicAccept, typeof (DataBaseHelper));
                 LogFileManager.Info("Employer: " + tConsistencyData.Employer, typeof (DataBaseHelper));
-                LogFileManager.Info("InitialValidation: " + (object) tConsistencyData.InitialValidation, typeof (DataBaseHelper));
-                LogFileManager.Info("ValidationDate: " + (object) tConsistencyData.ValidationDate, typeof (DataBaseHelper));
+                LogFileManager.Info("InitialValidation: " + tConsistencyData.InitialValidation, typeof (DataBaseHelper));
+                LogFileManager.Info("ValidationDate: " + tConsistencyData.ValidationDate, typeof (DataBaseHelper));
                 // ValidationDate moves to now only when the consent value actually changes.
                 // Rewriting the same value keeps the earlier date.
                 tConsistencyData.ValidationDate = !string.Equals(tConsistencyData.ElectronicAccept, accept) ? new DateTime?(DateTime.Now) : tConsistencyData.ValidationDate;
@@ -272,13 +268,13 @@ namespace GESCOMDAL
                 tConsistencyData.Employer = employer;
                 this._model.SaveChanges();
                 LogFileManager.Info("Données apres mise à jour: ", typeof (DataBaseHelper));
-                LogFileManager.Info("Id: " + (object) tConsistencyData.Id, typeof (DataBaseHelper));
+                LogFileManager.Info("Id: " + tConsistencyData.Id, typeof (DataBaseHelper));
                 LogFileManager.Info("SerialNumber: " + tConsistencyData.SerialNumber, typeof (DataBaseHelper));
                 LogFileManager.Info("NameSurname: " + name, typeof (DataBaseHelper));
                 LogFileManager.Info("ElectronicAccept: " + accept, typeof (DataBaseHelper));
                 LogFileManager.Info("Employer: " + employer, typeof (DataBaseHelper));
-                LogFileManager.Info("InitialValidation: " + (object) tConsistencyData.InitialValidation, typeof (DataBaseHelper));
-                LogFileManager.Info("ValidationDate: " + (object) tConsistencyData.ValidationDate, typeof (DataBaseHelper));
+                LogFileManager.Info("InitialValidation: " + tConsistencyData.InitialValidation, typeof (DataBaseHelper));
+                LogFileManager.Info("ValidationDate: " + tConsistencyData.ValidationDate, typeof (DataBaseHelper));
             }
             else
                 this.InsertCoherence(matricule, employer, name, accept, true);
@@ -290,7 +286,7 @@ namespace GESCOMDAL
         /// </summary>
         public List<string> GetCoherenceColumns()
         {
-            return ((IEnumerable<PropertyInfo>) typeof (T_CONSISTENCY_DATA).GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)).Where<PropertyInfo>((Func<PropertyInfo, bool>) (t => t.Name != "Id" && t.Name != "InitialValidation" && t.Name != "ValidationDate")).Select<PropertyInfo, string>((Func<PropertyInfo, string>) (p => p.Name)).ToList<string>();
+            return typeof (T_CONSISTENCY_DATA).GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly).Where(t => t.Name != "Id" && t.Name != "InitialValidation" && t.Name != "ValidationDate").Select(p => p.Name).ToList();
         }
 
         /// <summary>
@@ -346,7 +342,7 @@ namespace GESCOMDAL
             catch (Exception ex)
             {
                 LogFileManager.Error("Une erreur est survenue lors de l'execution de la requete", typeof (DataBaseHelper), ex);
-                return (List<T_ERP_DATA>) null;
+                return null;
             }
         }
 
@@ -648,19 +644,17 @@ namespace GESCOMDAL
                     Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                 if (erpData != null && erpData.Any<T_ERP_DATA>())
                 {
-                    Type type = typeof (T_ERP_DATA);
-                    PropertyInfo[] properties = type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                    PropertyInfo[] properties = typeof (T_ERP_DATA).GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
                     // false overwrites any existing file rather than appending to it. The encoding
                     // must stay the same as the one used when the file is read back in
                     // InsertDataFromFullCsv and InsertDataFromLightCsv.
                     using (StreamWriter streamWriter = new StreamWriter(filePath, false, Encoding.GetEncoding(1252)))
                     {
-                        string str = string.Join(";", ((IEnumerable<PropertyInfo>) properties).Where<PropertyInfo>((Func<PropertyInfo, bool>) (p => p.Name != "Id")).Select<PropertyInfo, string>((Func<PropertyInfo, string>) (p => p.Name)));
+                        string str = string.Join(";", properties.Where(p => p.Name != "Id").Select(p => p.Name));
                         streamWriter.WriteLine(str);
-                        foreach (T_ERP_DATA t_erp_data in erpData)
+                        foreach (T_ERP_DATA item in erpData)
                         {
-                            T_ERP_DATA item = t_erp_data;
-                            string line = string.Join<object>(";", ((IEnumerable<PropertyInfo>) properties).Where<PropertyInfo>((Func<PropertyInfo, bool>) (p => p.Name != "Id")).Select<PropertyInfo, object>((Func<PropertyInfo, object>) (p => p.GetValue((object) item, (object[]) null))));
+                            string line = string.Join(";", properties.Where(p => p.Name != "Id").Select(p => p.GetValue(item, null)));
                             streamWriter.WriteLine(line);
                         }
                     }
@@ -689,8 +683,8 @@ namespace GESCOMDAL
                 // makes First throw, which is logged and returns false. Fields are split on ';'
                 // with no quoting, so a value that contains ';' adds fields. For example, a name
                 // "A;B" turns a 5-field row into 6, and the row goes to the default branch.
-                int length = ((IEnumerable<string>) File.ReadLines(filePath).Skip<string>(1).Take<string>(1).First<string>().Split(';')).Count<string>();
-                switch (length)
+                int fieldCount = File.ReadLines(filePath).Skip(1).Take(1).First().Split(';').Count();
+                switch (fieldCount)
                 {
                     case 5:
                         return this.InsertDataFromLightCsv(filePath);
@@ -718,7 +712,7 @@ namespace GESCOMDAL
                 // throws and the whole file is abandoned before anything is inserted. The CSV
                 // writes a null date as an empty field, which does not parse and is read back as
                 // null.
-                using (IEnumerator<T_ERP_DATA> enumerator = ((IEnumerable<string[]>) ((IEnumerable<string>) File.ReadAllLines(filePath, Encoding.GetEncoding(1252))).Skip<string>(1).Select<string, string[]>((Func<string, string[]>) (line => line.Split(';')))).Select<string[], T_ERP_DATA>((Func<string[], T_ERP_DATA>) (parts => new T_ERP_DATA()
+                foreach (T_ERP_DATA current in File.ReadAllLines(filePath, Encoding.GetEncoding(1252)).Skip(1).Select(line => line.Split(';')).Select(parts => new T_ERP_DATA()
                 {
                     Employer = parts[0] == "" ? null : parts[0], // the CSV writes a null employer as an empty field
                     SerialNumber = parts[1],
@@ -728,13 +722,9 @@ namespace GESCOMDAL
                     PayementDate = DateTime.TryParse(parts[5], out tmpDate) ? new DateTime?(tmpDate) : new DateTime?(),
                     Email = parts[6],
                     ElectronicAccept = parts[7]
-                })).GetEnumerator())
+                }))
                 {
-                    while (enumerator.MoveNext())
-                    {
-                        T_ERP_DATA current = enumerator.Current;
-                        tErpDataList.Add(current);
-                    }
+                    tErpDataList.Add(current);
                 }
                 // The previous import is purged and the rows inserted only after the whole file
                 // has parsed, so a malformed line leaves T_ERP_DATA as it was. Each InsertErpData
@@ -763,26 +753,26 @@ namespace GESCOMDAL
 
         private bool InsertDataFromLightCsv(string filePath)
         {
-            int num = 0;
+            int parsedRows = 0;
             try
             {
                 LogFileManager.Info(nameof(InsertDataFromLightCsv), typeof(DataBaseHelper));
                 List<T_ERP_DATA> tErpDataList = new List<T_ERP_DATA>();
                 // Unlike the full format, blank lines are skipped here. Each remaining line needs
                 // at least 5 fields, or parts[4] throws.
-                foreach (T_ERP_DATA erpData in ((IEnumerable<string[]>)((IEnumerable<string>) File.ReadAllLines(filePath, Encoding.GetEncoding(1252))).Skip<string>(1).Where<string>((Func<string, bool>)(line => !string.IsNullOrEmpty(line))).Select<string, string[]>((Func<string, string[]>)(line => line.Split(';')))).Select<string[], T_ERP_DATA>((Func<string[], T_ERP_DATA>)(parts => new T_ERP_DATA()
+                foreach (T_ERP_DATA erpData in File.ReadAllLines(filePath, Encoding.GetEncoding(1252)).Skip(1).Where(line => !string.IsNullOrEmpty(line)).Select(line => line.Split(';')).Select(parts => new T_ERP_DATA()
                 {
                     Employer = parts[0],
                     SerialNumber = parts[1],
                     NameSurname = parts[2],
                     Email = parts[3],
                     ElectronicAccept = parts[4]
-                })))
+                }))
                 {
                     tErpDataList.Add(erpData);
-                    // num counts rows parsed so far, which is used to point the error log at the
+                    // parsedRows counts rows parsed so far, which is used to point the error log at the
                     // failing line.
-                    ++num;
+                    ++parsedRows;
                 }
                 LogFileManager.Info(nameof (PurgeErpData), typeof (DataBaseHelper));
                 this.PurgeErpData();
@@ -797,9 +787,9 @@ namespace GESCOMDAL
             }
             catch (Exception ex)
             {
-                // num + 2 turns the count into a 1-based file line that includes the header. For
-                // example, if the third data row fails, num is 2 and the log names line 4.
-                LogFileManager.Error($"Une erreur est survenue lors de l'extraction des données de l'ERP du fichier csv, erreur au niveau de la ligne = {num + 2}", typeof (DataBaseHelper), ex);
+                // parsedRows + 2 turns the count into a 1-based file line that includes the header. For
+                // example, if the third data row fails, parsedRows is 2 and the log names line 4.
+                LogFileManager.Error($"Une erreur est survenue lors de l'extraction des données de l'ERP du fichier csv, erreur au niveau de la ligne = {parsedRows + 2}", typeof (DataBaseHelper), ex);
                 return false;
             }
         }
@@ -838,7 +828,7 @@ namespace GESCOMDAL
         {
             try
             {
-                return string.IsNullOrEmpty(employer) ? this._model.T_ERP_DATA.Any<T_ERP_DATA>((Expression<Func<T_ERP_DATA, bool>>) (c => c.SerialNumber == matricule && c.NameSurname == name)) : this._model.T_ERP_DATA.Any<T_ERP_DATA>((Expression<Func<T_ERP_DATA, bool>>) (c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == employer)) || this._model.T_ERP_DATA.Any<T_ERP_DATA>((Expression<Func<T_ERP_DATA, bool>>) (c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == null));
+                return string.IsNullOrEmpty(employer) ? this._model.T_ERP_DATA.Any(c => c.SerialNumber == matricule && c.NameSurname == name) : this._model.T_ERP_DATA.Any(c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == employer) || this._model.T_ERP_DATA.Any(c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == null);
             }
             catch (Exception ex)
             {
@@ -855,7 +845,7 @@ namespace GESCOMDAL
         {
             try
             {
-                T_ERP_DATA erpDataAccepted = string.IsNullOrEmpty(employer) ? this._model.T_ERP_DATA.FirstOrDefault<T_ERP_DATA>((Expression<Func<T_ERP_DATA, bool>>) (c => c.SerialNumber == matricule && c.NameSurname == name)) : (this._model.T_ERP_DATA.Any<T_ERP_DATA>((Expression<Func<T_ERP_DATA, bool>>) (c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == employer)) ? this._model.T_ERP_DATA.FirstOrDefault<T_ERP_DATA>((Expression<Func<T_ERP_DATA, bool>>) (c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == employer)) : this._model.T_ERP_DATA.FirstOrDefault<T_ERP_DATA>((Expression<Func<T_ERP_DATA, bool>>) (c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == null)));
+                T_ERP_DATA erpDataAccepted = string.IsNullOrEmpty(employer) ? this._model.T_ERP_DATA.FirstOrDefault(c => c.SerialNumber == matricule && c.NameSurname == name) : (this._model.T_ERP_DATA.Any(c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == employer) ? this._model.T_ERP_DATA.FirstOrDefault(c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == employer) : this._model.T_ERP_DATA.FirstOrDefault(c => c.SerialNumber == matricule && c.NameSurname == name && c.Employer == null));
                 if (erpDataAccepted != null)
                     return erpDataAccepted.ElectronicAccept;
             }
@@ -863,7 +853,7 @@ namespace GESCOMDAL
             {
                 LogFileManager.Error("", typeof (DataBaseHelper), ex);
             }
-            return (string) null;
+            return null;
         }
     }
 }

@@ -69,7 +69,7 @@ namespace GESCOMProcessing.Core.Processing
                 var nbrPages = GESCOMUtility.GetDocumentPageNbr(fileInputEventArgs.FullPath);
                 var compteur = 1;
                 var sauterPage = 0;
-                string prestaticRef;
+                string partReference;
                 int i = 0;
                 _isUniqueReference = false;
 
@@ -84,7 +84,7 @@ namespace GESCOMProcessing.Core.Processing
                 {
                     var fileText = ParsePdf(fileInputEventArgs.FullPath, sauterPage + 1);
 
-                    indexes = FindReference(fileText, out prestaticRef);
+                    indexes = FindReference(fileText, out partReference);
                     if (indexes == null)
                     {
                         i++;
@@ -122,8 +122,8 @@ namespace GESCOMProcessing.Core.Processing
                         {
                             _isUniqueReference = false;
                             var fileText = ParsePdf(fileInputEventArgs.FullPath, sauterPage + 1);
-                            var prestaticRefCourant = string.Empty;
-                            var indexes2 = FindReference(fileText, out prestaticRefCourant);
+                            var pageReference = string.Empty;
+                            var indexes2 = FindReference(fileText, out pageReference);
                             if (indexes2 != null)
                             {
                                 // A page with several references leaves _isUniqueReference true.
@@ -131,7 +131,7 @@ namespace GESCOMProcessing.Core.Processing
                                 // page, and only then compares it with the open part.
                                 if (_isUniqueReference)
                                 {
-                                    if (prestaticRef == prestaticRefCourant)
+                                    if (partReference == pageReference)
                                     {
                                         sauterPage++;
                                     }
@@ -152,7 +152,7 @@ namespace GESCOMProcessing.Core.Processing
                                         {
                                             sauterPage++;
                                             compteur = sauterPage;
-                                            prestaticRef = prestaticRefCourant;
+                                            partReference = pageReference;
                                             indexes = indexes2;
                                         }
                                         else
@@ -182,7 +182,7 @@ namespace GESCOMProcessing.Core.Processing
                                 // indexes.
                                 if (sauterPage + 1 > nbrPages)
                                 {
-                                    if (!string.IsNullOrEmpty(prestaticRef))
+                                    if (!string.IsNullOrEmpty(partReference))
                                     {
                                         Thread.Sleep(1000);
                                         var cutFile = tempPath + Path.GetFileNameWithoutExtension(fileInputEventArgs.FileName) + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf";
@@ -201,7 +201,7 @@ namespace GESCOMProcessing.Core.Processing
                         {
                             if (sauterPage + 1 > nbrPages)
                             {
-                                if (!string.IsNullOrEmpty(prestaticRef))
+                                if (!string.IsNullOrEmpty(partReference))
                                 {
                                     Thread.Sleep(1000);
                                     var cutFile = tempPath + Path.GetFileNameWithoutExtension(fileInputEventArgs.FileName) + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf";

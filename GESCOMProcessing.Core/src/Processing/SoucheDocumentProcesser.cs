@@ -97,7 +97,7 @@ namespace GESCOMProcessing.Core.Processing
                 {
                     if (indexes == null)
                         return;
-                    var indexes1 = ProcessingFile(indexes, fileInputEventArgs);
+                    ProcessingFile(indexes, fileInputEventArgs);
                     return;
                 }
 
@@ -108,7 +108,6 @@ namespace GESCOMProcessing.Core.Processing
                     var cutFile = tempPath + Path.GetFileNameWithoutExtension(fileInputEventArgs.FileName) + "_" + DateTime.Now.ToString("ddMMyyyyHHmmssffffff") + ".pdf";
                     LogFileManager.Info("Split du document" + sauterPage, GetType());
                     GESCOMUtility.ExtractPages(fileInputEventArgs.FullPath, cutFile, compteur, i);
-                    var fileEventArgs = new FileInputEventArgs(cutFile, Path.GetFileName(cutFile), DateTime.Now.ToString("ddMMyyyyHHmmssffffff"));
                     compteur = i + 1;
                 }
 
@@ -387,8 +386,7 @@ namespace GESCOMProcessing.Core.Processing
 
                 if (sampleIndexes.Count > 0)
                     namingDocument = ZoneModel.GetDocumentNaming("SAGE", sampleIndexes[0].Sample);
-                var namingFolder = GESCOMConst.GESCOM100_FOLDER_PORTAL;
-                namingFolder = ZoneModel.GetFolderNaming("SAGE", sampleIndexes[0].Sample);
+                var namingFolder = ZoneModel.GetFolderNaming("SAGE", sampleIndexes[0].Sample);
 
                 // A null path is reported as FolderNote and nothing is returned.
                 var newPath = GESCOMNaming.RenamePdf(fileInputEventArgs.FullPath, indexes, namingDocument, namingFolder);

@@ -450,7 +450,7 @@ namespace GESCOMProcessing.Core.Processing
 
                             LogFileManager.Info("Start Output " + pro.PortalFileName + " :: " + arguments, typeof(ZoningDocumentProcesser));
 
-                            var pi = new ProcessStartInfo(@"""" + GESCOMConst.BIN_FOLDER + "GESCOMOutPut.exe" + @"""", arguments)
+                            var pi = new ProcessStartInfo(@"""" + GESCOMConst.BIN_FOLDER + GESCOMConst.GESCOMOutPutExe_NAME + @"""", arguments)
                             {
                                 WindowStyle = ProcessWindowStyle.Hidden,
                                 UseShellExecute = false

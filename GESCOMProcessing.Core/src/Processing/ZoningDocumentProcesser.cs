@@ -29,7 +29,6 @@ namespace GESCOMProcessing.Core.Processing
         /// </summary>
         public override bool Init()
         {
-            _models = new List<ZoneModel>();
             _models = ZoneModel.GetModels();
             _referenceFinder = new ZoningReferenceFinder(_models);
             return _models.Count > 0;
@@ -404,9 +403,7 @@ namespace GESCOMProcessing.Core.Processing
         {
             try
             {
-                List<ProcessedFileEventArgs> processedFiles = new List<ProcessedFileEventArgs>();
-                processedFiles = ProcessManager.GetProcessedFiles(model, fileInputEventArgs);
-                return processedFiles;
+                return ProcessManager.GetProcessedFiles(model, fileInputEventArgs);
             }
             catch (Exception ex)
             {

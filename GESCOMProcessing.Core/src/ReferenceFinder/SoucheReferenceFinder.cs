@@ -49,14 +49,8 @@ namespace GESCOMProcessing.Core.ReferenceFinder
                 {
                     allReferences.AddRange(ExtractReferencesFromDocument(text, souche));
                 }
-                var q = from index in allReferences
-                        select index;
                 // Distinct keeps the first occurrence, so references stay in souche order.
-                var distinctReference = q.Distinct();
-
-                allReferences = distinctReference.ToList();
-
-                return allReferences;
+                return allReferences.Distinct().ToList();
             }
             catch (Exception ex)
             {

@@ -46,7 +46,7 @@ namespace GESCOMProcessing.Core.ReferenceFinder
 
             // Models with more non-break reference zones are tried first, so the most specific
             // model wins; the sorted order is also saved back to Models.
-            Models = Models.OrderByDescending(m => m.Zones.Where(index => index.TypeZone == TypeZone.Reference && index.Rupture == false).Count()).ToList();
+            Models = Models.OrderByDescending(m => m.Zones.Where(zone => zone.TypeZone == TypeZone.Reference && zone.Rupture == false).Count()).ToList();
 
             // Returns the first matching model, or null when none match.
             return Models.FirstOrDefault(model => model.IsValidDocument(filePath, pageNbr));

@@ -233,21 +233,21 @@ namespace GESCOMWatcherService
                     if (FilesInDisk.Any())
                     {
                         LogFileManager.Info("Timer Elapsed : Scan Folder files Count =  " + FilesInDisk.Count, this.GetType());
-                        foreach (var xlsFile in FilesInDisk)
+                        foreach (var pdfFile in FilesInDisk)
                         {
-                            if (!FilesInWait.Contains(xlsFile))
+                            if (!FilesInWait.Contains(pdfFile))
                             {
-                                if (IsFileLocked(xlsFile)) continue;
+                                if (IsFileLocked(pdfFile)) continue;
                                 Thread.Sleep(1000);
 
                                 var m = new Message();
-                                m.Body = xlsFile;
-                                m.Label = xlsFile;
+                                m.Body = pdfFile;
+                                m.Label = pdfFile;
                                 m.Recoverable = true;
                                 mq.Send(m);
-                                LogFileManager.Info("Add existing file to queue: " + xlsFile, this.GetType());
+                                LogFileManager.Info("Add existing file to queue: " + pdfFile, this.GetType());
 
-                                FilesInWait.Add(xlsFile);
+                                FilesInWait.Add(pdfFile);
 
                             }
                         }

@@ -185,15 +185,15 @@ namespace GESCOMService
 
             // The watcher is stopped here before its removal. If it cannot stop, removeService
             // tries again without the CanStop check.
-            var svcName2 = "RalvoNorWatcher";
+            var watcherSvcName = "RalvoNorWatcher";
 
-            s = GESCOMUtility.IsServiceInstalled(svcName2);
+            s = GESCOMUtility.IsServiceInstalled(watcherSvcName);
             if (s != null && s.Status == ServiceControllerStatus.Running && s.CanStop)
             {
                 s.Stop();
                 s.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                 s.Refresh();
-                LogFileManager.Info("stop " + svcName2, typeof(ServiceInstall), null);
+                LogFileManager.Info("stop " + watcherSvcName, typeof(ServiceInstall), null);
             }
 
             listeSvcName = new List<string>() { "RalvoNorWatcherService", "RalvoNorWatcher", "SageDocumentFilerWatcher" };
@@ -204,19 +204,19 @@ namespace GESCOMService
                 removeService(svcName);
             }
 
-            var svcName3 = "RalvoNorWatcherValidation";
+            var validationSvcName = "RalvoNorWatcherValidation";
 
-            s = GESCOMUtility.IsServiceInstalled(svcName3);
+            s = GESCOMUtility.IsServiceInstalled(validationSvcName);
             if (s != null && s.Status == ServiceControllerStatus.Running && s.CanStop)
             {
                 s.Stop();
                 s.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                 s.Refresh();
-                LogFileManager.Info("stop " + svcName3, typeof(ServiceInstall), null);
+                LogFileManager.Info("stop " + validationSvcName, typeof(ServiceInstall), null);
             }
 
-            LogFileManager.Info("remove " + svcName3, typeof(ServiceInstall), null);
-            removeService(svcName3);
+            LogFileManager.Info("remove " + validationSvcName, typeof(ServiceInstall), null);
+            removeService(validationSvcName);
 
             // Any process errors while it is being killed are logged and setup goes on, because an
             // exit that happens in the meantime must not block installing the new service.

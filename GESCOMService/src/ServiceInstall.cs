@@ -110,7 +110,7 @@ namespace GESCOMService
         public ServiceInstall()
         {
             ServiceProcessInstaller process = null;
-            ServiceInstaller service1 = null;
+            ServiceInstaller serviceInstaller = null;
 
             try
             {
@@ -118,18 +118,18 @@ namespace GESCOMService
                 process.Account = ServiceAccount.LocalSystem;
 
                 Configuration configuration = ConfigurationManager.OpenExeConfiguration(GetType().Assembly.Location);
-                service1 = new ServiceInstaller();
-                service1.StartType = ServiceStartMode.Automatic;
+                serviceInstaller = new ServiceInstaller();
+                serviceInstaller.StartType = ServiceStartMode.Automatic;
                 // The name is also kept in serviceName so that Install can find and stop a running
                 // copy before it reinstalls. If any of the three settings is absent, the exception
                 // goes on to the installer framework, which then fails the setup.
-                service1.ServiceName = serviceName = configuration.AppSettings.Settings[@"ServiceName"].Value;
-                service1.DisplayName = configuration.AppSettings.Settings[@"DisplayName"].Value;
-                service1.Description = configuration.AppSettings.Settings[@"Description"].Value;
+                serviceInstaller.ServiceName = serviceName = configuration.AppSettings.Settings[@"ServiceName"].Value;
+                serviceInstaller.DisplayName = configuration.AppSettings.Settings[@"DisplayName"].Value;
+                serviceInstaller.Description = configuration.AppSettings.Settings[@"Description"].Value;
 
 
 
-                Installers.Add(service1);
+                Installers.Add(serviceInstaller);
                 Installers.Add(process);
 
             }
@@ -328,9 +328,9 @@ namespace GESCOMService
                                         {
                                             IntPtr hWnd = FindWindow("MsiDialogCloseClass", InstallTitle);
 
-                                            IntPtr hcancel1 = FindWindowEx(hWnd, IntPtr.Zero, "Button", "Cancel");
+                                            IntPtr hCancel = FindWindowEx(hWnd, IntPtr.Zero, "Button", "Cancel");
                                             SetActiveWindow(hWnd);
-                                            SendMessage(hcancel1, 0x00F5, IntPtr.Zero, IntPtr.Zero);
+                                            SendMessage(hCancel, 0x00F5, IntPtr.Zero, IntPtr.Zero);
                                         }
                                     }
                                 }

@@ -414,7 +414,7 @@ namespace GESCOMService
                 foreach (var process in processes)
                 {
                     var h = process.MainWindowHandle.ToInt32();
-                    ShowWindow(h, 0);
+                    ShowWindow(h, (int)ShowWindowCommands.Hide);
                     try
                     {
                         process.Kill();

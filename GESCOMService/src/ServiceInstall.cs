@@ -110,7 +110,7 @@ namespace GESCOMService
         public ServiceInstall()
         {
             ServiceProcessInstaller process = null;
-            ServiceInstaller service1 = null;
+            ServiceInstaller serviceInstaller = null;
 
             try
             {
@@ -118,18 +118,18 @@ namespace GESCOMService
                 process.Account = ServiceAccount.LocalSystem;
 
                 Configuration configuration = ConfigurationManager.OpenExeConfiguration(GetType().Assembly.Location);
-                service1 = new ServiceInstaller();
-                service1.StartType = ServiceStartMode.Automatic;
+                serviceInstaller = new ServiceInstaller();
+                serviceInstaller.StartType = ServiceStartMode.Automatic;
                 // The name is also kept in serviceName so that Install can find and stop a running
                 // copy before it reinstalls. If any of the three settings is absent, the exception
                 // goes on to the installer framework, which then fails the setup.
-                service1.ServiceName = serviceName = configuration.AppSettings.Settings[@"ServiceName"].Value;
-                service1.DisplayName = configuration.AppSettings.Settings[@"DisplayName"].Value;
-                service1.Description = configuration.AppSettings.Settings[@"Description"].Value;
+                serviceInstaller.ServiceName = serviceName = configuration.AppSettings.Settings[@"ServiceName"].Value;
+                serviceInstaller.DisplayName = configuration.AppSettings.Settings[@"DisplayName"].Value;
+                serviceInstaller.Description = configuration.AppSettings.Settings[@"Description"].Value;
 
 
 
-                Installers.Add(service1);
+                Installers.Add(serviceInstaller);
                 Installers.Add(process);
 
             }
@@ -185,15 +185,15 @@ namespace GESCOMService
 
             // The watcher is stopped here before its removal. If it cannot stop, removeService
             // tries again without the CanStop check.
-            var svcName2 = "RalvoNorWatcher";
+            var watcherSvcName = "RalvoNorWatcher";
 
-            s = GESCOMUtility.IsServiceInstalled(svcName2);
+            s = GESCOMUtility.IsServiceInstalled(watcherSvcName);
             if (s != null && s.Status == ServiceControllerStatus.Running && s.CanStop)
             {
                 s.Stop();
                 s.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                 s.Refresh();
-                LogFileManager.Info("stop " + svcName2, typeof(ServiceInstall), null);
+                LogFileManager.Info("stop " + watcherSvcName, typeof(ServiceInstall), null);
             }
 
             listeSvcName = new List<string>() { "RalvoNorWatcherService", "RalvoNorWatcher", "SageDocumentFilerWatcher" };
@@ -204,19 +204,19 @@ namespace GESCOMService
                 removeService(svcName);
             }
 
-            var svcName3 = "RalvoNorWatcherValidation";
+            var validationSvcName = "RalvoNorWatcherValidation";
 
-            s = GESCOMUtility.IsServiceInstalled(svcName3);
+            s = GESCOMUtility.IsServiceInstalled(validationSvcName);
             if (s != null && s.Status == ServiceControllerStatus.Running && s.CanStop)
             {
                 s.Stop();
                 s.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                 s.Refresh();
-                LogFileManager.Info("stop " + svcName3, typeof(ServiceInstall), null);
+                LogFileManager.Info("stop " + validationSvcName, typeof(ServiceInstall), null);
             }
 
-            LogFileManager.Info("remove " + svcName3, typeof(ServiceInstall), null);
-            removeService(svcName3);
+            LogFileManager.Info("remove " + validationSvcName, typeof(ServiceInstall), null);
+            removeService(validationSvcName);
 
             // Any process errors while it is being killed are logged and setup goes on, because an
             // exit that happens in the meantime must not block installing the new service.
@@ -328,9 +328,9 @@ namespace GESCOMService
                                         {
                                             IntPtr hWnd = FindWindow("MsiDialogCloseClass", InstallTitle);
 
-                                            IntPtr hcancel1 = FindWindowEx(hWnd, IntPtr.Zero, "Button", "Cancel");
+                                            IntPtr hCancel = FindWindowEx(hWnd, IntPtr.Zero, "Button", "Cancel");
                                             SetActiveWindow(hWnd);
-                                            SendMessage(hcancel1, 0x00F5, IntPtr.Zero, IntPtr.Zero);
+                                            SendMessage(hCancel, 0x00F5, IntPtr.Zero, IntPtr.Zero);
                                         }
                                     }
                                 }
@@ -414,7 +414,7 @@ namespace GESCOMService
                 foreach (var process in processes)
                 {
                     var h = process.MainWindowHandle.ToInt32();
-                    ShowWindow(h, 0);
+                    ShowWindow(h, (int)ShowWindowCommands.Hide);
                     try
                     {
                         process.Kill();

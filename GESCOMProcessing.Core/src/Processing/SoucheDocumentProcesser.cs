@@ -69,7 +69,7 @@ namespace GESCOMProcessing.Core.Processing
                 var nbrPages = GESCOMUtility.GetDocumentPageNbr(fileInputEventArgs.FullPath);
                 var compteur = 1;
                 var sauterPage = 0;
-                string prestaticRef;
+                string partReference;
                 int i = 0;
                 _isUniqueReference = false;
 
@@ -84,7 +84,7 @@ namespace GESCOMProcessing.Core.Processing
                 {
                     var fileText = ParsePdf(fileInputEventArgs.FullPath, sauterPage + 1);
 
-                    indexes = FindReference(fileText, out prestaticRef);
+                    indexes = FindReference(fileText, out partReference);
                     if (indexes == null)
                     {
                         i++;
@@ -97,7 +97,7 @@ namespace GESCOMProcessing.Core.Processing
                 {
                     if (indexes == null)
                         return;
-                    var indexes1 = ProcessingFile(indexes, fileInputEventArgs);
+                    ProcessingFile(indexes, fileInputEventArgs);
                     return;
                 }
 
@@ -108,7 +108,6 @@ namespace GESCOMProcessing.Core.Processing
                     var cutFile = tempPath + Path.GetFileNameWithoutExtension(fileInputEventArgs.FileName) + "_" + DateTime.Now.ToString("ddMMyyyyHHmmssffffff") + ".pdf";
                     LogFileManager.Info("Split du document" + sauterPage, GetType());
                     GESCOMUtility.ExtractPages(fileInputEventArgs.FullPath, cutFile, compteur, i);
-                    var fileEventArgs = new FileInputEventArgs(cutFile, Path.GetFileName(cutFile), DateTime.Now.ToString("ddMMyyyyHHmmssffffff"));
                     compteur = i + 1;
                 }
 
@@ -122,8 +121,8 @@ namespace GESCOMProcessing.Core.Processing
                         {
                             _isUniqueReference = false;
                             var fileText = ParsePdf(fileInputEventArgs.FullPath, sauterPage + 1);
-                            var prestaticRefCourant = string.Empty;
-                            var indexes2 = FindReference(fileText, out prestaticRefCourant);
+                            var pageReference = string.Empty;
+                            var indexes2 = FindReference(fileText, out pageReference);
                             if (indexes2 != null)
                             {
                                 // A page with several references leaves _isUniqueReference true.
@@ -131,7 +130,7 @@ namespace GESCOMProcessing.Core.Processing
                                 // page, and only then compares it with the open part.
                                 if (_isUniqueReference)
                                 {
-                                    if (prestaticRef == prestaticRefCourant)
+                                    if (partReference == pageReference)
                                     {
                                         sauterPage++;
                                     }
@@ -152,7 +151,7 @@ namespace GESCOMProcessing.Core.Processing
                                         {
                                             sauterPage++;
                                             compteur = sauterPage;
-                                            prestaticRef = prestaticRefCourant;
+                                            partReference = pageReference;
                                             indexes = indexes2;
                                         }
                                         else
@@ -182,7 +181,7 @@ namespace GESCOMProcessing.Core.Processing
                                 // indexes.
                                 if (sauterPage + 1 > nbrPages)
                                 {
-                                    if (!string.IsNullOrEmpty(prestaticRef))
+                                    if (!string.IsNullOrEmpty(partReference))
                                     {
                                         Thread.Sleep(1000);
                                         var cutFile = tempPath + Path.GetFileNameWithoutExtension(fileInputEventArgs.FileName) + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf";
@@ -201,7 +200,7 @@ namespace GESCOMProcessing.Core.Processing
                         {
                             if (sauterPage + 1 > nbrPages)
                             {
-                                if (!string.IsNullOrEmpty(prestaticRef))
+                                if (!string.IsNullOrEmpty(partReference))
                                 {
                                     Thread.Sleep(1000);
                                     var cutFile = tempPath + Path.GetFileNameWithoutExtension(fileInputEventArgs.FileName) + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf";
@@ -387,8 +386,7 @@ namespace GESCOMProcessing.Core.Processing
 
                 if (sampleIndexes.Count > 0)
                     namingDocument = ZoneModel.GetDocumentNaming("SAGE", sampleIndexes[0].Sample);
-                var namingFolder = GESCOMConst.GESCOM100_FOLDER_PORTAL;
-                namingFolder = ZoneModel.GetFolderNaming("SAGE", sampleIndexes[0].Sample);
+                var namingFolder = ZoneModel.GetFolderNaming("SAGE", sampleIndexes[0].Sample);
 
                 // A null path is reported as FolderNote and nothing is returned.
                 var newPath = GESCOMNaming.RenamePdf(fileInputEventArgs.FullPath, indexes, namingDocument, namingFolder);
@@ -452,7 +450,7 @@ namespace GESCOMProcessing.Core.Processing
 
                             LogFileManager.Info("Start Output " + pro.PortalFileName + " :: " + arguments, typeof(ZoningDocumentProcesser));
 
-                            var pi = new ProcessStartInfo(@"""" + GESCOMConst.BIN_FOLDER + "GESCOMOutPut.exe" + @"""", arguments)
+                            var pi = new ProcessStartInfo(@"""" + GESCOMConst.BIN_FOLDER + GESCOMConst.GESCOMOutPutExe_NAME + @"""", arguments)
                             {
                                 WindowStyle = ProcessWindowStyle.Hidden,
                                 UseShellExecute = false

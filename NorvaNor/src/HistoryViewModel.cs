@@ -346,8 +346,8 @@ namespace NorvaNor
                 var listFilesToBeSent = _historyItemModels.Where(i => i.IsItemChecked == true && !i.IsParentItem);
                 // The MessageQueue object only holds the path of the local private queue; Exists
                 // checks for it without opening it.
-                var eventLog = new MessageQueue(".\\Private$\\OBErpManagerQueue");
-                if (MessageQueue.Exists(eventLog.Path))
+                var erpManagerQueue = new MessageQueue(".\\Private$\\OBErpManagerQueue");
+                if (MessageQueue.Exists(erpManagerQueue.Path))
                 {
                     if (GESCOMUtility.GetWatcherStatus() == ServiceControllerStatus.Running)
                     {

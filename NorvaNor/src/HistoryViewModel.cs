@@ -1879,7 +1879,7 @@ namespace NorvaNor
             var isDelete = false;
 
             var listOutputsAnnulees = i.ItemOutputs.Where(o => o.OutputStatus == GESCOMEnum.StatusDocument.Cancelled.ToString()).ToList();
-            var listOutputsEnAttentes = i.ItemOutputs.Where(o => o.OutputStatus == GESCOMEnum.StatusDocument.Error.ToString()).ToList();
+            var listOutputsEnErreur = i.ItemOutputs.Where(o => o.OutputStatus == GESCOMEnum.StatusDocument.Error.ToString()).ToList();
 
             // An item with no outputs at all also takes this branch, because zero equals zero.
             if (i.ItemOutputs.Count == listOutputsAnnulees.Count)
@@ -1908,7 +1908,7 @@ namespace NorvaNor
                     // only Cancelled and Error. Cancelled plus Error (1 + 1 = 2 of 2) keeps the
                     // file. Cancelled plus Success (1 + 0 of 2) removes it. No Cancelled output at
                     // all also removes it.
-                    isDelete = listOutputsAnnulees.Count <= 0 || (listOutputsAnnulees.Count + listOutputsEnAttentes.Count != i.ItemOutputs.Count);
+                    isDelete = listOutputsAnnulees.Count <= 0 || (listOutputsAnnulees.Count + listOutputsEnErreur.Count != i.ItemOutputs.Count);
                 }
             }
 

@@ -1874,18 +1874,18 @@ namespace NorvaNor
             }
         }
 
-        private void DeleteOutputsForItem(HistoryItemModel i, string parentFileId, ref bool updateParentStatus, ref List<string> listUndeletedFiles)
+        private void DeleteOutputsForItem(HistoryItemModel item, string parentFileId, ref bool updateParentStatus, ref List<string> listUndeletedFiles)
         {
             var isDelete = false;
 
-            var listOutputsAnnulees = i.ItemOutputs.Where(o => o.OutputStatus == GESCOMEnum.StatusDocument.Cancelled.ToString()).ToList();
-            var listOutputsEnErreur = i.ItemOutputs.Where(o => o.OutputStatus == GESCOMEnum.StatusDocument.Error.ToString()).ToList();
+            var listOutputsAnnulees = item.ItemOutputs.Where(o => o.OutputStatus == GESCOMEnum.StatusDocument.Cancelled.ToString()).ToList();
+            var listOutputsEnErreur = item.ItemOutputs.Where(o => o.OutputStatus == GESCOMEnum.StatusDocument.Error.ToString()).ToList();
 
             // An item with no outputs at all also takes this branch, because zero equals zero.
-            if (i.ItemOutputs.Count == listOutputsAnnulees.Count)
+            if (item.ItemOutputs.Count == listOutputsAnnulees.Count)
             {
                 //si il ne reste plus d'outputs ok, sinon on met à jour Status
-                if (!DBHelperHistory.DeleteHistoryItems(i.FileId, GESCOMEnum.StatusDocument.Cancelled.ToString(), parentFileId))
+                if (!DBHelperHistory.DeleteHistoryItems(item.FileId, GESCOMEnum.StatusDocument.Cancelled.ToString(), parentFileId))
                 {
                     // One failed delete in the group stops UpdateHistoryItemParentStatus from
                     // running for that parent.
@@ -1898,7 +1898,7 @@ namespace NorvaNor
             }
             else
             {
-                if (!DBHelperHistory.DeleteHistoryItems(i.FileId, i.Status, parentFileId))
+                if (!DBHelperHistory.DeleteHistoryItems(item.FileId, item.Status, parentFileId))
                 {
                     updateParentStatus = false;
                 }
@@ -1908,7 +1908,7 @@ namespace NorvaNor
                     // only Cancelled and Error. Cancelled plus Error (1 + 1 = 2 of 2) keeps the
                     // file. Cancelled plus Success (1 + 0 of 2) removes it. No Cancelled output at
                     // all also removes it.
-                    isDelete = listOutputsAnnulees.Count <= 0 || (listOutputsAnnulees.Count + listOutputsEnErreur.Count != i.ItemOutputs.Count);
+                    isDelete = listOutputsAnnulees.Count <= 0 || (listOutputsAnnulees.Count + listOutputsEnErreur.Count != item.ItemOutputs.Count);
                 }
             }
 
@@ -1916,8 +1916,8 @@ namespace NorvaNor
             {
                 // Only a failed file removal is reported back. The history rows have already been
                 // deleted by then.
-                if (!GESCOMUtility.DeleteFile(Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.CANCEL_FOLDER, i.DocName)))
-                    listUndeletedFiles.Add(i.DocName);
+                if (!GESCOMUtility.DeleteFile(Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.CANCEL_FOLDER, item.DocName)))
+                    listUndeletedFiles.Add(item.DocName);
             }
         }
 

@@ -1268,13 +1268,13 @@ namespace NorvaNor
         {
             try
             {
-                var invStatus = new List<HistoryItemModel>();
+                var sortedItems = new List<HistoryItemModel>();
                 if (string.IsNullOrEmpty(CurrentSortColumn))
                 {
                     // Default order when no column is chosen: In_Progress rows first, then by end
                     // of processing, newest first. A row without an end date is ranked as if it
                     // ended now, which puts it ahead of every dated row in its group.
-                    invStatus = HistoryItemModels
+                    sortedItems = HistoryItemModels
                         .OrderByDescending(h => h.Status == GESCOMEnum.StatusDocument.InProgress.ToString() ? 1 : 0)
                             .ThenByDescending(h => string.IsNullOrEmpty(h.DateEndProcess.ToString()) ? DateTime.Now : h.DateEndProcess).ToList();
                 }
@@ -1287,23 +1287,23 @@ namespace NorvaNor
                         switch (CurrentSortColumn)
                         {
                             case "Title":
-                                invStatus = HistoryItemModels.OrderBy(h => h.DocName).ToList();
+                                sortedItems = HistoryItemModels.OrderBy(h => h.DocName).ToList();
                                 break;
 
                             case "EndProcessing":
-                                invStatus = HistoryItemModels.OrderBy(h => h.DateEndProcess).ToList();
+                                sortedItems = HistoryItemModels.OrderBy(h => h.DateEndProcess).ToList();
                                 break;
 
                             case "NumberOfPages":
-                                invStatus = HistoryItemModels.OrderBy(h => h.DocNbPages).ToList();
+                                sortedItems = HistoryItemModels.OrderBy(h => h.DocNbPages).ToList();
                                 break;
 
                             case "Status":
-                                invStatus = HistoryItemModels.OrderBy(h => h.Status).ToList();
+                                sortedItems = HistoryItemModels.OrderBy(h => h.Status).ToList();
                                 break;
 
                             case "Model":
-                                invStatus = HistoryItemModels.OrderBy(h => h.ModelName).ToList();
+                                sortedItems = HistoryItemModels.OrderBy(h => h.ModelName).ToList();
                                 break;
                         }
                     }
@@ -1312,23 +1312,23 @@ namespace NorvaNor
                         switch (CurrentSortColumn)
                         {
                             case "Title":
-                                invStatus = HistoryItemModels.OrderByDescending(h => h.DocName).ToList();
+                                sortedItems = HistoryItemModels.OrderByDescending(h => h.DocName).ToList();
                                 break;
 
                             case "EndProcessing":
-                                invStatus = HistoryItemModels.OrderByDescending(h => h.DateEndProcess).ToList();
+                                sortedItems = HistoryItemModels.OrderByDescending(h => h.DateEndProcess).ToList();
                                 break;
 
                             case "NumberOfPages":
-                                invStatus = HistoryItemModels.OrderByDescending(h => h.DocNbPages).ToList();
+                                sortedItems = HistoryItemModels.OrderByDescending(h => h.DocNbPages).ToList();
                                 break;
 
                             case "Status":
-                                invStatus = HistoryItemModels.OrderByDescending(h => h.Status).ToList();
+                                sortedItems = HistoryItemModels.OrderByDescending(h => h.Status).ToList();
                                 break;
 
                             case "Model":
-                                invStatus = HistoryItemModels.OrderByDescending(h => h.ModelName).ToList();
+                                sortedItems = HistoryItemModels.OrderByDescending(h => h.ModelName).ToList();
                                 break;
                         }
                     }
@@ -1336,7 +1336,7 @@ namespace NorvaNor
                 // The collection is cleared and refilled rather than replaced, so bindings to
                 // HistoryItemModels keep the same instance.
                 HistoryItemModels.Clear();
-                foreach (var st in invStatus)
+                foreach (var st in sortedItems)
                 {
                     HistoryItemModels.Add(st);
                 }

@@ -1169,30 +1169,30 @@ namespace NorvaNor
                 if (Int32.Parse(TotalNbPages) > 0 && Int32.Parse(TotalNbPages) < Int32.Parse(NumSelectedPage))
                     NumSelectedPage = TotalNbPages;
                 var requestList = DBHelperHistory.GetHistoryItemsRequest(ParentFileId, NumSelectedPage, NbItemsPerPage, CurrentSortColumn, AscendingSort, filter);
-                var histItemsOld = DBHelperHistory.GetHistoryItems(requestList);
+                var pageHistItems = DBHelperHistory.GetHistoryItems(requestList);
                 List<HistoryItemsByFileId> histItemsChild;
 
                 //Gestion des items filles
-                var uniqueParentIds = histItemsOld.Where(h => !string.IsNullOrEmpty(h.ParentFileId)).Select(h => h.ParentFileId).Distinct().ToList();
+                var uniqueParentIds = pageHistItems.Where(h => !string.IsNullOrEmpty(h.ParentFileId)).Select(h => h.ParentFileId).Distinct().ToList();
                 // Parents come from two sources: the ParentFileId of child rows, and rows flagged
                 // as split, which are parents themselves. Distinct then removes a parent found
                 // both ways.
-                uniqueParentIds.AddRange(histItemsOld.Where(h => h.IsFileSplitted).Select(h => h.FileId).ToList());
+                uniqueParentIds.AddRange(pageHistItems.Where(h => h.IsFileSplitted).Select(h => h.FileId).ToList());
                 uniqueParentIds = uniqueParentIds.Distinct().ToList();
 
                 foreach (var idParent in uniqueParentIds)
                 {
-                    var histItemGen = histItemsOld.Where(hist => hist.ParentFileId == idParent).ToList();
+                    var histItemsOfParent = pageHistItems.Where(hist => hist.ParentFileId == idParent).ToList();
 
                     // Several history rows can belong to one file. They are grouped into one entry
                     // per file id, title, page count and model.
-                    var result = from fId in histItemGen
-                                 group fId by new { fId.FileId, fId.Title, fId.NumberOfPages, fId.Model }
+                    var result = from hist in histItemsOfParent
+                                 group hist by new { hist.FileId, hist.Title, hist.NumberOfPages, hist.Model }
                                      into y
                                      select new HistoryItemsByFileId { FileId = y.Key.FileId, Title = y.Key.Title, NbPages = y.Key.NumberOfPages, Model = y.Key.Model, HistoryItems = y.ToList() };
                     histItemsChild = result.ToList();
                     bool historyItemCanAlreadyExist = false; ;
-                    var historyItem = histItemsOld.Where(h => h.FileId == idParent).FirstOrDefault();
+                    var historyItem = pageHistItems.Where(h => h.FileId == idParent).FirstOrDefault();
                     // A parent that is not among this page's rows is loaded separately, only to
                     // build its children. It is not added itself, so the page shows its children
                     // alone.
@@ -1215,9 +1215,9 @@ namespace NorvaNor
                 }
                 // The remaining rows have no parent and are not parents themselves. Each file
                 // becomes its own entry with no parent item.
-                var histItems = histItemsOld.Where(h => string.IsNullOrEmpty(h.ParentFileId) && !uniqueParentIds.Contains(h.FileId)).Distinct().ToList();
-                var result2 = from fId in histItems
-                              group fId by new { fId.FileId, fId.Title, fId.NumberOfPages, fId.Model }
+                var histItems = pageHistItems.Where(h => string.IsNullOrEmpty(h.ParentFileId) && !uniqueParentIds.Contains(h.FileId)).Distinct().ToList();
+                var result2 = from hist in histItems
+                              group hist by new { hist.FileId, hist.Title, hist.NumberOfPages, hist.Model }
                                   into y
                                   select new HistoryItemsByFileId { FileId = y.Key.FileId, Title = y.Key.Title, NbPages = y.Key.NumberOfPages, Model = y.Key.Model, HistoryItems = y.ToList() };
                 histItemsChild = result2.ToList();

@@ -238,11 +238,11 @@ namespace NorvaNor
         /// Wires the commands, loads the rows and filter lists, and subscribes to "RefreshHistory"
         /// notifications. A failure is only logged, leaving the view model partly built.
         /// </summary>
-        public HistoryViewModel(UserControl UctHistory)
+        public HistoryViewModel(UserControl uctHistory)
         {
             try
             {
-                _uctHistory = UctHistory;
+                _uctHistory = uctHistory;
 
                 FileCommand = new RelayCommand(DoFileCommand, CanFileCommand);
                 DeleteCommand = new RelayCommand(DoDeleteCommand, CanDeleteCommand);
@@ -697,7 +697,7 @@ namespace NorvaNor
             try
             {
                 // The parameter must be a bool; anything else throws and is only logged.
-                var IsItemChecked = (bool)parameter;
+                var isChecked = (bool)parameter;
 
                 foreach (var h in HistoryItemModels)
                 {
@@ -709,7 +709,7 @@ namespace NorvaNor
                         INotifyPropertyChanged item = h;
                         item.PropertyChanged -= HistoryItemModel_PropertyChanged;
                         if (h.IsItemChecked != null)
-                            h.IsItemChecked = IsItemChecked;
+                            h.IsItemChecked = isChecked;
                         item.PropertyChanged += HistoryItemModel_PropertyChanged;
                     }
                 }
@@ -1157,18 +1157,18 @@ namespace NorvaNor
         /// Rebuilds the displayed page in this order: page count, page clamp, rows, grouping,
         /// in-memory sort, then status counters.
         /// </summary>
-        public void FillDataGridHistory(string ParentFileId = null, FilterObject filter = null)
+        public void FillDataGridHistory(string parentFileId = null, FilterObject filter = null)
         {
             try
             {
                 HistoryItemModels.Clear();
-                TotalNbPages = DBHelperHistory.GetNumberOfPages(NbItemsPerPage, ParentFileId, filter);
+                TotalNbPages = DBHelperHistory.GetNumberOfPages(NbItemsPerPage, parentFileId, filter);
                 // When rows disappear and the total drops below the selected page, for example
                 // from 5 to 4 while on page 5, page 4 is shown instead. With no pages at all, the
                 // selected page is left unchanged.
                 if (Int32.Parse(TotalNbPages) > 0 && Int32.Parse(TotalNbPages) < Int32.Parse(NumSelectedPage))
                     NumSelectedPage = TotalNbPages;
-                var requestList = DBHelperHistory.GetHistoryItemsRequest(ParentFileId, NumSelectedPage, NbItemsPerPage, CurrentSortColumn, AscendingSort, filter);
+                var requestList = DBHelperHistory.GetHistoryItemsRequest(parentFileId, NumSelectedPage, NbItemsPerPage, CurrentSortColumn, AscendingSort, filter);
                 var pageHistItems = DBHelperHistory.GetHistoryItems(requestList);
                 List<HistoryItemsByFileId> histItemsChild;
 

@@ -263,7 +263,7 @@ namespace NorvaNor
                 CancelFileCommand = new RelayCommand(DoCancelFileCommand);
                 DisplayChildrenDetailsCommand = new RelayCommand<object>(DoDisplayChildrenDetailsCommand);
                 ButtonReturnCommand = new RelayCommand(DoButtonReturnCommand);
-                ValidateAllFilesCommand = new RelayCommand(DoValidateAllFilesCommand, CanValidateValidateAllFilesCommand);
+                ValidateAllFilesCommand = new RelayCommand(DoValidateAllFilesCommand, CanValidateAllFilesCommand);
                 if (ValidationIndexesViewModel == null) ValidationIndexesViewModel = new ValidationIndexesViewModel();
 
                 // Loads the top-level list with no filter, since CurrentParentFileId is still
@@ -419,7 +419,7 @@ namespace NorvaNor
 
         public void DoCancelFileCommand()
         {
-            CancelFileFiles();
+            CancelSendFiles();
         }
 
         public RelayCommand<object> DisplayChildrenDetailsCommand { get; set; }
@@ -1112,7 +1112,7 @@ namespace NorvaNor
             }
         }
 
-        public bool CanValidateValidateAllFilesCommand()
+        public bool CanValidateAllFilesCommand()
         {
             return HistoryItemModels.Any(h => h.IsItemChecked == true && (h.Status == GESCOMEnum.StatusDocument.WaitingValidation.ToString() || (h.Status == GESCOMEnum.StatusDocument.Error.ToString() && h.DocLinkVisibility == Visibility.Visible)));
         }
@@ -1933,7 +1933,7 @@ namespace NorvaNor
             }
         }
 
-        private void CancelFileFiles()
+        private void CancelSendFiles()
         {
             try
             {

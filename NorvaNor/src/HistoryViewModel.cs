@@ -706,11 +706,10 @@ namespace NorvaNor
                         // The handler is detached while the row changes, so HeaderChecked is not
                         // recomputed for each row in the middle of the loop. Rows with a null box
                         // are left as they are.
-                        INotifyPropertyChanged item = h;
-                        item.PropertyChanged -= HistoryItemModel_PropertyChanged;
+                        h.PropertyChanged -= HistoryItemModel_PropertyChanged;
                         if (h.IsItemChecked != null)
                             h.IsItemChecked = isChecked;
-                        item.PropertyChanged += HistoryItemModel_PropertyChanged;
+                        h.PropertyChanged += HistoryItemModel_PropertyChanged;
                     }
                 }
             }
@@ -772,14 +771,13 @@ namespace NorvaNor
                 {
                     if (h.ParentFileId == parentId)
                     {
-                        INotifyPropertyChanged item = h;
-                        item.PropertyChanged -= HistoryItemModel_PropertyChanged;
+                        h.PropertyChanged -= HistoryItemModel_PropertyChanged;
                         if (h.IsCheckBoxDocVisible && h.IsItemChecked != null)
                         {
 
                             h.IsItemChecked = true;
                         }
-                        item.PropertyChanged += HistoryItemModel_PropertyChanged;
+                        h.PropertyChanged += HistoryItemModel_PropertyChanged;
                     }
                 }
             }
@@ -806,13 +804,12 @@ namespace NorvaNor
                 {
                     if (h.ParentFileId == parentId)
                     {
-                        INotifyPropertyChanged item = h;
-                        item.PropertyChanged -= HistoryItemModel_PropertyChanged;
+                        h.PropertyChanged -= HistoryItemModel_PropertyChanged;
                         if (h.IsCheckBoxDocVisible && h.IsItemChecked != null)
                         {
                             h.IsItemChecked = false;
                         }
-                        item.PropertyChanged += HistoryItemModel_PropertyChanged;
+                        h.PropertyChanged += HistoryItemModel_PropertyChanged;
                     }
                 }
             }
@@ -1027,8 +1024,7 @@ namespace NorvaNor
             // true; against A, B and C, or against A alone, they give false. Duplicates and order
             // do not matter because Except works on sets. An unknown model leaves the zone list
             // empty, so only an index with no pairs passes.
-            var res = (currentIndex.Except(availableVariable).Count() <= 0 && !(availableVariable.Except(currentIndex).Count() > 0));
-            return res;
+            return currentIndex.Except(availableVariable).Count() <= 0 && !(availableVariable.Except(currentIndex).Count() > 0);
         }
 
 
@@ -1191,7 +1187,7 @@ namespace NorvaNor
                                      into y
                                      select new HistoryItemsByFileId { FileId = y.Key.FileId, Title = y.Key.Title, NbPages = y.Key.NumberOfPages, Model = y.Key.Model, HistoryItems = y.ToList() };
                     histItemsChild = result.ToList();
-                    bool historyItemCanAlreadyExist = false; ;
+                    bool historyItemCanAlreadyExist = false;
                     var historyItem = pageHistItems.Where(h => h.FileId == idParent).FirstOrDefault();
                     // A parent that is not among this page's rows is loaded separately, only to
                     // build its children. It is not added itself, so the page shows its children
@@ -1226,8 +1222,7 @@ namespace NorvaNor
                 {
                     var listChild = new List<HistoryItemsByFileId> { histItemByFileId };
 
-                    HistoryItem hi = null;
-                    var histItemsByParentId = new HistoryItemsByParentId(hi, listChild);
+                    var histItemsByParentId = new HistoryItemsByParentId(null, listChild);
 
                     var historyItemModel = new HistoryItemModel(histItemsByParentId);
                     HistoryItemModels.Add(historyItemModel);
@@ -1562,7 +1557,6 @@ namespace NorvaNor
         {
             try
             {
-                var history = sender as HistoryItemModel;
                 if (e.PropertyName == "IsItemChecked")
                 {
                     if (HistoryItemModels.Any(i => i.IsCheckBoxDocVisible && i.IsItemChecked == false))

@@ -1699,7 +1699,7 @@ namespace NorvaNor
         {
             try
             {
-                double percentProgress = ((double)nbRestant / (double)_numberFilesToSend);
+                double percentProgress = (double)nbRestant / _numberFilesToSend;
 
                 var result = 100 - (int)(percentProgress * 100);
 

@@ -1,4 +1,3 @@
-using NorvaNor;
 using OPI;
 using System.ComponentModel;
 using System.Linq;

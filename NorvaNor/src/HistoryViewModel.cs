@@ -275,7 +275,7 @@ namespace NorvaNor
                 FillModels();
                 // Must come after FillStatus and the other Fill calls, which supply the first
                 // entries chosen here.
-                IntitialzeFiltre();
+                InitializeFilters();
 
                 if (BackgroundWorkerFileHistoryItems != null)
                 {
@@ -575,10 +575,10 @@ namespace NorvaNor
             {
                 // Filter is built from the reset selections and is what paging reapplies. This
                 // load itself passes no filter.
-                IntitialzeFiltre();
+                InitializeFilters();
                 Filter = GetFilterObject();
                 ResetHistoryItemModelsOrder();
-                IntitialzeFiltre();
+                InitializeFilters();
                 FillDataGridHistory(CurrentParentFileId, null);
             }
             catch (Exception ex)
@@ -1133,7 +1133,7 @@ namespace NorvaNor
 
         #endregion
 
-        private void IntitialzeFiltre()
+        private void InitializeFilters()
         {
             // Each list's first entry, the "all" item, becomes the selection. StatusList and the
             // other lists must be filled first; a null StatusList makes this throw.

@@ -238,11 +238,11 @@ namespace NorvaNor
         /// Wires the commands, loads the rows and filter lists, and subscribes to "RefreshHistory"
         /// notifications. A failure is only logged, leaving the view model partly built.
         /// </summary>
-        public HistoryViewModel(UserControl UctHistory)
+        public HistoryViewModel(UserControl uctHistory)
         {
             try
             {
-                _uctHistory = UctHistory;
+                _uctHistory = uctHistory;
 
                 FileCommand = new RelayCommand(DoFileCommand, CanFileCommand);
                 DeleteCommand = new RelayCommand(DoDeleteCommand, CanDeleteCommand);
@@ -263,7 +263,7 @@ namespace NorvaNor
                 CancelFileCommand = new RelayCommand(DoCancelFileCommand);
                 DisplayChildrenDetailsCommand = new RelayCommand<object>(DoDisplayChildrenDetailsCommand);
                 ButtonReturnCommand = new RelayCommand(DoButtonReturnCommand);
-                ValidateAllFilesCommand = new RelayCommand(DoValidateAllFilesCommand, CanValidateValidateAllFilesCommand);
+                ValidateAllFilesCommand = new RelayCommand(DoValidateAllFilesCommand, CanValidateAllFilesCommand);
                 if (ValidationIndexesViewModel == null) ValidationIndexesViewModel = new ValidationIndexesViewModel();
 
                 // Loads the top-level list with no filter, since CurrentParentFileId is still
@@ -275,7 +275,7 @@ namespace NorvaNor
                 FillModels();
                 // Must come after FillStatus and the other Fill calls, which supply the first
                 // entries chosen here.
-                IntitialzeFiltre();
+                InitializeFilters();
 
                 if (BackgroundWorkerFileHistoryItems != null)
                 {
@@ -346,8 +346,8 @@ namespace NorvaNor
                 var listFilesToBeSent = _historyItemModels.Where(i => i.IsItemChecked == true && !i.IsParentItem);
                 // The MessageQueue object only holds the path of the local private queue; Exists
                 // checks for it without opening it.
-                var eventLog = new MessageQueue(".\\Private$\\OBErpManagerQueue");
-                if (MessageQueue.Exists(eventLog.Path))
+                var erpManagerQueue = new MessageQueue(".\\Private$\\OBErpManagerQueue");
+                if (MessageQueue.Exists(erpManagerQueue.Path))
                 {
                     if (GESCOMUtility.GetWatcherStatus() == ServiceControllerStatus.Running)
                     {
@@ -419,7 +419,7 @@ namespace NorvaNor
 
         public void DoCancelFileCommand()
         {
-            CancelFileFiles();
+            CancelSendFiles();
         }
 
         public RelayCommand<object> DisplayChildrenDetailsCommand { get; set; }
@@ -575,10 +575,10 @@ namespace NorvaNor
             {
                 // Filter is built from the reset selections and is what paging reapplies. This
                 // load itself passes no filter.
-                IntitialzeFiltre();
+                InitializeFilters();
                 Filter = GetFilterObject();
                 ResetHistoryItemModelsOrder();
-                IntitialzeFiltre();
+                InitializeFilters();
                 FillDataGridHistory(CurrentParentFileId, null);
             }
             catch (Exception ex)
@@ -697,7 +697,7 @@ namespace NorvaNor
             try
             {
                 // The parameter must be a bool; anything else throws and is only logged.
-                var IsItemChecked = (bool)parameter;
+                var isChecked = (bool)parameter;
 
                 foreach (var h in HistoryItemModels)
                 {
@@ -706,11 +706,10 @@ namespace NorvaNor
                         // The handler is detached while the row changes, so HeaderChecked is not
                         // recomputed for each row in the middle of the loop. Rows with a null box
                         // are left as they are.
-                        INotifyPropertyChanged item = h;
-                        item.PropertyChanged -= HistoryItemModel_PropertyChanged;
+                        h.PropertyChanged -= HistoryItemModel_PropertyChanged;
                         if (h.IsItemChecked != null)
-                            h.IsItemChecked = IsItemChecked;
-                        item.PropertyChanged += HistoryItemModel_PropertyChanged;
+                            h.IsItemChecked = isChecked;
+                        h.PropertyChanged += HistoryItemModel_PropertyChanged;
                     }
                 }
             }
@@ -772,14 +771,13 @@ namespace NorvaNor
                 {
                     if (h.ParentFileId == parentId)
                     {
-                        INotifyPropertyChanged item = h;
-                        item.PropertyChanged -= HistoryItemModel_PropertyChanged;
+                        h.PropertyChanged -= HistoryItemModel_PropertyChanged;
                         if (h.IsCheckBoxDocVisible && h.IsItemChecked != null)
                         {
 
                             h.IsItemChecked = true;
                         }
-                        item.PropertyChanged += HistoryItemModel_PropertyChanged;
+                        h.PropertyChanged += HistoryItemModel_PropertyChanged;
                     }
                 }
             }
@@ -806,13 +804,12 @@ namespace NorvaNor
                 {
                     if (h.ParentFileId == parentId)
                     {
-                        INotifyPropertyChanged item = h;
-                        item.PropertyChanged -= HistoryItemModel_PropertyChanged;
+                        h.PropertyChanged -= HistoryItemModel_PropertyChanged;
                         if (h.IsCheckBoxDocVisible && h.IsItemChecked != null)
                         {
                             h.IsItemChecked = false;
                         }
-                        item.PropertyChanged += HistoryItemModel_PropertyChanged;
+                        h.PropertyChanged += HistoryItemModel_PropertyChanged;
                     }
                 }
             }
@@ -1027,8 +1024,7 @@ namespace NorvaNor
             // true; against A, B and C, or against A alone, they give false. Duplicates and order
             // do not matter because Except works on sets. An unknown model leaves the zone list
             // empty, so only an index with no pairs passes.
-            var res = (currentIndex.Except(availableVariable).Count() <= 0 && !(availableVariable.Except(currentIndex).Count() > 0));
-            return res;
+            return currentIndex.Except(availableVariable).Count() <= 0 && !(availableVariable.Except(currentIndex).Count() > 0);
         }
 
 
@@ -1112,7 +1108,7 @@ namespace NorvaNor
             }
         }
 
-        public bool CanValidateValidateAllFilesCommand()
+        public bool CanValidateAllFilesCommand()
         {
             return HistoryItemModels.Any(h => h.IsItemChecked == true && (h.Status == GESCOMEnum.StatusDocument.WaitingValidation.ToString() || (h.Status == GESCOMEnum.StatusDocument.Error.ToString() && h.DocLinkVisibility == Visibility.Visible)));
         }
@@ -1137,7 +1133,7 @@ namespace NorvaNor
 
         #endregion
 
-        private void IntitialzeFiltre()
+        private void InitializeFilters()
         {
             // Each list's first entry, the "all" item, becomes the selection. StatusList and the
             // other lists must be filled first; a null StatusList makes this throw.
@@ -1157,42 +1153,42 @@ namespace NorvaNor
         /// Rebuilds the displayed page in this order: page count, page clamp, rows, grouping,
         /// in-memory sort, then status counters.
         /// </summary>
-        public void FillDataGridHistory(string ParentFileId = null, FilterObject filter = null)
+        public void FillDataGridHistory(string parentFileId = null, FilterObject filter = null)
         {
             try
             {
                 HistoryItemModels.Clear();
-                TotalNbPages = DBHelperHistory.GetNumberOfPages(NbItemsPerPage, ParentFileId, filter);
+                TotalNbPages = DBHelperHistory.GetNumberOfPages(NbItemsPerPage, parentFileId, filter);
                 // When rows disappear and the total drops below the selected page, for example
                 // from 5 to 4 while on page 5, page 4 is shown instead. With no pages at all, the
                 // selected page is left unchanged.
                 if (Int32.Parse(TotalNbPages) > 0 && Int32.Parse(TotalNbPages) < Int32.Parse(NumSelectedPage))
                     NumSelectedPage = TotalNbPages;
-                var requestList = DBHelperHistory.GetHistoryItemsRequest(ParentFileId, NumSelectedPage, NbItemsPerPage, CurrentSortColumn, AscendingSort, filter);
-                var histItemsOld = DBHelperHistory.GetHistoryItems(requestList);
+                var requestList = DBHelperHistory.GetHistoryItemsRequest(parentFileId, NumSelectedPage, NbItemsPerPage, CurrentSortColumn, AscendingSort, filter);
+                var pageHistItems = DBHelperHistory.GetHistoryItems(requestList);
                 List<HistoryItemsByFileId> histItemsChild;
 
                 //Gestion des items filles
-                var uniqueParentIds = histItemsOld.Where(h => !string.IsNullOrEmpty(h.ParentFileId)).Select(h => h.ParentFileId).Distinct().ToList();
+                var uniqueParentIds = pageHistItems.Where(h => !string.IsNullOrEmpty(h.ParentFileId)).Select(h => h.ParentFileId).Distinct().ToList();
                 // Parents come from two sources: the ParentFileId of child rows, and rows flagged
                 // as split, which are parents themselves. Distinct then removes a parent found
                 // both ways.
-                uniqueParentIds.AddRange(histItemsOld.Where(h => h.IsFileSplitted).Select(h => h.FileId).ToList());
+                uniqueParentIds.AddRange(pageHistItems.Where(h => h.IsFileSplitted).Select(h => h.FileId).ToList());
                 uniqueParentIds = uniqueParentIds.Distinct().ToList();
 
                 foreach (var idParent in uniqueParentIds)
                 {
-                    var histItemGen = histItemsOld.Where(hist => hist.ParentFileId == idParent).ToList();
+                    var histItemsOfParent = pageHistItems.Where(hist => hist.ParentFileId == idParent).ToList();
 
                     // Several history rows can belong to one file. They are grouped into one entry
                     // per file id, title, page count and model.
-                    var result = from fId in histItemGen
-                                 group fId by new { fId.FileId, fId.Title, fId.NumberOfPages, fId.Model }
+                    var result = from hist in histItemsOfParent
+                                 group hist by new { hist.FileId, hist.Title, hist.NumberOfPages, hist.Model }
                                      into y
                                      select new HistoryItemsByFileId { FileId = y.Key.FileId, Title = y.Key.Title, NbPages = y.Key.NumberOfPages, Model = y.Key.Model, HistoryItems = y.ToList() };
                     histItemsChild = result.ToList();
-                    bool historyItemCanAlreadyExist = false; ;
-                    var historyItem = histItemsOld.Where(h => h.FileId == idParent).FirstOrDefault();
+                    bool historyItemCanAlreadyExist = false;
+                    var historyItem = pageHistItems.Where(h => h.FileId == idParent).FirstOrDefault();
                     // A parent that is not among this page's rows is loaded separately, only to
                     // build its children. It is not added itself, so the page shows its children
                     // alone.
@@ -1215,9 +1211,9 @@ namespace NorvaNor
                 }
                 // The remaining rows have no parent and are not parents themselves. Each file
                 // becomes its own entry with no parent item.
-                var histItems = histItemsOld.Where(h => string.IsNullOrEmpty(h.ParentFileId) && !uniqueParentIds.Contains(h.FileId)).Distinct().ToList();
-                var result2 = from fId in histItems
-                              group fId by new { fId.FileId, fId.Title, fId.NumberOfPages, fId.Model }
+                var histItems = pageHistItems.Where(h => string.IsNullOrEmpty(h.ParentFileId) && !uniqueParentIds.Contains(h.FileId)).Distinct().ToList();
+                var result2 = from hist in histItems
+                              group hist by new { hist.FileId, hist.Title, hist.NumberOfPages, hist.Model }
                                   into y
                                   select new HistoryItemsByFileId { FileId = y.Key.FileId, Title = y.Key.Title, NbPages = y.Key.NumberOfPages, Model = y.Key.Model, HistoryItems = y.ToList() };
                 histItemsChild = result2.ToList();
@@ -1226,8 +1222,7 @@ namespace NorvaNor
                 {
                     var listChild = new List<HistoryItemsByFileId> { histItemByFileId };
 
-                    HistoryItem hi = null;
-                    var histItemsByParentId = new HistoryItemsByParentId(hi, listChild);
+                    var histItemsByParentId = new HistoryItemsByParentId(null, listChild);
 
                     var historyItemModel = new HistoryItemModel(histItemsByParentId);
                     HistoryItemModels.Add(historyItemModel);
@@ -1268,13 +1263,13 @@ namespace NorvaNor
         {
             try
             {
-                var invStatus = new List<HistoryItemModel>();
+                var sortedItems = new List<HistoryItemModel>();
                 if (string.IsNullOrEmpty(CurrentSortColumn))
                 {
                     // Default order when no column is chosen: In_Progress rows first, then by end
                     // of processing, newest first. A row without an end date is ranked as if it
                     // ended now, which puts it ahead of every dated row in its group.
-                    invStatus = HistoryItemModels
+                    sortedItems = HistoryItemModels
                         .OrderByDescending(h => h.Status == GESCOMEnum.StatusDocument.InProgress.ToString() ? 1 : 0)
                             .ThenByDescending(h => string.IsNullOrEmpty(h.DateEndProcess.ToString()) ? DateTime.Now : h.DateEndProcess).ToList();
                 }
@@ -1287,23 +1282,23 @@ namespace NorvaNor
                         switch (CurrentSortColumn)
                         {
                             case "Title":
-                                invStatus = HistoryItemModels.OrderBy(h => h.DocName).ToList();
+                                sortedItems = HistoryItemModels.OrderBy(h => h.DocName).ToList();
                                 break;
 
                             case "EndProcessing":
-                                invStatus = HistoryItemModels.OrderBy(h => h.DateEndProcess).ToList();
+                                sortedItems = HistoryItemModels.OrderBy(h => h.DateEndProcess).ToList();
                                 break;
 
                             case "NumberOfPages":
-                                invStatus = HistoryItemModels.OrderBy(h => h.DocNbPages).ToList();
+                                sortedItems = HistoryItemModels.OrderBy(h => h.DocNbPages).ToList();
                                 break;
 
                             case "Status":
-                                invStatus = HistoryItemModels.OrderBy(h => h.Status).ToList();
+                                sortedItems = HistoryItemModels.OrderBy(h => h.Status).ToList();
                                 break;
 
                             case "Model":
-                                invStatus = HistoryItemModels.OrderBy(h => h.ModelName).ToList();
+                                sortedItems = HistoryItemModels.OrderBy(h => h.ModelName).ToList();
                                 break;
                         }
                     }
@@ -1312,23 +1307,23 @@ namespace NorvaNor
                         switch (CurrentSortColumn)
                         {
                             case "Title":
-                                invStatus = HistoryItemModels.OrderByDescending(h => h.DocName).ToList();
+                                sortedItems = HistoryItemModels.OrderByDescending(h => h.DocName).ToList();
                                 break;
 
                             case "EndProcessing":
-                                invStatus = HistoryItemModels.OrderByDescending(h => h.DateEndProcess).ToList();
+                                sortedItems = HistoryItemModels.OrderByDescending(h => h.DateEndProcess).ToList();
                                 break;
 
                             case "NumberOfPages":
-                                invStatus = HistoryItemModels.OrderByDescending(h => h.DocNbPages).ToList();
+                                sortedItems = HistoryItemModels.OrderByDescending(h => h.DocNbPages).ToList();
                                 break;
 
                             case "Status":
-                                invStatus = HistoryItemModels.OrderByDescending(h => h.Status).ToList();
+                                sortedItems = HistoryItemModels.OrderByDescending(h => h.Status).ToList();
                                 break;
 
                             case "Model":
-                                invStatus = HistoryItemModels.OrderByDescending(h => h.ModelName).ToList();
+                                sortedItems = HistoryItemModels.OrderByDescending(h => h.ModelName).ToList();
                                 break;
                         }
                     }
@@ -1336,7 +1331,7 @@ namespace NorvaNor
                 // The collection is cleared and refilled rather than replaced, so bindings to
                 // HistoryItemModels keep the same instance.
                 HistoryItemModels.Clear();
-                foreach (var st in invStatus)
+                foreach (var st in sortedItems)
                 {
                     HistoryItemModels.Add(st);
                 }
@@ -1562,7 +1557,6 @@ namespace NorvaNor
         {
             try
             {
-                var history = sender as HistoryItemModel;
                 if (e.PropertyName == "IsItemChecked")
                 {
                     if (HistoryItemModels.Any(i => i.IsCheckBoxDocVisible && i.IsItemChecked == false))
@@ -1705,7 +1699,7 @@ namespace NorvaNor
         {
             try
             {
-                double percentProgress = ((double)nbRestant / (double)_numberFilesToSend);
+                double percentProgress = (double)nbRestant / _numberFilesToSend;
 
                 var result = 100 - (int)(percentProgress * 100);
 
@@ -1874,18 +1868,18 @@ namespace NorvaNor
             }
         }
 
-        private void DeleteOutputsForItem(HistoryItemModel i, string parentFileId, ref bool updateParentStatus, ref List<string> listUndeletedFiles)
+        private void DeleteOutputsForItem(HistoryItemModel item, string parentFileId, ref bool updateParentStatus, ref List<string> listUndeletedFiles)
         {
             var isDelete = false;
 
-            var listOutputsAnnulees = i.ItemOutputs.Where(o => o.OutputStatus == GESCOMEnum.StatusDocument.Cancelled.ToString()).ToList();
-            var listOutputsEnAttentes = i.ItemOutputs.Where(o => o.OutputStatus == GESCOMEnum.StatusDocument.Error.ToString()).ToList();
+            var listOutputsAnnulees = item.ItemOutputs.Where(o => o.OutputStatus == GESCOMEnum.StatusDocument.Cancelled.ToString()).ToList();
+            var listOutputsEnErreur = item.ItemOutputs.Where(o => o.OutputStatus == GESCOMEnum.StatusDocument.Error.ToString()).ToList();
 
             // An item with no outputs at all also takes this branch, because zero equals zero.
-            if (i.ItemOutputs.Count == listOutputsAnnulees.Count)
+            if (item.ItemOutputs.Count == listOutputsAnnulees.Count)
             {
                 //si il ne reste plus d'outputs ok, sinon on met à jour Status
-                if (!DBHelperHistory.DeleteHistoryItems(i.FileId, GESCOMEnum.StatusDocument.Cancelled.ToString(), parentFileId))
+                if (!DBHelperHistory.DeleteHistoryItems(item.FileId, GESCOMEnum.StatusDocument.Cancelled.ToString(), parentFileId))
                 {
                     // One failed delete in the group stops UpdateHistoryItemParentStatus from
                     // running for that parent.
@@ -1898,7 +1892,7 @@ namespace NorvaNor
             }
             else
             {
-                if (!DBHelperHistory.DeleteHistoryItems(i.FileId, i.Status, parentFileId))
+                if (!DBHelperHistory.DeleteHistoryItems(item.FileId, item.Status, parentFileId))
                 {
                     updateParentStatus = false;
                 }
@@ -1908,7 +1902,7 @@ namespace NorvaNor
                     // only Cancelled and Error. Cancelled plus Error (1 + 1 = 2 of 2) keeps the
                     // file. Cancelled plus Success (1 + 0 of 2) removes it. No Cancelled output at
                     // all also removes it.
-                    isDelete = listOutputsAnnulees.Count <= 0 || (listOutputsAnnulees.Count + listOutputsEnAttentes.Count != i.ItemOutputs.Count);
+                    isDelete = listOutputsAnnulees.Count <= 0 || (listOutputsAnnulees.Count + listOutputsEnErreur.Count != item.ItemOutputs.Count);
                 }
             }
 
@@ -1916,8 +1910,8 @@ namespace NorvaNor
             {
                 // Only a failed file removal is reported back. The history rows have already been
                 // deleted by then.
-                if (!GESCOMUtility.DeleteFile(Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.CANCEL_FOLDER, i.DocName)))
-                    listUndeletedFiles.Add(i.DocName);
+                if (!GESCOMUtility.DeleteFile(Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.CANCEL_FOLDER, item.DocName)))
+                    listUndeletedFiles.Add(item.DocName);
             }
         }
 
@@ -1933,7 +1927,7 @@ namespace NorvaNor
             }
         }
 
-        private void CancelFileFiles()
+        private void CancelSendFiles()
         {
             try
             {

@@ -36,7 +36,7 @@ namespace GESCOMValidation.ViewModels
         private ValidationWindow _window;
         private string _firstText;
         private string _secondText;
-        private string _thirddText;
+        private string _thirdText;
         private string _fileName;
         private int _fileNbrPages;
         private bool _showDocumentPageNumber;
@@ -171,11 +171,11 @@ namespace GESCOMValidation.ViewModels
         {
             get
             {
-                return _thirddText;
+                return _thirdText;
             }
             set
             {
-                _thirddText = value;
+                _thirdText = value;
                 OnPropertyChanged("ThirdText");
             }
         }

@@ -830,7 +830,7 @@ namespace GESCOMValidation.ViewModels
             DoDisplayWork(numPage);
         }
 
-        private void DoDisplayWork(int numPgae)
+        private void DoDisplayWork(int numPage)
         {
 
             // The work is queued at Background priority, so the loading overlay set just before
@@ -840,17 +840,17 @@ namespace GESCOMValidation.ViewModels
                 try
                 {
                     _canvas.Children.Clear();
-                    bool pdfDisplayed = await DisplayPdf(numPgae);
+                    bool pdfDisplayed = await DisplayPdf(numPage);
                     if (pdfDisplayed)
                     {
                         java.io.File f = new java.io.File(FilePath);
                         using (PDDocument pdfDocument = PDDocument.load(f))
                         {
-                            // PDFBox pages are zero-based, while numPgae starts at 1. DrawZone
+                            // PDFBox pages are zero-based, while numPage starts at 1. DrawZone
                             // reads the art box from pdpage, so pdpage must be set before any zone
                             // is drawn.
-                            pdpage = pdfDocument.getPage(numPgae - 1);
-                            foreach (var index in Indexes.Where(z => z.Category == DMSCategory.SIMPLE && z.Page == numPgae))
+                            pdpage = pdfDocument.getPage(numPage - 1);
+                            foreach (var index in Indexes.Where(z => z.Category == DMSCategory.SIMPLE && z.Page == numPage))
                             {
                                 // Rows without stored coordinates take the coordinates of the
                                 // model zone, joined with "|".
@@ -880,7 +880,7 @@ namespace GESCOMValidation.ViewModels
                             }
                             // Re-enables the view button of the first row whose page is not the
                             // one shown.
-                            IndexValidationModel indexToUpdate = Indexes.Where(idx => idx.Page != numPgae && !idx.IsEnabledButtonView).FirstOrDefault();
+                            IndexValidationModel indexToUpdate = Indexes.Where(idx => idx.Page != numPage && !idx.IsEnabledButtonView).FirstOrDefault();
                             if (indexToUpdate != null)
                                 indexToUpdate.IsEnabledButtonView = true;
                         }

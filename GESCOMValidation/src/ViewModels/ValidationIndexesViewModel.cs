@@ -775,24 +775,24 @@ namespace GESCOMValidation.ViewModels
         /// Coordinates are "left|top|width|height", with any quotes removed. Returns null when the
         /// string is empty or cannot be parsed.
         /// </summary>
-        private Rectangle DrawZone(string Coordinates, SolidColorBrush color)
+        private Rectangle DrawZone(string coordinates, SolidColorBrush color)
         {
             try
             {
-                if (String.IsNullOrEmpty(Coordinates))
+                if (String.IsNullOrEmpty(coordinates))
                     return null;
-                Coordinates = Coordinates.Replace("\"", String.Empty);
-                string[] _Coordinates = Coordinates.Split(new char[] { '|' });
-                double Left = double.Parse(_Coordinates[0]);
-                double Top = double.Parse(_Coordinates[1]);
-                double Width = double.Parse(_Coordinates[2]);
-                double Height = double.Parse(_Coordinates[3]);
+                coordinates = coordinates.Replace("\"", String.Empty);
+                string[] coordinateParts = coordinates.Split(new char[] { '|' });
+                double left = double.Parse(coordinateParts[0]);
+                double top = double.Parse(coordinateParts[1]);
+                double width = double.Parse(coordinateParts[2]);
+                double height = double.Parse(coordinateParts[3]);
                 Rectangle rectangle = new Rectangle
                 {
                     HorizontalAlignment = HorizontalAlignment.Stretch,
                     VerticalAlignment = VerticalAlignment.Stretch,
-                    Height = Height,
-                    Width = Width,
+                    Height = height,
+                    Width = width,
                     Fill = color
                 };
 
@@ -805,10 +805,10 @@ namespace GESCOMValidation.ViewModels
                 if (pdRect.getWidth() >= 590 && pdRect.getWidth() < 600)
                     _fact = pdRect.getWidth() / this.Width;
 
-                Canvas.SetLeft(rectangle, Left * _fact);
-                Canvas.SetTop(rectangle, Top * _fact);
-                Canvas.SetRight(rectangle, Left + Width * _fact);
-                Canvas.SetBottom(rectangle, Top + Height * _fact);
+                Canvas.SetLeft(rectangle, left * _fact);
+                Canvas.SetTop(rectangle, top * _fact);
+                Canvas.SetRight(rectangle, left + width * _fact);
+                Canvas.SetBottom(rectangle, top + height * _fact);
                 return rectangle;
             }
             catch (Exception ex)
@@ -862,9 +862,9 @@ namespace GESCOMValidation.ViewModels
                                 // A multi-valued row has one coordinate set per value, and each
                                 // set gets its own rectangle.
                                 List<string> listZoneCoordinates = index.ZoneValueCoordinates.Split(new string[] { GESCOMConst.IdentiferMultiValuesSeparator }, StringSplitOptions.RemoveEmptyEntries).ToList();
-                                foreach (string ZoneValueCoordinates in listZoneCoordinates)
+                                foreach (string zoneValueCoordinates in listZoneCoordinates)
                                 {
-                                    Rectangle rectangle = DrawZone(ZoneValueCoordinates, DesignColor.IndexColor);
+                                    Rectangle rectangle = DrawZone(zoneValueCoordinates, DesignColor.IndexColor);
                                     if (rectangle == null)
                                         LogFileManager.Info("rectangle null", GetType(), null);
                                     else

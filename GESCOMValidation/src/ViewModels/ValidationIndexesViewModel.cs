@@ -687,11 +687,11 @@ namespace GESCOMValidation.ViewModels
                         string valueIndex = indexValues[1];
                         string metadataIndex = indexValues[2];
                         string dmsTypeIndex = indexValues[3];
-                        string idSearchZone = indexValues[4];
-                        string idSearchZoneCoordinates = string.Empty;
+                        string idTypeDocument = indexValues[4];
+                        string keyWordSearchZoneCoordinates = string.Empty;
                         string regexSearchZoneCoordinates = string.Empty;
                         int pageDocumentIndex = 1;
-                        string zoneValueIndex = string.Empty;
+                        string zoneValueCoordinates = string.Empty;
                         string keyWordCoordinates = string.Empty;
                         // The page and coordinate parts are optional. Without them, the row stays
                         // on page 1 with no coordinates, and DoDisplayWork falls back to the model
@@ -699,7 +699,7 @@ namespace GESCOMValidation.ViewModels
                         if (indexValues.Length > 7)
                         {
                             int.TryParse(indexValues[5], out pageDocumentIndex);
-                            zoneValueIndex = indexValues[6];
+                            zoneValueCoordinates = indexValues[6];
                             keyWordCoordinates = indexValues[7];
                         }
                         if (indexValues.Length > 8)
@@ -726,7 +726,7 @@ namespace GESCOMValidation.ViewModels
                             // skipped when they hold the empty-coordinates marker.
                             if (modelZoneIndex != null && !string.IsNullOrEmpty(modelZoneIndex.KeyWordSearchZoneCoordinates) && modelZoneIndex.KeyWordSearchZoneCoordinates != GESCOMConst.EmptyZoneCoordinates)
                             {
-                                idSearchZoneCoordinates = modelZoneIndex.KeyWordSearchZoneCoordinates;
+                                keyWordSearchZoneCoordinates = modelZoneIndex.KeyWordSearchZoneCoordinates;
                             }
                             dmsCategory = _model.Zones.FirstOrDefault(x => x.Value == nameIndex)?.ERPCategory ?? dmsCategory;
                             zoneIsMultiple = _model.Zones.FirstOrDefault(x => x.Value == nameIndex)?.IsMultiple ?? false;
@@ -744,9 +744,9 @@ namespace GESCOMValidation.ViewModels
                             DecimalSeparator = zoneDecimalSymbol,
                             DecimalThousandSeparator = zoneDigitGroupingSymbol,
                             Page = pageDocumentIndex,
-                            ZoneValueCoordinates = zoneValueIndex,
+                            ZoneValueCoordinates = zoneValueCoordinates,
                             KeyWordCoordinates = keyWordCoordinates,
-                            KeyWordSearchZoneCoordinates = idSearchZoneCoordinates,
+                            KeyWordSearchZoneCoordinates = keyWordSearchZoneCoordinates,
                             RegexSearchZoneCoordinates = regexSearchZoneCoordinates,
                             IsMultiple = zoneIsMultiple,
                             IsControl = zoneIsControl

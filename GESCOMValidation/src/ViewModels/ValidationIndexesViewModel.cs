@@ -506,7 +506,7 @@ namespace GESCOMValidation.ViewModels
                     historyItems.RemoveAll(h => h.Status == GESCOMEnum.StatusDocument.Cancelled.ToString());
                 }
 
-                bool memoriseFilePath = false;
+                bool documentMoved = false;
                 foreach (HistoryItem historyItem in historyItems)
                 {
                     // A record needs at least ten fields, that is, at least one index field. A
@@ -546,10 +546,10 @@ namespace GESCOMValidation.ViewModels
 
                         // Every record refers to the same file, so the PDF is moved only for the
                         // first record that is rewritten.
-                        if (!memoriseFilePath)
+                        if (!documentMoved)
                         {
                             MoveValidationDocument(oldFullPath);
-                            memoriseFilePath = true;
+                            documentMoved = true;
                         }
                     }
                 }

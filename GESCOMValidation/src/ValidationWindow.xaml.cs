@@ -34,11 +34,11 @@ namespace GESCOMValidation
 
             // FileIndex is split on the three characters quote, space, quote. More than nine parts
             // are needed, or the window keeps no title and no data context.
-            string[] delimitedIndexes = { "\" \"" };
-            List<string> nameIndexes = historyItems[0].FileIndex.Split(delimitedIndexes, StringSplitOptions.None).ToList();
+            string[] tabSeparator = { "\" \"" };
+            List<string> indexStringList = historyItems[0].FileIndex.Split(tabSeparator, StringSplitOptions.None).ToList();
 
 
-            if (nameIndexes != null && nameIndexes.Count() > 9)
+            if (indexStringList != null && indexStringList.Count() > 9)
             {
                 this.Title = I18n._("GESCOMValidation.WindowValidation.Title");
                 // Invoke waits until this runs at SystemIdle, so queued work of higher priority is

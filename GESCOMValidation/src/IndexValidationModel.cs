@@ -314,8 +314,7 @@ namespace GESCOMValidation
 
                                     // Any parse failure becomes the decimal error, including
                                     // malformed text and numbers beyond decimal's range.
-                                    var dec = Convert.ToDecimal(v, ci);
-                                    dec.ToString();
+                                    Convert.ToDecimal(v, ci);
                                 }
                                 catch (Exception)
                                 {

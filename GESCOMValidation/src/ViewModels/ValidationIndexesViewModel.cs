@@ -511,7 +511,7 @@ namespace GESCOMValidation.ViewModels
                 {
                     // A record needs at least ten fields, that is, at least one index field. A
                     // shorter record is left unchanged.
-                    string[] indexString = historyItem.FileIndex.Split(tabSeparator, StringSplitOptions.None).ToArray();
+                    string[] indexString = historyItem.FileIndex.Split(tabSeparator, StringSplitOptions.None);
                     if (indexString != null && indexString.Count() > 9)
                     {
                         // The current path is captured before field 7 is rewritten, so that the

@@ -249,18 +249,18 @@ namespace GESCOMWatcherValidation
                     InitData();
                     // The text after the last '#' in the file name is the file id used to look up
                     // history; with no '#' the whole name is taken.
-                    var tab = file.Remove(0, file.LastIndexOf("#") + 1);//"filefileIdlogId",
+                    var fileId = file.Remove(0, file.LastIndexOf("#") + 1);
                     // The "#id" suffix is removed so the moved file carries the plain name that
                     // the history records point to.
-                    var newPath = fileValidated.Replace("#" + tab, "");
+                    var newPath = fileValidated.Replace("#" + fileId, "");
                     if (!Directory.Exists(ValidationTempFullPath)) Directory.CreateDirectory(ValidationTempFullPath);
                     GESCOMUtility.MoveFile(fileValidated, newPath.Replace(validationFullPath, ValidationTempFullPath));
 
                     LogFileManager.Error("AddExistingFiles  MoveFile(" + fileValidated + "," + newPath + ".Replace(" + validationFullPath + "," + ValidationTempFullPath + ")", typeof(Program));
 
-                    if (!string.IsNullOrEmpty(tab))
+                    if (!string.IsNullOrEmpty(fileId))
                     {
-                        var historyItems = PeldaRa.DBHelperHistory.GetHistoryItemWithDataByFileId(tab);
+                        var historyItems = PeldaRa.DBHelperHistory.GetHistoryItemWithDataByFileId(fileId);
                         // If only some items are still pending validation, those pending items are
                         // dropped and the rest are processed; if all are pending, all are kept.
                         if (!historyItems.All(h => h.Status == GESCOMEnum.StatusDocument.WaitingValidation.ToString()))

@@ -171,9 +171,9 @@ namespace GESCOMWatcherValidation
                     {
                         // Only one instance of the notification app is launched; nothing starts
                         // while one is already running.
-                        Process[] runing = System.Diagnostics.Process.GetProcessesByName(GESCOMConst.GescomNotificationProcessName);
-                        LogFileManager.Info("Launched GESCOMNotification = " + runing.Count(), typeof(GescomWatcherValidationService));
-                        if (runing.Length == 0)
+                        Process[] running = System.Diagnostics.Process.GetProcessesByName(GESCOMConst.GescomNotificationProcessName);
+                        LogFileManager.Info("Launched GESCOMNotification = " + running.Count(), typeof(GescomWatcherValidationService));
+                        if (running.Length == 0)
                         {
                             string process = GESCOMConst.BIN_FOLDER + GESCOMConst.GESCOMNotificationExe_NAME;
                             ApplicationLoader.PROCESS_INFORMATION procInfo;

@@ -32,9 +32,9 @@ namespace GESCOMWatcherValidation
         /// change to that folder needs a restart. They are joined as the file system writes full
         /// names (Path.Combine), so that they match the scanned files' FullName on any platform.
         /// </summary>
-        private string ValidationTempFullPath = Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.ValidationTemp);
+        private string validationTempFullPath = Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.ValidationTemp);
         private string validationFullPath = Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.VALIDATION_FOLDER);
-        private string CANCELFullPath = Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.CANCEL_FOLDER);
+        private string cancelFullPath = Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.CANCEL_FOLDER);
         private System.Timers.Timer _timer = null;
 
         /// <summary>
@@ -253,10 +253,10 @@ namespace GESCOMWatcherValidation
                     // The "#id" suffix is removed so the moved file carries the plain name that
                     // the history records point to.
                     var newPath = fileValidated.Replace("#" + fileId, "");
-                    if (!Directory.Exists(ValidationTempFullPath)) Directory.CreateDirectory(ValidationTempFullPath);
-                    GESCOMUtility.MoveFile(fileValidated, newPath.Replace(validationFullPath, ValidationTempFullPath));
+                    if (!Directory.Exists(validationTempFullPath)) Directory.CreateDirectory(validationTempFullPath);
+                    GESCOMUtility.MoveFile(fileValidated, newPath.Replace(validationFullPath, validationTempFullPath));
 
-                    LogFileManager.Error("AddExistingFiles  MoveFile(" + fileValidated + "," + newPath + ".Replace(" + validationFullPath + "," + ValidationTempFullPath + ")", typeof(Program));
+                    LogFileManager.Error("AddExistingFiles  MoveFile(" + fileValidated + "," + newPath + ".Replace(" + validationFullPath + "," + validationTempFullPath + ")", typeof(Program));
 
                     if (!string.IsNullOrEmpty(fileId))
                     {
@@ -275,7 +275,7 @@ namespace GESCOMWatcherValidation
                             LogFileManager.Error("", typeof(GescomWatcherValidationService), new Exception("Le modéle n'existe pas"));
                             // The file goes back to CANCEL, where it waited for validation. This
                             // return ends the whole scan; the remaining files wait for the next tick.
-                            GESCOMUtility.MoveFile(newPath.Replace(validationFullPath, ValidationTempFullPath), newPath.Replace(validationFullPath, CANCELFullPath));
+                            GESCOMUtility.MoveFile(newPath.Replace(validationFullPath, validationTempFullPath), newPath.Replace(validationFullPath, cancelFullPath));
                             return;
                         }
 
@@ -297,7 +297,7 @@ namespace GESCOMWatcherValidation
                             PeldaRa.HelperHistory.DeleteFileForHistoryItems(_fileId, historyItems.FirstOrDefault().Title);
                         }
 
-                        PeldaRa.GESCOMUtility.DeleteFile(newPath.Replace(validationFullPath, ValidationTempFullPath));
+                        PeldaRa.GESCOMUtility.DeleteFile(newPath.Replace(validationFullPath, validationTempFullPath));
                     }
 
 
@@ -538,7 +538,7 @@ namespace GESCOMWatcherValidation
 
                 // The file has been moved, so its recorded path is redirected from the validation
                 // folder to the temp folder.
-                _physicalFilePath = tab[7].Replace(validationFullPath, ValidationTempFullPath);
+                _physicalFilePath = tab[7].Replace(validationFullPath, validationTempFullPath);
 
                 _model = ZoneModel.GetModelByName(modelName);
                 if (_model == null) return;

@@ -164,8 +164,7 @@ namespace GESCOMWatcherValidation
             {
                 #region  partie GESCOMNotification
 
-                var isNotificationActivated = GescomConfiguration.Instance.Preferences.IsNotificationActivated;
-                if (isNotificationActivated)
+                if (GescomConfiguration.Instance.Preferences.IsNotificationActivated)
                 {
                     if (PeldaRa.HelperHistory.DisplayNotification())
                     {
@@ -416,7 +415,6 @@ namespace GESCOMWatcherValidation
                         }
 
                         processedFile.FileInput.FileId = _fileId;
-                        int logIdSp = -1;
                         // The first processed file keeps the existing log id; each further output
                         // from a split gets its own new history row.
                         if (i > 1 && i <= processedFiles.Count)
@@ -434,8 +432,7 @@ namespace GESCOMWatcherValidation
                                 NumberOfPages = numberOfPages.ToString()
                             };
 
-                            logIdSp = PeldaRa.DBHelperHistory.AddHistoryItem(hi);
-                            processedFile.FileInput.LogId = logIdSp;
+                            processedFile.FileInput.LogId = PeldaRa.DBHelperHistory.AddHistoryItem(hi);
                         }
 
                         RunGescomExe(
@@ -522,7 +519,7 @@ namespace GESCOMWatcherValidation
 
         private void GetCommonDataFromHistoryItem(HistoryItem historyItem)
         {
-            List<string> splitSeparator = new string[] { "\" \"" }.ToList();
+            string[] splitSeparator = { "\" \"" };
             try
             {
 
@@ -530,7 +527,7 @@ namespace GESCOMWatcherValidation
                 var dataTab = historyItem.FileIndex;
                 // FileIndex stores the quoted argument line; splitting on '" "' gives fields 2 =
                 // file id, 5 = model, 7 = path, and indexes from field 9 on.
-                var tab = !string.IsNullOrEmpty(dataTab) ? dataTab.Split(splitSeparator.ToArray(), StringSplitOptions.None).ToList() : null;
+                var tab = !string.IsNullOrEmpty(dataTab) ? dataTab.Split(splitSeparator, StringSplitOptions.None).ToList() : null;
                 if (tab == null) return;
                 //--------------------------------
                 _fileId = tab[2];
@@ -554,10 +551,9 @@ namespace GESCOMWatcherValidation
 
         private void GetOutputDataFromHistoryItem(HistoryItem historyItem)
         {
-            List<string> splitSeparator = new string[] { "\" \"" }.ToList();
+            string[] splitSeparator = { "\" \"" };
             try
             {
-                int i = 9;
                 var formatDate = string.Empty;
                 bool isMultiple = false;
                 bool isControl = false;
@@ -570,7 +566,7 @@ namespace GESCOMWatcherValidation
                 _outputId = string.Empty;
                 _indexesValidation = null;
                 var dataTab = historyItem.FileIndex;
-                var tab = !string.IsNullOrEmpty(dataTab) ? dataTab.Split(splitSeparator.ToArray(), StringSplitOptions.None).ToList() : null;
+                var tab = !string.IsNullOrEmpty(dataTab) ? dataTab.Split(splitSeparator, StringSplitOptions.None).ToList() : null;
                 if (tab == null) return;
 
                 // This drops the leading quote of the first field; the closing quote of the last
@@ -581,7 +577,7 @@ namespace GESCOMWatcherValidation
                 if (_indexesValidation == null) _indexesValidation = new List<GESCOMValidation.IndexValidationModel>();
                 _indexesValidation.Clear();
 
-                for (int j = i; j < tab.Count; j++)
+                for (int j = 9; j < tab.Count; j++)
                 {
                     if (j == tab.Count - 1) tab[j] = tab[j].Substring(0, tab[j].Length - 1);
                     var nameIndex = tab[j].Split('=')[0];

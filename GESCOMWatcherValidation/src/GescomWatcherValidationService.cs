@@ -570,7 +570,7 @@ namespace GESCOMWatcherValidation
                 if (tab == null) return;
 
                 // This drops the leading quote of the first field; the closing quote of the last
-                // field is dropped at the 645 step below.
+                // field is dropped in the loop below.
                 _typeOutput = tab[0].Substring(1, tab[0].Length - 1);
                 _outputId = tab[1];
 

@@ -32,9 +32,9 @@ namespace GESCOMWatcherValidation
         /// change to that folder needs a restart. They are joined as the file system writes full
         /// names (Path.Combine), so that they match the scanned files' FullName on any platform.
         /// </summary>
-        private string ValidationTempFullPath = Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.ValidationTemp);
+        private string validationTempFullPath = Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.ValidationTemp);
         private string validationFullPath = Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.VALIDATION_FOLDER);
-        private string CANCELFullPath = Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.CANCEL_FOLDER);
+        private string cancelFullPath = Path.Combine(GescomConfiguration.Instance.SharedFolder.Path, GESCOMConst.CANCEL_FOLDER);
         private System.Timers.Timer _timer = null;
 
         /// <summary>
@@ -164,16 +164,15 @@ namespace GESCOMWatcherValidation
             {
                 #region  partie GESCOMNotification
 
-                var isNotificationActivated = GescomConfiguration.Instance.Preferences.IsNotificationActivated;
-                if (isNotificationActivated)
+                if (GescomConfiguration.Instance.Preferences.IsNotificationActivated)
                 {
                     if (PeldaRa.HelperHistory.DisplayNotification())
                     {
                         // Only one instance of the notification app is launched; nothing starts
                         // while one is already running.
-                        Process[] runing = System.Diagnostics.Process.GetProcessesByName(GESCOMConst.GescomNotificationProcessName);
-                        LogFileManager.Info("Launched GESCOMNotification = " + runing.Count(), typeof(GescomWatcherValidationService));
-                        if (runing.Length == 0)
+                        Process[] running = System.Diagnostics.Process.GetProcessesByName(GESCOMConst.GescomNotificationProcessName);
+                        LogFileManager.Info("Launched GESCOMNotification = " + running.Count(), typeof(GescomWatcherValidationService));
+                        if (running.Length == 0)
                         {
                             string process = GESCOMConst.BIN_FOLDER + GESCOMConst.GESCOMNotificationExe_NAME;
                             ApplicationLoader.PROCESS_INFORMATION procInfo;
@@ -249,18 +248,18 @@ namespace GESCOMWatcherValidation
                     InitData();
                     // The text after the last '#' in the file name is the file id used to look up
                     // history; with no '#' the whole name is taken.
-                    var tab = file.Remove(0, file.LastIndexOf("#") + 1);//"filefileIdlogId",
+                    var fileId = file.Remove(0, file.LastIndexOf("#") + 1);
                     // The "#id" suffix is removed so the moved file carries the plain name that
                     // the history records point to.
-                    var newPath = fileValidated.Replace("#" + tab, "");
-                    if (!Directory.Exists(ValidationTempFullPath)) Directory.CreateDirectory(ValidationTempFullPath);
-                    GESCOMUtility.MoveFile(fileValidated, newPath.Replace(validationFullPath, ValidationTempFullPath));
+                    var newPath = fileValidated.Replace("#" + fileId, "");
+                    if (!Directory.Exists(validationTempFullPath)) Directory.CreateDirectory(validationTempFullPath);
+                    GESCOMUtility.MoveFile(fileValidated, newPath.Replace(validationFullPath, validationTempFullPath));
 
-                    LogFileManager.Error("AddExistingFiles  MoveFile(" + fileValidated + "," + newPath + ".Replace(" + validationFullPath + "," + ValidationTempFullPath + ")", typeof(Program));
+                    LogFileManager.Error("AddExistingFiles  MoveFile(" + fileValidated + "," + newPath + ".Replace(" + validationFullPath + "," + validationTempFullPath + ")", typeof(Program));
 
-                    if (!string.IsNullOrEmpty(tab))
+                    if (!string.IsNullOrEmpty(fileId))
                     {
-                        var historyItems = PeldaRa.DBHelperHistory.GetHistoryItemWithDataByFileId(tab);
+                        var historyItems = PeldaRa.DBHelperHistory.GetHistoryItemWithDataByFileId(fileId);
                         // If only some items are still pending validation, those pending items are
                         // dropped and the rest are processed; if all are pending, all are kept.
                         if (!historyItems.All(h => h.Status == GESCOMEnum.StatusDocument.WaitingValidation.ToString()))
@@ -275,7 +274,7 @@ namespace GESCOMWatcherValidation
                             LogFileManager.Error("", typeof(GescomWatcherValidationService), new Exception("Le modéle n'existe pas"));
                             // The file goes back to CANCEL, where it waited for validation. This
                             // return ends the whole scan; the remaining files wait for the next tick.
-                            GESCOMUtility.MoveFile(newPath.Replace(validationFullPath, ValidationTempFullPath), newPath.Replace(validationFullPath, CANCELFullPath));
+                            GESCOMUtility.MoveFile(newPath.Replace(validationFullPath, validationTempFullPath), newPath.Replace(validationFullPath, cancelFullPath));
                             return;
                         }
 
@@ -297,7 +296,7 @@ namespace GESCOMWatcherValidation
                             PeldaRa.HelperHistory.DeleteFileForHistoryItems(_fileId, historyItems.FirstOrDefault().Title);
                         }
 
-                        PeldaRa.GESCOMUtility.DeleteFile(newPath.Replace(validationFullPath, ValidationTempFullPath));
+                        PeldaRa.GESCOMUtility.DeleteFile(newPath.Replace(validationFullPath, validationTempFullPath));
                     }
 
 
@@ -416,7 +415,6 @@ namespace GESCOMWatcherValidation
                         }
 
                         processedFile.FileInput.FileId = _fileId;
-                        int logIdSp = -1;
                         // The first processed file keeps the existing log id; each further output
                         // from a split gets its own new history row.
                         if (i > 1 && i <= processedFiles.Count)
@@ -434,8 +432,7 @@ namespace GESCOMWatcherValidation
                                 NumberOfPages = numberOfPages.ToString()
                             };
 
-                            logIdSp = PeldaRa.DBHelperHistory.AddHistoryItem(hi);
-                            processedFile.FileInput.LogId = logIdSp;
+                            processedFile.FileInput.LogId = PeldaRa.DBHelperHistory.AddHistoryItem(hi);
                         }
 
                         RunGescomExe(
@@ -522,7 +519,7 @@ namespace GESCOMWatcherValidation
 
         private void GetCommonDataFromHistoryItem(HistoryItem historyItem)
         {
-            List<string> splitSeparator = new string[] { "\" \"" }.ToList();
+            string[] splitSeparator = { "\" \"" };
             try
             {
 
@@ -530,7 +527,7 @@ namespace GESCOMWatcherValidation
                 var dataTab = historyItem.FileIndex;
                 // FileIndex stores the quoted argument line; splitting on '" "' gives fields 2 =
                 // file id, 5 = model, 7 = path, and indexes from field 9 on.
-                var tab = !string.IsNullOrEmpty(dataTab) ? dataTab.Split(splitSeparator.ToArray(), StringSplitOptions.None).ToList() : null;
+                var tab = !string.IsNullOrEmpty(dataTab) ? dataTab.Split(splitSeparator, StringSplitOptions.None).ToList() : null;
                 if (tab == null) return;
                 //--------------------------------
                 _fileId = tab[2];
@@ -538,7 +535,7 @@ namespace GESCOMWatcherValidation
 
                 // The file has been moved, so its recorded path is redirected from the validation
                 // folder to the temp folder.
-                _physicalFilePath = tab[7].Replace(validationFullPath, ValidationTempFullPath);
+                _physicalFilePath = tab[7].Replace(validationFullPath, validationTempFullPath);
 
                 _model = ZoneModel.GetModelByName(modelName);
                 if (_model == null) return;
@@ -554,10 +551,9 @@ namespace GESCOMWatcherValidation
 
         private void GetOutputDataFromHistoryItem(HistoryItem historyItem)
         {
-            List<string> splitSeparator = new string[] { "\" \"" }.ToList();
+            string[] splitSeparator = { "\" \"" };
             try
             {
-                int i = 9;
                 var formatDate = string.Empty;
                 bool isMultiple = false;
                 bool isControl = false;
@@ -570,18 +566,18 @@ namespace GESCOMWatcherValidation
                 _outputId = string.Empty;
                 _indexesValidation = null;
                 var dataTab = historyItem.FileIndex;
-                var tab = !string.IsNullOrEmpty(dataTab) ? dataTab.Split(splitSeparator.ToArray(), StringSplitOptions.None).ToList() : null;
+                var tab = !string.IsNullOrEmpty(dataTab) ? dataTab.Split(splitSeparator, StringSplitOptions.None).ToList() : null;
                 if (tab == null) return;
 
                 // This drops the leading quote of the first field; the closing quote of the last
-                // field is dropped at the 645 step below.
+                // field is dropped in the loop below.
                 _typeOutput = tab[0].Substring(1, tab[0].Length - 1);
                 _outputId = tab[1];
 
                 if (_indexesValidation == null) _indexesValidation = new List<GESCOMValidation.IndexValidationModel>();
                 _indexesValidation.Clear();
 
-                for (int j = i; j < tab.Count; j++)
+                for (int j = 9; j < tab.Count; j++)
                 {
                     if (j == tab.Count - 1) tab[j] = tab[j].Substring(0, tab[j].Length - 1);
                     var nameIndex = tab[j].Split('=')[0];

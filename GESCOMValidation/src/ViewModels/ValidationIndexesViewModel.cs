@@ -36,7 +36,7 @@ namespace GESCOMValidation.ViewModels
         private ValidationWindow _window;
         private string _firstText;
         private string _secondText;
-        private string _thirddText;
+        private string _thirdText;
         private string _fileName;
         private int _fileNbrPages;
         private bool _showDocumentPageNumber;
@@ -171,11 +171,11 @@ namespace GESCOMValidation.ViewModels
         {
             get
             {
-                return _thirddText;
+                return _thirdText;
             }
             set
             {
-                _thirddText = value;
+                _thirdText = value;
                 OnPropertyChanged("ThirdText");
             }
         }
@@ -506,12 +506,12 @@ namespace GESCOMValidation.ViewModels
                     historyItems.RemoveAll(h => h.Status == GESCOMEnum.StatusDocument.Cancelled.ToString());
                 }
 
-                bool memoriseFilePath = false;
+                bool documentMoved = false;
                 foreach (HistoryItem historyItem in historyItems)
                 {
                     // A record needs at least ten fields, that is, at least one index field. A
                     // shorter record is left unchanged.
-                    string[] indexString = historyItem.FileIndex.Split(tabSeparator, StringSplitOptions.None).ToArray();
+                    string[] indexString = historyItem.FileIndex.Split(tabSeparator, StringSplitOptions.None);
                     if (indexString != null && indexString.Count() > 9)
                     {
                         // The current path is captured before field 7 is rewritten, so that the
@@ -546,10 +546,10 @@ namespace GESCOMValidation.ViewModels
 
                         // Every record refers to the same file, so the PDF is moved only for the
                         // first record that is rewritten.
-                        if (!memoriseFilePath)
+                        if (!documentMoved)
                         {
                             MoveValidationDocument(oldFullPath);
-                            memoriseFilePath = true;
+                            documentMoved = true;
                         }
                     }
                 }
@@ -687,11 +687,11 @@ namespace GESCOMValidation.ViewModels
                         string valueIndex = indexValues[1];
                         string metadataIndex = indexValues[2];
                         string dmsTypeIndex = indexValues[3];
-                        string idSearchZone = indexValues[4];
-                        string idSearchZoneCoordinates = string.Empty;
+                        string idTypeDocument = indexValues[4];
+                        string keyWordSearchZoneCoordinates = string.Empty;
                         string regexSearchZoneCoordinates = string.Empty;
                         int pageDocumentIndex = 1;
-                        string zoneValueIndex = string.Empty;
+                        string zoneValueCoordinates = string.Empty;
                         string keyWordCoordinates = string.Empty;
                         // The page and coordinate parts are optional. Without them, the row stays
                         // on page 1 with no coordinates, and DoDisplayWork falls back to the model
@@ -699,7 +699,7 @@ namespace GESCOMValidation.ViewModels
                         if (indexValues.Length > 7)
                         {
                             int.TryParse(indexValues[5], out pageDocumentIndex);
-                            zoneValueIndex = indexValues[6];
+                            zoneValueCoordinates = indexValues[6];
                             keyWordCoordinates = indexValues[7];
                         }
                         if (indexValues.Length > 8)
@@ -726,7 +726,7 @@ namespace GESCOMValidation.ViewModels
                             // skipped when they hold the empty-coordinates marker.
                             if (modelZoneIndex != null && !string.IsNullOrEmpty(modelZoneIndex.KeyWordSearchZoneCoordinates) && modelZoneIndex.KeyWordSearchZoneCoordinates != GESCOMConst.EmptyZoneCoordinates)
                             {
-                                idSearchZoneCoordinates = modelZoneIndex.KeyWordSearchZoneCoordinates;
+                                keyWordSearchZoneCoordinates = modelZoneIndex.KeyWordSearchZoneCoordinates;
                             }
                             dmsCategory = _model.Zones.FirstOrDefault(x => x.Value == nameIndex)?.ERPCategory ?? dmsCategory;
                             zoneIsMultiple = _model.Zones.FirstOrDefault(x => x.Value == nameIndex)?.IsMultiple ?? false;
@@ -744,9 +744,9 @@ namespace GESCOMValidation.ViewModels
                             DecimalSeparator = zoneDecimalSymbol,
                             DecimalThousandSeparator = zoneDigitGroupingSymbol,
                             Page = pageDocumentIndex,
-                            ZoneValueCoordinates = zoneValueIndex,
+                            ZoneValueCoordinates = zoneValueCoordinates,
                             KeyWordCoordinates = keyWordCoordinates,
-                            KeyWordSearchZoneCoordinates = idSearchZoneCoordinates,
+                            KeyWordSearchZoneCoordinates = keyWordSearchZoneCoordinates,
                             RegexSearchZoneCoordinates = regexSearchZoneCoordinates,
                             IsMultiple = zoneIsMultiple,
                             IsControl = zoneIsControl
@@ -775,24 +775,24 @@ namespace GESCOMValidation.ViewModels
         /// Coordinates are "left|top|width|height", with any quotes removed. Returns null when the
         /// string is empty or cannot be parsed.
         /// </summary>
-        private Rectangle DrawZone(string Coordinates, SolidColorBrush color)
+        private Rectangle DrawZone(string coordinates, SolidColorBrush color)
         {
             try
             {
-                if (String.IsNullOrEmpty(Coordinates))
+                if (String.IsNullOrEmpty(coordinates))
                     return null;
-                Coordinates = Coordinates.Replace("\"", String.Empty);
-                string[] _Coordinates = Coordinates.Split(new char[] { '|' });
-                double Left = double.Parse(_Coordinates[0]);
-                double Top = double.Parse(_Coordinates[1]);
-                double Width = double.Parse(_Coordinates[2]);
-                double Height = double.Parse(_Coordinates[3]);
+                coordinates = coordinates.Replace("\"", String.Empty);
+                string[] coordinateParts = coordinates.Split(new char[] { '|' });
+                double left = double.Parse(coordinateParts[0]);
+                double top = double.Parse(coordinateParts[1]);
+                double width = double.Parse(coordinateParts[2]);
+                double height = double.Parse(coordinateParts[3]);
                 Rectangle rectangle = new Rectangle
                 {
                     HorizontalAlignment = HorizontalAlignment.Stretch,
                     VerticalAlignment = VerticalAlignment.Stretch,
-                    Height = Height,
-                    Width = Width,
+                    Height = height,
+                    Width = width,
                     Fill = color
                 };
 
@@ -805,10 +805,10 @@ namespace GESCOMValidation.ViewModels
                 if (pdRect.getWidth() >= 590 && pdRect.getWidth() < 600)
                     _fact = pdRect.getWidth() / this.Width;
 
-                Canvas.SetLeft(rectangle, Left * _fact);
-                Canvas.SetTop(rectangle, Top * _fact);
-                Canvas.SetRight(rectangle, Left + Width * _fact);
-                Canvas.SetBottom(rectangle, Top + Height * _fact);
+                Canvas.SetLeft(rectangle, left * _fact);
+                Canvas.SetTop(rectangle, top * _fact);
+                Canvas.SetRight(rectangle, left + width * _fact);
+                Canvas.SetBottom(rectangle, top + height * _fact);
                 return rectangle;
             }
             catch (Exception ex)
@@ -830,7 +830,7 @@ namespace GESCOMValidation.ViewModels
             DoDisplayWork(numPage);
         }
 
-        private void DoDisplayWork(int numPgae)
+        private void DoDisplayWork(int numPage)
         {
 
             // The work is queued at Background priority, so the loading overlay set just before
@@ -840,17 +840,17 @@ namespace GESCOMValidation.ViewModels
                 try
                 {
                     _canvas.Children.Clear();
-                    bool pdfDisplayed = await DisplayPdf(numPgae);
+                    bool pdfDisplayed = await DisplayPdf(numPage);
                     if (pdfDisplayed)
                     {
                         java.io.File f = new java.io.File(FilePath);
                         using (PDDocument pdfDocument = PDDocument.load(f))
                         {
-                            // PDFBox pages are zero-based, while numPgae starts at 1. DrawZone
+                            // PDFBox pages are zero-based, while numPage starts at 1. DrawZone
                             // reads the art box from pdpage, so pdpage must be set before any zone
                             // is drawn.
-                            pdpage = pdfDocument.getPage(numPgae - 1);
-                            foreach (var index in Indexes.Where(z => z.Category == DMSCategory.SIMPLE && z.Page == numPgae))
+                            pdpage = pdfDocument.getPage(numPage - 1);
+                            foreach (var index in Indexes.Where(z => z.Category == DMSCategory.SIMPLE && z.Page == numPage))
                             {
                                 // Rows without stored coordinates take the coordinates of the
                                 // model zone, joined with "|".
@@ -862,9 +862,9 @@ namespace GESCOMValidation.ViewModels
                                 // A multi-valued row has one coordinate set per value, and each
                                 // set gets its own rectangle.
                                 List<string> listZoneCoordinates = index.ZoneValueCoordinates.Split(new string[] { GESCOMConst.IdentiferMultiValuesSeparator }, StringSplitOptions.RemoveEmptyEntries).ToList();
-                                foreach (string ZoneValueCoordinates in listZoneCoordinates)
+                                foreach (string zoneValueCoordinates in listZoneCoordinates)
                                 {
-                                    Rectangle rectangle = DrawZone(ZoneValueCoordinates, DesignColor.IndexColor);
+                                    Rectangle rectangle = DrawZone(zoneValueCoordinates, DesignColor.IndexColor);
                                     if (rectangle == null)
                                         LogFileManager.Info("rectangle null", GetType(), null);
                                     else
@@ -880,7 +880,7 @@ namespace GESCOMValidation.ViewModels
                             }
                             // Re-enables the view button of the first row whose page is not the
                             // one shown.
-                            IndexValidationModel indexToUpdate = Indexes.Where(idx => idx.Page != numPgae && !idx.IsEnabledButtonView).FirstOrDefault();
+                            IndexValidationModel indexToUpdate = Indexes.Where(idx => idx.Page != numPage && !idx.IsEnabledButtonView).FirstOrDefault();
                             if (indexToUpdate != null)
                                 indexToUpdate.IsEnabledButtonView = true;
                         }

@@ -129,8 +129,8 @@ namespace PeldaRa.Portal
                 // The request takes the address without its scheme; the scheme only survives as
                 // the isHttps flag.
                 var ipFiltered = GESCOMUtility.GetIpAdress(ipAddress);
-                bool isSumPeriod;
-                var proxy = GESCOMUtility.CreatProxy(useProxy, out isSumPeriod);
+                bool isProxyUsed;
+                var proxy = GESCOMUtility.CreatProxy(useProxy, out isProxyUsed);
 
                 // The sign-in request uses the authentication timeout; the other calls in this
                 // class use TIMEOUT_OTHER_REQUEST.
@@ -396,11 +396,11 @@ namespace PeldaRa.Portal
                 var login = this._outputPortal.Login;
                 var port = this._outputPortal.Port;
                 var password = this._outputPortal.Password;
-                bool isSumPeriod;
-                var proxy = GESCOMUtility.CreatProxy(GescomConfiguration.Instance.UseProxy, out isSumPeriod);
+                bool isProxyUsed;
+                var proxy = GESCOMUtility.CreatProxy(GescomConfiguration.Instance.UseProxy, out isProxyUsed);
 
                 var response = WSRestFacade.GetIndexes(
-                    new ObGetRequestGetIndexes(new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isSumPeriod),
+                    new ObGetRequestGetIndexes(new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isProxyUsed),
                         idDmsDocType));
 
                 // Last throws when no index has this id, which leads to the catch and null. With
@@ -440,9 +440,9 @@ namespace PeldaRa.Portal
                 var login = tmpPortal.Login;
                 var port = tmpPortal.Port;
                 var password = tmpPortal.Password;
-                bool isSumPeriod;
-                var proxy = GESCOMUtility.CreatProxy(GescomConfiguration.Instance.UseProxy, out isSumPeriod);
-                var obWeb = new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isSumPeriod);
+                bool isProxyUsed;
+                var proxy = GESCOMUtility.CreatProxy(GescomConfiguration.Instance.UseProxy, out isProxyUsed);
+                var obWeb = new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isProxyUsed);
                 // The proxy comes from the global configuration, not from the caller.
                 var obResponsePost = WSRestV2Facade.AddDocumentType(new ObRequestDocumentTypesPOST(obWeb, nameDocumentType, grammar, isActiveRule));
                 // Returns null when the server gives no response, the created type on success, and
@@ -486,9 +486,9 @@ namespace PeldaRa.Portal
                 var login = tmpPortal.Login;
                 var port = tmpPortal.Port;
                 var password = tmpPortal.Password;
-                bool isSumPeriod;
-                var proxy = GESCOMUtility.CreatProxy(GescomConfiguration.Instance.UseProxy, out isSumPeriod);
-                var obWeb = new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isSumPeriod);
+                bool isProxyUsed;
+                var proxy = GESCOMUtility.CreatProxy(GescomConfiguration.Instance.UseProxy, out isProxyUsed);
+                var obWeb = new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isProxyUsed);
                 var obResponsePost = WSRestV2Facade.AddDocumentType(new ObRequestDocumentTypesPOST(obWeb, nameDocumentType));
                 // Returns null, the created type or the ObException, as in the other overload.
                 if (obResponsePost == null)
@@ -528,9 +528,9 @@ namespace PeldaRa.Portal
                 var login = tmpPortal.Login;
                 var port = tmpPortal.Port;
                 var password = tmpPortal.Password;
-                bool isSumPeriod;
-                var proxy = GESCOMUtility.CreatProxy(GescomConfiguration.Instance.UseProxy, out isSumPeriod);
-                var obWeb = new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isSumPeriod);
+                bool isProxyUsed;
+                var proxy = GESCOMUtility.CreatProxy(GescomConfiguration.Instance.UseProxy, out isProxyUsed);
+                var obWeb = new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isProxyUsed);
 
                 // This changes the caller's ZoneIndex, so it keeps VARCHAR after the call.
                 if (index.ERPType == DMSType.None)
@@ -572,11 +572,11 @@ namespace PeldaRa.Portal
                 var login = this._outputPortal.Login;
                 var port = this._outputPortal.Port;
                 var password = this._outputPortal.Password;
-                bool isSumPeriod;
-                var proxy = GESCOMUtility.CreatProxy(GescomConfiguration.Instance.UseProxy, out isSumPeriod);
+                bool isProxyUsed;
+                var proxy = GESCOMUtility.CreatProxy(GescomConfiguration.Instance.UseProxy, out isProxyUsed);
 
                 var response = WSRestFacade.GetListItems(
-                    new ObGetRequestGetListItems(new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isSumPeriod),
+                    new ObGetRequestGetListItems(new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isProxyUsed),
                         idIndex));
 
                 // The whole list is sent back, so the existing items are read first and the new
@@ -586,7 +586,7 @@ namespace PeldaRa.Portal
                 // Distinct stops a value already on the list from being added twice, e.g.
                 // ["A","B"] plus "A" stays ["A","B"].
                 WSRestV2Facade.EditList(
-                    new ObRequestEditList(new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isSumPeriod),
+                    new ObRequestEditList(new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isProxyUsed),
                         idIndex, string.Empty, items.Distinct().ToList()));
                 }
             catch (Exception ex)
@@ -623,8 +623,8 @@ namespace PeldaRa.Portal
                 var login = this._outputPortal.Login;
                 var port = this._outputPortal.Port;
                 var password = this._outputPortal.Password;
-                bool isSumPeriod;
-                var proxy = GESCOMUtility.CreatProxy(GescomConfiguration.Instance.UseProxy, out isSumPeriod);
+                bool isProxyUsed;
+                var proxy = GESCOMUtility.CreatProxy(GescomConfiguration.Instance.UseProxy, out isProxyUsed);
 
                 var data = new Document2()
                 {
@@ -652,7 +652,7 @@ namespace PeldaRa.Portal
                         {
                         // The file hash is worked out again on every attempt and sent as SHA-256
                         // so the server can check the upload.
-                        obResponsePost = WSRestV2Facade.CreateDocumentPost(new ObRequestCreateDocumentPost(new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isSumPeriod), data, GESCOMUtility.GetSHA256HashFromFile(file), ObChecksumAlgo.SHA256));
+                        obResponsePost = WSRestV2Facade.CreateDocumentPost(new ObRequestCreateDocumentPost(new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isProxyUsed), data, GESCOMUtility.GetSHA256HashFromFile(file), ObChecksumAlgo.SHA256));
                         isWebExceptionOccured = false;
                         }
                     catch (WebException e)
@@ -741,13 +741,13 @@ namespace PeldaRa.Portal
                 var ipAdress = GESCOMUtility.GetIpAdress(tmpPortal.IPAddress);
                 // The address is changed on the copy only, not on the caller's portal.
                 tmpPortal.IPAddress = ipAdress;
-                bool isSumPeriod;
-                var proxy = GESCOMUtility.CreatProxy(useProxy, out isSumPeriod);
+                bool isProxyUsed;
+                var proxy = GESCOMUtility.CreatProxy(useProxy, out isProxyUsed);
                 var login = tmpPortal.Login;
                 var port = tmpPortal.Port;
                 var password = tmpPortal.Password;
 
-                ObResponseDocumentGet obResponseGet = WSRestV2Facade.DocumentGet(new ObRequestDocumentGET(new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isSumPeriod), idDocument));
+                ObResponseDocumentGet obResponseGet = WSRestV2Facade.DocumentGet(new ObRequestDocumentGET(new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isProxyUsed), idDocument));
 
                 // Returns null when the response or its document part is missing.
                 return obResponseGet?.DocumentGET?.document;
@@ -852,9 +852,9 @@ namespace PeldaRa.Portal
                 var login = tmpPortal.Login;
                 var port = tmpPortal.Port;
                 var password = tmpPortal.Password;
-                bool isSumPeriod;
-                var proxy = GESCOMUtility.CreatProxy(GescomConfiguration.Instance.UseProxy, out isSumPeriod);
-                var obWeb = new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isSumPeriod);
+                bool isProxyUsed;
+                var proxy = GESCOMUtility.CreatProxy(GescomConfiguration.Instance.UseProxy, out isProxyUsed);
+                var obWeb = new ObWsRequest(login, password, ipAdress, port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isProxyUsed);
 
                 // racine is the folder whose contents are listed; only entries of kind "folder"
                 // are asked for.
@@ -900,10 +900,10 @@ namespace PeldaRa.Portal
 
                 var ipAdress = GESCOMUtility.GetIpAdress(tmpPortal.IPAddress);
                 tmpPortal.IPAddress = ipAdress;
-                bool isSumPeriod;
-                var proxy = GESCOMUtility.CreatProxy(useProxy, out isSumPeriod);
+                bool isProxyUsed;
+                var proxy = GESCOMUtility.CreatProxy(useProxy, out isProxyUsed);
                 LogFileManager.Debug("begin retrieve all document types :", typeof(PortalRest));
-                var obResp = WSRestV2Facade.DocumentTypes(new ObRequestDocumentTypesGET(new ObWsRequest(tmpPortal.Login, tmpPortal.Password, tmpPortal.IPAddress, tmpPortal.Port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isSumPeriod)));
+                var obResp = WSRestV2Facade.DocumentTypes(new ObRequestDocumentTypesGET(new ObWsRequest(tmpPortal.Login, tmpPortal.Password, tmpPortal.IPAddress, tmpPortal.Port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isProxyUsed)));
 
                 // The caller's list is cleared only after the server answered, so a failed request
                 // leaves it unchanged. A failure during the loop below leaves it partly filled.
@@ -1004,10 +1004,10 @@ namespace PeldaRa.Portal
 
                 var ipAdress = GESCOMUtility.GetIpAdress(tmpPortal.IPAddress);
                 tmpPortal.IPAddress = ipAdress;
-                bool isSumPeriod;
-                var proxy = GESCOMUtility.CreatProxy(useProxy, out isSumPeriod);
+                bool isProxyUsed;
+                var proxy = GESCOMUtility.CreatProxy(useProxy, out isProxyUsed);
                 LogFileManager.Debug("begin retrieve all document types :", typeof(PortalRest));
-                var obResp = WSRestV2Facade.DocumentTypes(new ObRequestDocumentTypesGET(new ObWsRequest(tmpPortal.Login, tmpPortal.Password, tmpPortal.IPAddress, tmpPortal.Port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isSumPeriod)));
+                var obResp = WSRestV2Facade.DocumentTypes(new ObRequestDocumentTypesGET(new ObWsRequest(tmpPortal.Login, tmpPortal.Password, tmpPortal.IPAddress, tmpPortal.Port, isHttps, proxy, GESCOMConst.TIMEOUT_OTHER_REQUEST, null, isProxyUsed)));
 
                 // Unlike GetDocumentTypes, every type with metadata is returned, whatever its rule
                 // state.

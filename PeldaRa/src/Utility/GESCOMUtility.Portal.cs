@@ -23,11 +23,11 @@ namespace PeldaRa
             return ipAddress;
         }
 
-        /// <summary>The proxy of the settings, or null (direct) when it is not in use; isSumPeriod tells whether it is.</summary>
-        public static IWebProxy CreatProxy(ObProxy useProxy, out bool isSumPeriod)
+        /// <summary>The proxy of the settings, or null (direct) when it is not in use; isProxyUsed tells whether it is.</summary>
+        public static IWebProxy CreatProxy(ObProxy useProxy, out bool isProxyUsed)
         {
-            isSumPeriod = useProxy != null && useProxy.UseProxy && !string.IsNullOrEmpty(useProxy.Address);
-            if (!isSumPeriod)
+            isProxyUsed = useProxy != null && useProxy.UseProxy && !string.IsNullOrEmpty(useProxy.Address);
+            if (!isProxyUsed)
                 return null;
             var proxy = new WebProxy(useProxy.Address, useProxy.Port);
             if (!string.IsNullOrEmpty(useProxy.Login))
@@ -56,8 +56,8 @@ namespace PeldaRa
             {
                 using (var client = new WebClient())
                 {
-                    bool isSumPeriod;
-                    client.Proxy = CreatProxy(useProxy, out isSumPeriod);
+                    bool isProxyUsed;
+                    client.Proxy = CreatProxy(useProxy, out isProxyUsed);
                     client.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(login + ":" + password));
                     return Encoding.UTF8.GetString(client.UploadValues(url, "POST", values));
                 }

@@ -4,7 +4,7 @@ namespace PeldaRa
     public static partial class GESCOMConst
     {
         /// <summary>Timeout (ms) of the sign-in (version) request.</summary>
-        public const int TIMEOUt_AUTHENTICATION = 10000;
+        public const int TIMEOUT_AUTHENTICATION = 10000;
 
         /// <summary>Timeout (ms) of the other document-server requests, uploads included.</summary>
         public const int TIMEOUT_OTHER_REQUEST = 100000;

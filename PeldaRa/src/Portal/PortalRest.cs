@@ -134,7 +134,7 @@ namespace PeldaRa.Portal
 
                 // The sign-in request uses the authentication timeout; the other calls in this
                 // class use TIMEOUT_OTHER_REQUEST.
-                var obWsRequest = new ObWsRequest(login, password, ipFiltered, port, isHttps, proxy, GESCOMConst.TIMEOUt_AUTHENTICATION, null);
+                var obWsRequest = new ObWsRequest(login, password, ipFiltered, port, isHttps, proxy, GESCOMConst.TIMEOUT_AUTHENTICATION, null);
                 var version = this.GetVersion(obWsRequest);
                 // Signing in means the version endpoint answered with a version above 0; no other
                 // call is made.

@@ -596,13 +596,11 @@ namespace PeldaRa.Process
                 if (extractedValue.Contains("$")) extractedValue = extractedValue.Replace("$", "");
                 if (extractedValue.Contains("€")) extractedValue = extractedValue.Replace("€", "");
 
-                string GetDecimalFormatInfo = '\u00A0'.ToString();
+                string noBreakSpace = '\u00A0'.ToString();
                 // The word "space" in either symbol stands for a no-break space (U+00A0), and the
                 // substituted symbol is written back to the index.
-                string DecimalSymbol = index.DecimalSymbol.Replace("space", GetDecimalFormatInfo);
-                index.DecimalSymbol = DecimalSymbol;
-                string DigitGroupingSymbol = index.DigitGroupingSymbol.Replace("space", GetDecimalFormatInfo);
-                index.DigitGroupingSymbol = DigitGroupingSymbol;
+                index.DecimalSymbol = index.DecimalSymbol.Replace("space", noBreakSpace);
+                index.DigitGroupingSymbol = index.DigitGroupingSymbol.Replace("space", noBreakSpace);
 
                 LogFileManager.Debug(string.Format("Valeur de la region: {0} \nValeur à convertir: {1} \nSeparateur Decimal: {2} \nSeparateur Digital: {3}", extractedValue, index.Value, index.DecimalSymbol, index.DigitGroupingSymbol), typeof(ProcessManager));
                 var myNFI = new System.Globalization.NumberFormatInfo()

@@ -59,7 +59,6 @@ namespace PeldaRa.Process
         {
             foreach (var outputWindowsFolder in model.OutputsWindowsFolder)
             {
-                string dataFile = string.Empty;
                 // Each folder output gets its own Index objects, built from the zones' current
                 // Value and Sample, with no DMS id or doc type. Coordinates are joined as
                 // X|Y|Width|Height, each followed by the multi-value separator, including the last
@@ -76,7 +75,7 @@ namespace PeldaRa.Process
                                 zoneIndex.IsControl,
                                 zoneIndex.Page,
                                 zoneIndex.ZonesCoordinate.Aggregate(
-                                    dataFile,
+                                    string.Empty,
                                     (current, t) =>
                                     string.Format(
                                         "{0}{1}|{2}|{3}|{4}{5}",
@@ -115,7 +114,6 @@ namespace PeldaRa.Process
 
                 foreach (ZoneIndex zoneIndex in listTemp)
                 {
-                    IdDocTypeDMSObject dms1 = dms;
                     // A zone maps to this output when one of its DMS indexes matches both the
                     // server and the doc type, and the first match supplies the ID and the type.
                     // Without a match the zone is still sent, with its ERP type and an empty ID
@@ -124,7 +122,7 @@ namespace PeldaRa.Process
                     IEnumerable<DMSIndex> dmsSelected =
                         zoneIndex.ListDmsIndex.Where(
                             myDmsIndex =>
-                            myDmsIndex.IdServer == dms1.IdServer && myDmsIndex.IdDocTypeDMS == dms1.Value);
+                            myDmsIndex.IdServer == dms.IdServer && myDmsIndex.IdDocTypeDMS == dms.Value);
 
                     index.Add(
                         dmsSelected.Any()
@@ -251,8 +249,7 @@ namespace PeldaRa.Process
                     textStripper.setSortByPosition(true);
                     textStripper.setStartPage(pageNbr);
                     textStripper.setEndPage(pageNbr);
-                    var texte = textStripper.getText(doc);
-                    return texte;
+                    return textStripper.getText(doc);
                 }
             }
             catch (Exception ex)
@@ -518,12 +515,11 @@ namespace PeldaRa.Process
 
                     case DMSType.INT:
                         {
-                            var tempValue = extractedValue;
                             // INT and DECIMAL values are split on sep with empty parts dropped,
                             // then each part is converted and the parts are rejoined with
                             // IdentiferMultiValuesSeparator. Example: "007" + sep + sep + "12"
                             // gives "7" + sep + "12". One invalid part empties the whole result.
-                            var values = tempValue.Split(new[] { sep }, StringSplitOptions.RemoveEmptyEntries);
+                            var values = extractedValue.Split(new[] { sep }, StringSplitOptions.RemoveEmptyEntries);
                             for (int i = 0; i < values.Length; i++)
                             {
                                 if (i < values.Length - 1)
@@ -538,8 +534,7 @@ namespace PeldaRa.Process
 
                     case DMSType.DECIMAL:
                         {
-                            var extractedVal = extractedValue;
-                            var values = extractedVal.Split(new[] { sep }, StringSplitOptions.RemoveEmptyEntries);
+                            var values = extractedValue.Split(new[] { sep }, StringSplitOptions.RemoveEmptyEntries);
                             for (int i = 0; i < values.Length; i++)
                             {
                                 if (i < values.Length - 1)

@@ -39,13 +39,13 @@ namespace PeldaRa.Process
                 // Only Index zones take part, and their order in model.Zones is the order of the
                 // Index objects in every output. DMS entries always come before Windows folder
                 // entries in the result.
-                var listTemp = new List<ZoneIndex>(model.Zones.Where(indexZone => indexZone.TypeZone == TypeZone.Index));
+                var indexZones = new List<ZoneIndex>(model.Zones.Where(indexZone => indexZone.TypeZone == TypeZone.Index));
 
                 //DMSOutput treatment
-                GetDMSOutputsProcessedFiles(model, listTemp, fileInputEventArgs, ref processedFiles);
+                GetDMSOutputsProcessedFiles(model, indexZones, fileInputEventArgs, ref processedFiles);
 
                 //WindowsFolderOutput treatment
-                GetWindowsFolderOutputsProcessedFiles(model, listTemp, fileInputEventArgs, ref processedFiles);
+                GetWindowsFolderOutputsProcessedFiles(model, indexZones, fileInputEventArgs, ref processedFiles);
             }
             catch (Exception ex)
             {
@@ -55,7 +55,7 @@ namespace PeldaRa.Process
             return processedFiles;
         }
 
-        private static void GetWindowsFolderOutputsProcessedFiles(ZoneModel model, List<ZoneIndex> listTemp, FileInputEventArgs fileInputEventArgs, ref List<ProcessedFileEventArgs> processedFiles)
+        private static void GetWindowsFolderOutputsProcessedFiles(ZoneModel model, List<ZoneIndex> indexZones, FileInputEventArgs fileInputEventArgs, ref List<ProcessedFileEventArgs> processedFiles)
         {
             foreach (var outputWindowsFolder in model.OutputsWindowsFolder)
             {
@@ -64,7 +64,7 @@ namespace PeldaRa.Process
                 // X|Y|Width|Height, each followed by the multi-value separator, including the last
                 // one: two rectangles give "1|2|3|4" + sep + "5|6|7|8" + sep.
                 var index = new List<Index>(
-                        listTemp.Select(
+                        indexZones.Select(
                             zoneIndex =>
                             new Index(
                                 zoneIndex.Value,
@@ -101,7 +101,7 @@ namespace PeldaRa.Process
             }
         }
 
-        private static void GetDMSOutputsProcessedFiles(ZoneModel model, List<ZoneIndex> listTemp, FileInputEventArgs fileInputEventArgs, ref List<ProcessedFileEventArgs> processedFiles)
+        private static void GetDMSOutputsProcessedFiles(ZoneModel model, List<ZoneIndex> indexZones, FileInputEventArgs fileInputEventArgs, ref List<ProcessedFileEventArgs> processedFiles)
         {
             // Doc types that lack a Value or an IdServer are skipped and produce no output.
             var idDocTypeDMsList = new List<IdDocTypeDMSObject>(
@@ -112,7 +112,7 @@ namespace PeldaRa.Process
             {
                 var index = new List<Index>();
 
-                foreach (ZoneIndex zoneIndex in listTemp)
+                foreach (ZoneIndex zoneIndex in indexZones)
                 {
                     // A zone maps to this output when one of its DMS indexes matches both the
                     // server and the doc type, and the first match supplies the ID and the type.

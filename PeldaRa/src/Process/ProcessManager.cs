@@ -288,13 +288,13 @@ namespace PeldaRa.Process
             // requests and composites read Samples that static and simple zones have already
             // refreshed in this call. Zones of any other category are not processed.
             var zonesByEscalationOrder = new List<ZoneIndex>();
-            var listSimpleIndexZone = new List<ZoneIndex>(
+            var listStaticIndexZone = new List<ZoneIndex>(
                     model.Zones.Where(
                         indexZone =>
                         indexZone.TypeZone == TypeZone.Index && indexZone.IsControl == isControlIndex
                         && indexZone.ERPCategory == DMSCategory.STATIC));
 
-            var listIndexZone = new List<ZoneIndex>(
+            var listSimpleIndexZone = new List<ZoneIndex>(
                 model.Zones.Where(
                     indexZone =>
                     indexZone.TypeZone == TypeZone.Index && indexZone.IsControl == isControlIndex
@@ -313,9 +313,9 @@ namespace PeldaRa.Process
                     && indexZone.ERPCategory == DMSCategory.Composite));
 
 
-            if (listSimpleIndexZone != null && listSimpleIndexZone.Count > 0)
-                zonesByEscalationOrder.AddRange(listSimpleIndexZone);
-            if (listIndexZone != null && listIndexZone.Count > 0) zonesByEscalationOrder.AddRange(listIndexZone);
+            if (listStaticIndexZone != null && listStaticIndexZone.Count > 0)
+                zonesByEscalationOrder.AddRange(listStaticIndexZone);
+            if (listSimpleIndexZone != null && listSimpleIndexZone.Count > 0) zonesByEscalationOrder.AddRange(listSimpleIndexZone);
             if (listSqlIndexZone != null && listSqlIndexZone.Count > 0) zonesByEscalationOrder.AddRange(listSqlIndexZone);
             if (listComplexIndexZone != null && listComplexIndexZone.Count > 0) zonesByEscalationOrder.AddRange(listComplexIndexZone);
 

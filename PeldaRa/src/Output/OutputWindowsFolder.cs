@@ -197,18 +197,18 @@ namespace PeldaRa.Output
                             {
                                 // Statically bound: under Mono a dynamic call into GESCOMUtility
                                 // fails, as its WPF-typed members do not load there.
-                                object o1;
-                                object o2;
+                                object value;
+                                object valueToVerify;
                                 // Parsing des valeurs de l'index et de la condition
-                                GESCOMUtility.ParseIndexAndConditionValues(index, sendingCondition.Value, out o1, out o2);
+                                GESCOMUtility.ParseIndexAndConditionValues(index, sendingCondition.Value, out value, out valueToVerify);
 
                                 //Verification de la condition
-                                if(o1 != null && o2 != null)
-                                    conditionValidated = GESCOMUtility.VerifyCondition(o1, o2, sendingCondition.Operator);
+                                if(value != null && valueToVerify != null)
+                                    conditionValidated = GESCOMUtility.VerifyCondition(value, valueToVerify, sendingCondition.Operator);
                                 // The summary is built only after the check has run. If parsing or
                                 // checking throws, it is usually still empty and the status
                                 // carries the plain UnverifiedCondition key.
-                                sb.Append(sendingCondition.IndexName).Append(sendingCondition.Operator).Append(sendingCondition.Value).Append(" , ").Append(index.Name).Append("=").Append(o1);
+                                sb.Append(sendingCondition.IndexName).Append(sendingCondition.Operator).Append(sendingCondition.Value).Append(" , ").Append(index.Name).Append("=").Append(value);
                             }
                             catch(Exception ex)
                             {

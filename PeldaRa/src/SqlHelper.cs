@@ -488,13 +488,13 @@ namespace PeldaRa
 
         private static List<string> ExtractString(string text)
         {
-            List<string> Tokens = new List<string>();
+            List<string> tokens = new List<string>();
             MatchCollection mc;
             Regex regex = new Regex("<<(.*?)>>");
             mc = regex.Matches(text);
             foreach (Match m in mc)
-                Tokens.Add(m.Groups[1].Value);
-            return Tokens;
+                tokens.Add(m.Groups[1].Value);
+            return tokens;
         }
     }
 }

@@ -508,8 +508,8 @@ namespace PeldaRa.Input
                         var pdfStripper = new org.apache.pdfbox.text.PDFTextStripper();
                         pdfStripper.setSortByPosition(true);
                         var currentPage = document.getPage(0);
-                        var PDFStripperByArea = new org.apache.pdfbox.text.PDFTextStripperByArea();
-                        PDFStripperByArea.setSortByPosition(true);
+                        var pdfStripperByArea = new org.apache.pdfbox.text.PDFTextStripperByArea();
+                        pdfStripperByArea.setSortByPosition(true);
                         var iterator = 0;
 
                         var identifierZones = Zones.Where(indexZone => indexZone.TypeZone == TypeZone.Identificateur).ToList();
@@ -517,9 +517,9 @@ namespace PeldaRa.Input
                         foreach (var zone in identifierZones)
                         {
                             iterator++;
-                            PDFStripperByArea.addRegion("RegionArea" + iterator, new java.awt.Rectangle(zone.ZonesCoordinate[0].X, zone.ZonesCoordinate[0].Y, zone.ZonesCoordinate[0].Width, zone.ZonesCoordinate[0].Height));
-                            PDFStripperByArea.extractRegions(currentPage);
-                            var regionValue = PDFStripperByArea.getTextForRegion("RegionArea" + iterator);
+                            pdfStripperByArea.addRegion("RegionArea" + iterator, new java.awt.Rectangle(zone.ZonesCoordinate[0].X, zone.ZonesCoordinate[0].Y, zone.ZonesCoordinate[0].Width, zone.ZonesCoordinate[0].Height));
+                            pdfStripperByArea.extractRegions(currentPage);
+                            var regionValue = pdfStripperByArea.getTextForRegion("RegionArea" + iterator);
                             // Line breaks are removed and the ends trimmed before the value is
                             // compared exactly with the zone's value.
                             regionValue = regionValue.Replace("\r", "");

@@ -179,8 +179,8 @@ namespace PeldaRa.Output
                         // On a la valeur associée YYYY
                         var indexValue = args[i].Split(new[] { '=' })[1].Replace(GESCOMConst.IdentiferMultiValuesSeparator, ";");
                         // Get Description
-                        var Description = args[i].Split(new[] { '=' })[3];
-                        indexes.Add(new Index { Name = indexName, Description = Description, Sample = indexValue });
+                        var description = args[i].Split(new[] { '=' })[3];
+                        indexes.Add(new Index { Name = indexName, Description = description, Sample = indexValue });
                     }
 
                     bool conditionValidated = false;

@@ -841,7 +841,7 @@ namespace PeldaRa
         /// </summary>
         public static int GetNumberOfWarningHistoryItems(string fileId)
         {
-            int numberOfErrors = 0;
+            int numberOfWarnings = 0;
             try
             {
                 using (SQLiteConnection connection = new SQLiteConnection(GESCOMConst.SQLITE_CONNECTION_STRING))
@@ -855,7 +855,7 @@ namespace PeldaRa
                         {
                             if (dataReader.Read())
                             {
-                                numberOfErrors = int.Parse(dataReader["res"].ToString());
+                                numberOfWarnings = int.Parse(dataReader["res"].ToString());
                             }
                         }
                     }
@@ -866,7 +866,7 @@ namespace PeldaRa
             {
                 LogFileManager.Error("", typeof(DBHelperHistory), ex);
             }
-            return numberOfErrors;
+            return numberOfWarnings;
         }
 
         /// <summary>
@@ -989,7 +989,7 @@ namespace PeldaRa
         /// </summary>
         public static int GetNumberOfHistoryItems(string status, string parentFileId)
         {
-            int numberOfErrors = 0;
+            int numberOfItems = 0;
             string request = string.Empty;
             try
             {
@@ -1015,7 +1015,7 @@ namespace PeldaRa
                         {
                             if (dataReader.Read())
                             {
-                                numberOfErrors = int.Parse(dataReader["res"].ToString());
+                                numberOfItems = int.Parse(dataReader["res"].ToString());
                             }
                         }
                     }
@@ -1025,12 +1025,12 @@ namespace PeldaRa
             {
                 LogFileManager.Error("", typeof(DBHelperHistory), ex);
             }
-            return numberOfErrors;
+            return numberOfItems;
         }
 
         public static int GetNumberOfChildren(string parentFileId)
         {
-            int numberOfErrors = 0;
+            int numberOfChildren = 0;
             string request = string.Empty;
             try
             {
@@ -1048,7 +1048,7 @@ namespace PeldaRa
                         {
                             if (dataReader.Read())
                             {
-                                numberOfErrors = int.Parse(dataReader["res"].ToString());
+                                numberOfChildren = int.Parse(dataReader["res"].ToString());
                             }
                         }
                     }
@@ -1058,7 +1058,7 @@ namespace PeldaRa
             {
                 LogFileManager.Error("", typeof(DBHelperHistory), ex);
             }
-            return numberOfErrors;
+            return numberOfChildren;
         }
 
         public static int GetNumberOfErronedChildren(string parentFileId)

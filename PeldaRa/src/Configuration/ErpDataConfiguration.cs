@@ -9,7 +9,7 @@ namespace PeldaRa.Configuration
 
         private string _dataRequest;
 
-        private DataBaseConfiguration _dataBaseConfig { get; set; }
+        private DataBaseConfiguration _dataBaseConfig;
 
         public DataBaseConfiguration DataBaseConfig
         {

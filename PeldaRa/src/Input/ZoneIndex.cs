@@ -77,7 +77,7 @@ namespace PeldaRa.Input
             DecimalSymbol = new CultureInfo(culture, false).NumberFormat.CurrencyDecimalSeparator;
             // A blank group separator is stored as the word "space" so it survives as a readable
             // value. Otherwise the culture's currency group separator is stored.
-            DigitGroupingSymbol = string.IsNullOrWhiteSpace(new CultureInfo(culture, false).NumberFormat.CurrencyGroupSeparator) ? "space" : new CultureInfo(culture, false).NumberFormat.CurrencyGroupSeparator.ToString();
+            DigitGroupingSymbol = string.IsNullOrWhiteSpace(new CultureInfo(culture, false).NumberFormat.CurrencyGroupSeparator) ? "space" : new CultureInfo(culture, false).NumberFormat.CurrencyGroupSeparator;
             // Unlike the parameterless constructor, this culture honours user overrides, because
             // the second argument is not false. It can therefore give a different pattern on the
             // same machine.
@@ -101,7 +101,7 @@ namespace PeldaRa.Input
             Rupture = false;
             string culture = GescomConfiguration.Instance.Preferences.Langue;
             DecimalSymbol = new CultureInfo(culture, false).NumberFormat.CurrencyDecimalSeparator;
-            DigitGroupingSymbol = string.IsNullOrWhiteSpace(new CultureInfo(culture, false).NumberFormat.CurrencyGroupSeparator) ? "space" : new CultureInfo(culture, false).NumberFormat.CurrencyGroupSeparator.ToString();
+            DigitGroupingSymbol = string.IsNullOrWhiteSpace(new CultureInfo(culture, false).NumberFormat.CurrencyGroupSeparator) ? "space" : new CultureInfo(culture, false).NumberFormat.CurrencyGroupSeparator;
             DateFormat = new CultureInfo(culture, false).DateTimeFormat.ShortDatePattern;
             DataBaseConfiguration = new DataBaseConfiguration();
             IsControl = false;

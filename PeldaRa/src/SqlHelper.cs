@@ -291,9 +291,8 @@ namespace PeldaRa
             try
             {
                 var connectionString = GetConnectionString(dataBase);
-                var reqStr = request;
 
-                LogFileManager.Info("Query = " + reqStr, typeof(SqlHelper), null);
+                LogFileManager.Info("Query = " + request, typeof(SqlHelper), null);
 
                 var result = string.Empty;
                 switch (dataBaseType)
@@ -302,7 +301,7 @@ namespace PeldaRa
                         using (MySqlConnection connection = new MySqlConnection(connectionString))
                         {
                             connection.Open();
-                            using (MySqlCommand command = new MySqlCommand(reqStr, connection))
+                            using (MySqlCommand command = new MySqlCommand(request, connection))
                             {
                                 command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("MySqlCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
@@ -320,7 +319,7 @@ namespace PeldaRa
                         using (OleDbConnection connection = new OleDbConnection(connectionString))
                         {
                             connection.Open();
-                            using (OleDbCommand command = new OleDbCommand(reqStr, connection))
+                            using (OleDbCommand command = new OleDbCommand(request, connection))
                             {
                                 command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("OleDbCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
@@ -338,7 +337,7 @@ namespace PeldaRa
                         using (SQLiteConnection connection = new SQLiteConnection(connectionString))
                         {
                             connection.Open();
-                            using (SQLiteCommand command = new SQLiteCommand(reqStr, connection))
+                            using (SQLiteCommand command = new SQLiteCommand(request, connection))
                             {
                                 command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("SQLiteCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
@@ -356,7 +355,7 @@ namespace PeldaRa
                         using (OdbcConnection connection = new OdbcConnection(connectionString))
                         {
                             connection.Open();
-                            using (OdbcCommand command = new OdbcCommand(reqStr, connection))
+                            using (OdbcCommand command = new OdbcCommand(request, connection))
                             {
                                 command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("OdbcCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
@@ -390,9 +389,8 @@ namespace PeldaRa
             try
             {
                 var connectionString = CreateConnectionString(dataBase);
-                var reqStr = request;
 
-                LogFileManager.Info("Query = " + reqStr, typeof(SqlHelper), null);
+                LogFileManager.Info("Query = " + request, typeof(SqlHelper), null);
 
                 switch (dataBaseType)
                 {
@@ -400,7 +398,7 @@ namespace PeldaRa
                         using (MySqlConnection connection = new MySqlConnection(connectionString))
                         {
                             connection.Open();
-                            using (MySqlCommand command = new MySqlCommand(reqStr, connection))
+                            using (MySqlCommand command = new MySqlCommand(request, connection))
                             {
                                 command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("MySqlCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
@@ -418,7 +416,7 @@ namespace PeldaRa
                         using (OleDbConnection connection = new OleDbConnection(connectionString))
                         {
                             connection.Open();
-                            using (OleDbCommand command = new OleDbCommand(reqStr, connection))
+                            using (OleDbCommand command = new OleDbCommand(request, connection))
                             {
                                 command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("OleDbCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
@@ -436,7 +434,7 @@ namespace PeldaRa
                         using (SQLiteConnection connection = new SQLiteConnection(connectionString))
                         {
                             connection.Open();
-                            using (SQLiteCommand command = new SQLiteCommand(reqStr, connection))
+                            using (SQLiteCommand command = new SQLiteCommand(request, connection))
                             {
                                 command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("SQLiteCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);
@@ -454,7 +452,7 @@ namespace PeldaRa
                         using (OdbcConnection connection = new OdbcConnection(connectionString))
                         {
                             connection.Open();
-                            using (OdbcCommand command = new OdbcCommand(reqStr, connection))
+                            using (OdbcCommand command = new OdbcCommand(request, connection))
                             {
                                 command.CommandTimeout = GescomConfiguration.Instance.DatabaseQueryTimeout;
                                 LogFileManager.Info("OdbcCommand timeout = " + command.CommandTimeout, typeof(SqlHelper), null);

@@ -217,8 +217,7 @@ namespace PeldaRa.Output
                                 ? String.Format(OPI.I18n._("NorvaNor.ItemOutputModel.OutputToolTipMessage"), outputWindowsFolder.RootFolder, sb.ToString())
                                 : "PeldaRa.Output.UnverifiedCondition",
                                String.Empty, idFolder, String.Empty, outputWindowsFolder.RootFolder, true);
-                                var message = "Problème de verification de la condition d'envoi windows Folder";
-                                LogFileManager.Error(message, typeof(OutputWindowsFolder), ex);
+                                LogFileManager.Error("Problème de verification de la condition d'envoi windows Folder", typeof(OutputWindowsFolder), ex);
                                 return sendStatus;
                             }
                         }

@@ -90,9 +90,7 @@ namespace PeldaRa.Portal
 
                 // Dots are stripped so the version compares as one integer, e.g. "2.3.1" becomes
                 // 231. Only a value above 0 counts as a successful sign-in.
-                var version = int.Parse(resp.Version.app.version.Replace(".", string.Empty));
-
-                return version;
+                return int.Parse(resp.Version.app.version.Replace(".", string.Empty));
                 }
             catch (Exception ex)
                 {
@@ -138,8 +136,7 @@ namespace PeldaRa.Portal
                 var version = this.GetVersion(obWsRequest);
                 // Signing in means the version endpoint answered with a version above 0; no other
                 // call is made.
-                var authentified = version > 0;
-                return authentified;
+                return version > 0;
                 }
             catch (Exception ex)
                 {
@@ -405,8 +402,7 @@ namespace PeldaRa.Portal
 
                 // Last throws when no index has this id, which leads to the catch and null. With
                 // several matches the last one is used.
-                var indexListId = response.Indexes.IndexList.Where(index => index.idIndex.Equals(idIndex)).Select(index => index.idIndexList).Last();
-                return indexListId;
+                return response.Indexes.IndexList.Where(index => index.idIndex.Equals(idIndex)).Select(index => index.idIndexList).Last();
                 }
             catch (Exception ex)
                 {

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Threading;
 using System.Xml;
 using System.Xml.Serialization;
-using static OPI.MotsCles;
 
 namespace PeldaRa.Input
 {

@@ -6,7 +6,7 @@ using System.ServiceProcess;
 namespace PeldaRa
 {
     /// <summary>
-    /// Message queuing helpers of the watcher service (011).
+    /// Message queuing helpers of the watcher service (GESCOMWatcherService).
     /// </summary>
     public static partial class GESCOMUtility
     {

@@ -179,8 +179,8 @@ namespace PeldaRa.Output
                         // On a la valeur associée YYYY
                         var indexValue = args[i].Split(new[] { '=' })[1].Replace(GESCOMConst.IdentiferMultiValuesSeparator, ";");
                         // Get Description
-                        var Description = args[i].Split(new[] { '=' })[3];
-                        indexes.Add(new Index { Name = indexName, Description = Description, Sample = indexValue });
+                        var description = args[i].Split(new[] { '=' })[3];
+                        indexes.Add(new Index { Name = indexName, Description = description, Sample = indexValue });
                     }
 
                     bool conditionValidated = false;
@@ -197,18 +197,18 @@ namespace PeldaRa.Output
                             {
                                 // Statically bound: under Mono a dynamic call into GESCOMUtility
                                 // fails, as its WPF-typed members do not load there.
-                                object o1;
-                                object o2;
+                                object value;
+                                object valueToVerify;
                                 // Parsing des valeurs de l'index et de la condition
-                                GESCOMUtility.ParseIndexAndConditionValues(index, sendingCondition.Value, out o1, out o2);
+                                GESCOMUtility.ParseIndexAndConditionValues(index, sendingCondition.Value, out value, out valueToVerify);
 
                                 //Verification de la condition
-                                if(o1 != null && o2 != null)
-                                    conditionValidated = GESCOMUtility.VerifyCondition(o1, o2, sendingCondition.Operator);
+                                if(value != null && valueToVerify != null)
+                                    conditionValidated = GESCOMUtility.VerifyCondition(value, valueToVerify, sendingCondition.Operator);
                                 // The summary is built only after the check has run. If parsing or
                                 // checking throws, it is usually still empty and the status
                                 // carries the plain UnverifiedCondition key.
-                                sb.Append(sendingCondition.IndexName).Append(sendingCondition.Operator).Append(sendingCondition.Value).Append(" , ").Append(index.Name).Append("=").Append(o1);
+                                sb.Append(sendingCondition.IndexName).Append(sendingCondition.Operator).Append(sendingCondition.Value).Append(" , ").Append(index.Name).Append("=").Append(value);
                             }
                             catch(Exception ex)
                             {
@@ -217,8 +217,7 @@ namespace PeldaRa.Output
                                 ? String.Format(OPI.I18n._("NorvaNor.ItemOutputModel.OutputToolTipMessage"), outputWindowsFolder.RootFolder, sb.ToString())
                                 : "PeldaRa.Output.UnverifiedCondition",
                                String.Empty, idFolder, String.Empty, outputWindowsFolder.RootFolder, true);
-                                var message = "Problème de verification de la condition d'envoi windows Folder";
-                                LogFileManager.Error(message, typeof(OutputWindowsFolder), ex);
+                                LogFileManager.Error("Problème de verification de la condition d'envoi windows Folder", typeof(OutputWindowsFolder), ex);
                                 return sendStatus;
                             }
                         }

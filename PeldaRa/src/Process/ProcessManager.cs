@@ -39,13 +39,13 @@ namespace PeldaRa.Process
                 // Only Index zones take part, and their order in model.Zones is the order of the
                 // Index objects in every output. DMS entries always come before Windows folder
                 // entries in the result.
-                var listTemp = new List<ZoneIndex>(model.Zones.Where(indexZone => indexZone.TypeZone == TypeZone.Index));
+                var indexZones = new List<ZoneIndex>(model.Zones.Where(indexZone => indexZone.TypeZone == TypeZone.Index));
 
                 //DMSOutput treatment
-                GetDMSOutputsProcessedFiles(model, listTemp, fileInputEventArgs, ref processedFiles);
+                GetDMSOutputsProcessedFiles(model, indexZones, fileInputEventArgs, ref processedFiles);
 
                 //WindowsFolderOutput treatment
-                GetWindowsFolderOutputsProcessedFiles(model, listTemp, fileInputEventArgs, ref processedFiles);
+                GetWindowsFolderOutputsProcessedFiles(model, indexZones, fileInputEventArgs, ref processedFiles);
             }
             catch (Exception ex)
             {
@@ -55,17 +55,16 @@ namespace PeldaRa.Process
             return processedFiles;
         }
 
-        private static void GetWindowsFolderOutputsProcessedFiles(ZoneModel model, List<ZoneIndex> listTemp, FileInputEventArgs fileInputEventArgs, ref List<ProcessedFileEventArgs> processedFiles)
+        private static void GetWindowsFolderOutputsProcessedFiles(ZoneModel model, List<ZoneIndex> indexZones, FileInputEventArgs fileInputEventArgs, ref List<ProcessedFileEventArgs> processedFiles)
         {
             foreach (var outputWindowsFolder in model.OutputsWindowsFolder)
             {
-                string dataFile = string.Empty;
                 // Each folder output gets its own Index objects, built from the zones' current
                 // Value and Sample, with no DMS id or doc type. Coordinates are joined as
                 // X|Y|Width|Height, each followed by the multi-value separator, including the last
                 // one: two rectangles give "1|2|3|4" + sep + "5|6|7|8" + sep.
                 var index = new List<Index>(
-                        listTemp.Select(
+                        indexZones.Select(
                             zoneIndex =>
                             new Index(
                                 zoneIndex.Value,
@@ -76,7 +75,7 @@ namespace PeldaRa.Process
                                 zoneIndex.IsControl,
                                 zoneIndex.Page,
                                 zoneIndex.ZonesCoordinate.Aggregate(
-                                    dataFile,
+                                    string.Empty,
                                     (current, t) =>
                                     string.Format(
                                         "{0}{1}|{2}|{3}|{4}{5}",
@@ -102,7 +101,7 @@ namespace PeldaRa.Process
             }
         }
 
-        private static void GetDMSOutputsProcessedFiles(ZoneModel model, List<ZoneIndex> listTemp, FileInputEventArgs fileInputEventArgs, ref List<ProcessedFileEventArgs> processedFiles)
+        private static void GetDMSOutputsProcessedFiles(ZoneModel model, List<ZoneIndex> indexZones, FileInputEventArgs fileInputEventArgs, ref List<ProcessedFileEventArgs> processedFiles)
         {
             // Doc types that lack a Value or an IdServer are skipped and produce no output.
             var idDocTypeDMsList = new List<IdDocTypeDMSObject>(
@@ -113,9 +112,8 @@ namespace PeldaRa.Process
             {
                 var index = new List<Index>();
 
-                foreach (ZoneIndex zoneIndex in listTemp)
+                foreach (ZoneIndex zoneIndex in indexZones)
                 {
-                    IdDocTypeDMSObject dms1 = dms;
                     // A zone maps to this output when one of its DMS indexes matches both the
                     // server and the doc type, and the first match supplies the ID and the type.
                     // Without a match the zone is still sent, with its ERP type and an empty ID
@@ -124,7 +122,7 @@ namespace PeldaRa.Process
                     IEnumerable<DMSIndex> dmsSelected =
                         zoneIndex.ListDmsIndex.Where(
                             myDmsIndex =>
-                            myDmsIndex.IdServer == dms1.IdServer && myDmsIndex.IdDocTypeDMS == dms1.Value);
+                            myDmsIndex.IdServer == dms.IdServer && myDmsIndex.IdDocTypeDMS == dms.Value);
 
                     index.Add(
                         dmsSelected.Any()
@@ -251,8 +249,7 @@ namespace PeldaRa.Process
                     textStripper.setSortByPosition(true);
                     textStripper.setStartPage(pageNbr);
                     textStripper.setEndPage(pageNbr);
-                    var texte = textStripper.getText(doc);
-                    return texte;
+                    return textStripper.getText(doc);
                 }
             }
             catch (Exception ex)
@@ -291,13 +288,13 @@ namespace PeldaRa.Process
             // requests and composites read Samples that static and simple zones have already
             // refreshed in this call. Zones of any other category are not processed.
             var zonesByEscalationOrder = new List<ZoneIndex>();
-            var listSimpleIndexZone = new List<ZoneIndex>(
+            var listStaticIndexZone = new List<ZoneIndex>(
                     model.Zones.Where(
                         indexZone =>
                         indexZone.TypeZone == TypeZone.Index && indexZone.IsControl == isControlIndex
                         && indexZone.ERPCategory == DMSCategory.STATIC));
 
-            var listIndexZone = new List<ZoneIndex>(
+            var listSimpleIndexZone = new List<ZoneIndex>(
                 model.Zones.Where(
                     indexZone =>
                     indexZone.TypeZone == TypeZone.Index && indexZone.IsControl == isControlIndex
@@ -316,9 +313,9 @@ namespace PeldaRa.Process
                     && indexZone.ERPCategory == DMSCategory.Composite));
 
 
-            if (listSimpleIndexZone != null && listSimpleIndexZone.Count > 0)
-                zonesByEscalationOrder.AddRange(listSimpleIndexZone);
-            if (listIndexZone != null && listIndexZone.Count > 0) zonesByEscalationOrder.AddRange(listIndexZone);
+            if (listStaticIndexZone != null && listStaticIndexZone.Count > 0)
+                zonesByEscalationOrder.AddRange(listStaticIndexZone);
+            if (listSimpleIndexZone != null && listSimpleIndexZone.Count > 0) zonesByEscalationOrder.AddRange(listSimpleIndexZone);
             if (listSqlIndexZone != null && listSqlIndexZone.Count > 0) zonesByEscalationOrder.AddRange(listSqlIndexZone);
             if (listComplexIndexZone != null && listComplexIndexZone.Count > 0) zonesByEscalationOrder.AddRange(listComplexIndexZone);
 
@@ -518,12 +515,11 @@ namespace PeldaRa.Process
 
                     case DMSType.INT:
                         {
-                            var tempValue = extractedValue;
                             // INT and DECIMAL values are split on sep with empty parts dropped,
                             // then each part is converted and the parts are rejoined with
                             // IdentiferMultiValuesSeparator. Example: "007" + sep + sep + "12"
                             // gives "7" + sep + "12". One invalid part empties the whole result.
-                            var values = tempValue.Split(new[] { sep }, StringSplitOptions.RemoveEmptyEntries);
+                            var values = extractedValue.Split(new[] { sep }, StringSplitOptions.RemoveEmptyEntries);
                             for (int i = 0; i < values.Length; i++)
                             {
                                 if (i < values.Length - 1)
@@ -538,8 +534,7 @@ namespace PeldaRa.Process
 
                     case DMSType.DECIMAL:
                         {
-                            var extractedVal = extractedValue;
-                            var values = extractedVal.Split(new[] { sep }, StringSplitOptions.RemoveEmptyEntries);
+                            var values = extractedValue.Split(new[] { sep }, StringSplitOptions.RemoveEmptyEntries);
                             for (int i = 0; i < values.Length; i++)
                             {
                                 if (i < values.Length - 1)
@@ -596,13 +591,11 @@ namespace PeldaRa.Process
                 if (extractedValue.Contains("$")) extractedValue = extractedValue.Replace("$", "");
                 if (extractedValue.Contains("€")) extractedValue = extractedValue.Replace("€", "");
 
-                string GetDecimalFormatInfo = '\u00A0'.ToString();
+                string noBreakSpace = '\u00A0'.ToString();
                 // The word "space" in either symbol stands for a no-break space (U+00A0), and the
                 // substituted symbol is written back to the index.
-                string DecimalSymbol = index.DecimalSymbol.Replace("space", GetDecimalFormatInfo);
-                index.DecimalSymbol = DecimalSymbol;
-                string DigitGroupingSymbol = index.DigitGroupingSymbol.Replace("space", GetDecimalFormatInfo);
-                index.DigitGroupingSymbol = DigitGroupingSymbol;
+                index.DecimalSymbol = index.DecimalSymbol.Replace("space", noBreakSpace);
+                index.DigitGroupingSymbol = index.DigitGroupingSymbol.Replace("space", noBreakSpace);
 
                 LogFileManager.Debug(string.Format("Valeur de la region: {0} \nValeur à convertir: {1} \nSeparateur Decimal: {2} \nSeparateur Digital: {3}", extractedValue, index.Value, index.DecimalSymbol, index.DigitGroupingSymbol), typeof(ProcessManager));
                 var myNFI = new System.Globalization.NumberFormatInfo()

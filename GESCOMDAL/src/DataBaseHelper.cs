@@ -357,9 +357,6 @@ namespace GESCOMDAL
         {
             try
             {
-                DateTime? nullable1 = new DateTime?();
-                DateTime? nullable2 = new DateTime?();
-                DateTime? nullable3 = new DateTime?();
                 int fieldCount = reader.FieldCount;
                 // Every column in the 5-column order must be readable with GetString. A numeric
                 // consent column, for example, throws and stops the read at that row.
@@ -369,11 +366,11 @@ namespace GESCOMDAL
                     {
                         T_ERP_DATA tErpData = new T_ERP_DATA()
                         {
-                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : (string) null,
-                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : (string) null,
-                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : (string) null,
-                            Email = !reader.IsDBNull(3) ? reader.GetString(3) : (string) null,
-                            ElectronicAccept = !reader.IsDBNull(4) ? reader.GetString(4) : (string) null
+                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : null,
+                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : null,
+                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : null,
+                            Email = !reader.IsDBNull(3) ? reader.GetString(3) : null,
+                            ElectronicAccept = !reader.IsDBNull(4) ? reader.GetString(4) : null
                         };
                         erpData.Add(tErpData);
                     }
@@ -387,14 +384,14 @@ namespace GESCOMDAL
                     {
                         T_ERP_DATA tErpData = new T_ERP_DATA()
                         {
-                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : (string) null,
-                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : (string) null,
-                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : (string) null,
-                            StartDate = !reader.IsDBNull(3) ? new DateTime?(reader.GetDateTime(3)) : nullable1,
-                            EndDate = !reader.IsDBNull(4) ? new DateTime?(reader.GetDateTime(4)) : nullable2,
-                            PayementDate = !reader.IsDBNull(5) ? new DateTime?(reader.GetDateTime(5)) : nullable3,
-                            Email = !reader.IsDBNull(6) ? reader.GetString(6) : (string) null,
-                            ElectronicAccept = !reader.IsDBNull(7) ? reader.GetString(7) : (string) null
+                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : null,
+                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : null,
+                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : null,
+                            StartDate = !reader.IsDBNull(3) ? new DateTime?(reader.GetDateTime(3)) : null,
+                            EndDate = !reader.IsDBNull(4) ? new DateTime?(reader.GetDateTime(4)) : null,
+                            PayementDate = !reader.IsDBNull(5) ? new DateTime?(reader.GetDateTime(5)) : null,
+                            Email = !reader.IsDBNull(6) ? reader.GetString(6) : null,
+                            ElectronicAccept = !reader.IsDBNull(7) ? reader.GetString(7) : null
                         };
                         erpData.Add(tErpData);
                     }
@@ -414,9 +411,6 @@ namespace GESCOMDAL
         {
             try
             {
-                DateTime? nullable1 = new DateTime?();
-                DateTime? nullable2 = new DateTime?();
-                DateTime? nullable3 = new DateTime?();
                 int fieldCount = reader.FieldCount;
                 if (fieldCount == 5)
                 {
@@ -424,11 +418,11 @@ namespace GESCOMDAL
                     {
                         T_ERP_DATA tErpData = new T_ERP_DATA()
                         {
-                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : (string) null,
-                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : (string) null,
-                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : (string) null,
-                            Email = !reader.IsDBNull(3) ? reader.GetString(3) : (string) null,
-                            ElectronicAccept = !reader.IsDBNull(4) ? reader.GetString(4) : (string) null
+                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : null,
+                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : null,
+                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : null,
+                            Email = !reader.IsDBNull(3) ? reader.GetString(3) : null,
+                            ElectronicAccept = !reader.IsDBNull(4) ? reader.GetString(4) : null
                         };
                         erpData.Add(tErpData);
                     }
@@ -442,14 +436,14 @@ namespace GESCOMDAL
                     {
                         T_ERP_DATA tErpData = new T_ERP_DATA()
                         {
-                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : (string) null,
-                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : (string) null,
-                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : (string) null,
-                            StartDate = !reader.IsDBNull(3) ? new DateTime?(reader.GetDateTime(3)) : nullable1,
-                            EndDate = !reader.IsDBNull(4) ? new DateTime?(reader.GetDateTime(4)) : nullable2,
-                            PayementDate = !reader.IsDBNull(5) ? new DateTime?(reader.GetDateTime(5)) : nullable3,
-                            Email = !reader.IsDBNull(6) ? reader.GetString(6) : (string) null,
-                            ElectronicAccept = !reader.IsDBNull(7) ? reader.GetString(7) : (string) null
+                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : null,
+                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : null,
+                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : null,
+                            StartDate = !reader.IsDBNull(3) ? new DateTime?(reader.GetDateTime(3)) : null,
+                            EndDate = !reader.IsDBNull(4) ? new DateTime?(reader.GetDateTime(4)) : null,
+                            PayementDate = !reader.IsDBNull(5) ? new DateTime?(reader.GetDateTime(5)) : null,
+                            Email = !reader.IsDBNull(6) ? reader.GetString(6) : null,
+                            ElectronicAccept = !reader.IsDBNull(7) ? reader.GetString(7) : null
                         };
                         erpData.Add(tErpData);
                     }
@@ -469,9 +463,6 @@ namespace GESCOMDAL
         {
             try
             {
-                DateTime? nullable1 = new DateTime?();
-                DateTime? nullable2 = new DateTime?();
-                DateTime? nullable3 = new DateTime?();
                 int fieldCount = reader.FieldCount;
                 if (fieldCount == 5)
                 {
@@ -479,11 +470,11 @@ namespace GESCOMDAL
                     {
                         T_ERP_DATA tErpData = new T_ERP_DATA()
                         {
-                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : (string) null,
-                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : (string) null,
-                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : (string) null,
-                            Email = !reader.IsDBNull(3) ? reader.GetString(3) : (string) null,
-                            ElectronicAccept = !reader.IsDBNull(4) ? reader.GetString(4) : (string) null
+                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : null,
+                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : null,
+                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : null,
+                            Email = !reader.IsDBNull(3) ? reader.GetString(3) : null,
+                            ElectronicAccept = !reader.IsDBNull(4) ? reader.GetString(4) : null
                         };
                         erpData.Add(tErpData);
                     }
@@ -497,14 +488,14 @@ namespace GESCOMDAL
                     {
                         T_ERP_DATA tErpData = new T_ERP_DATA()
                         {
-                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : (string) null,
-                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : (string) null,
-                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : (string) null,
-                            StartDate = !reader.IsDBNull(3) ? new DateTime?(reader.GetDateTime(3)) : nullable1,
-                            EndDate = !reader.IsDBNull(4) ? new DateTime?(reader.GetDateTime(4)) : nullable2,
-                            PayementDate = !reader.IsDBNull(5) ? new DateTime?(reader.GetDateTime(5)) : nullable3,
-                            Email = !reader.IsDBNull(6) ? reader.GetString(6) : (string) null,
-                            ElectronicAccept = !reader.IsDBNull(7) ? reader.GetString(7) : (string) null
+                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : null,
+                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : null,
+                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : null,
+                            StartDate = !reader.IsDBNull(3) ? new DateTime?(reader.GetDateTime(3)) : null,
+                            EndDate = !reader.IsDBNull(4) ? new DateTime?(reader.GetDateTime(4)) : null,
+                            PayementDate = !reader.IsDBNull(5) ? new DateTime?(reader.GetDateTime(5)) : null,
+                            Email = !reader.IsDBNull(6) ? reader.GetString(6) : null,
+                            ElectronicAccept = !reader.IsDBNull(7) ? reader.GetString(7) : null
                         };
                         erpData.Add(tErpData);
                     }
@@ -524,9 +515,6 @@ namespace GESCOMDAL
         {
             try
             {
-                DateTime? nullable1 = new DateTime?();
-                DateTime? nullable2 = new DateTime?();
-                DateTime? nullable3 = new DateTime?();
                 int fieldCount = reader.FieldCount;
                 if (fieldCount == 5)
                 {
@@ -534,11 +522,11 @@ namespace GESCOMDAL
                     {
                         T_ERP_DATA tErpData = new T_ERP_DATA()
                         {
-                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : (string) null,
-                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : (string) null,
-                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : (string) null,
-                            Email = !reader.IsDBNull(3) ? reader.GetString(3) : (string) null,
-                            ElectronicAccept = !reader.IsDBNull(4) ? reader.GetString(4) : (string) null
+                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : null,
+                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : null,
+                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : null,
+                            Email = !reader.IsDBNull(3) ? reader.GetString(3) : null,
+                            ElectronicAccept = !reader.IsDBNull(4) ? reader.GetString(4) : null
                         };
                         erpData.Add(tErpData);
                     }
@@ -552,14 +540,14 @@ namespace GESCOMDAL
                     {
                         T_ERP_DATA tErpData = new T_ERP_DATA()
                         {
-                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : (string) null,
-                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : (string) null,
-                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : (string) null,
-                            StartDate = !reader.IsDBNull(3) ? new DateTime?(reader.GetDateTime(3)) : nullable1,
-                            EndDate = !reader.IsDBNull(4) ? new DateTime?(reader.GetDateTime(4)) : nullable2,
-                            PayementDate = !reader.IsDBNull(5) ? new DateTime?(reader.GetDateTime(5)) : nullable3,
-                            Email = !reader.IsDBNull(6) ? reader.GetString(6) : (string) null,
-                            ElectronicAccept = !reader.IsDBNull(7) ? reader.GetString(7) : (string) null
+                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : null,
+                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : null,
+                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : null,
+                            StartDate = !reader.IsDBNull(3) ? new DateTime?(reader.GetDateTime(3)) : null,
+                            EndDate = !reader.IsDBNull(4) ? new DateTime?(reader.GetDateTime(4)) : null,
+                            PayementDate = !reader.IsDBNull(5) ? new DateTime?(reader.GetDateTime(5)) : null,
+                            Email = !reader.IsDBNull(6) ? reader.GetString(6) : null,
+                            ElectronicAccept = !reader.IsDBNull(7) ? reader.GetString(7) : null
                         };
                         erpData.Add(tErpData);
                     }
@@ -579,9 +567,6 @@ namespace GESCOMDAL
         {
             try
             {
-                DateTime? nullable1 = new DateTime?();
-                DateTime? nullable2 = new DateTime?();
-                DateTime? nullable3 = new DateTime?();
                 int fieldCount = reader.FieldCount;
                 if (fieldCount == 5)
                 {
@@ -589,11 +574,11 @@ namespace GESCOMDAL
                     {
                         T_ERP_DATA tErpData = new T_ERP_DATA()
                         {
-                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : (string) null,
-                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : (string) null,
-                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : (string) null,
-                            Email = !reader.IsDBNull(3) ? reader.GetString(3) : (string) null,
-                            ElectronicAccept = !reader.IsDBNull(4) ? reader.GetString(4) : (string) null
+                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : null,
+                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : null,
+                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : null,
+                            Email = !reader.IsDBNull(3) ? reader.GetString(3) : null,
+                            ElectronicAccept = !reader.IsDBNull(4) ? reader.GetString(4) : null
                         };
                         erpData.Add(tErpData);
                     }
@@ -607,14 +592,14 @@ namespace GESCOMDAL
                     {
                         T_ERP_DATA tErpData = new T_ERP_DATA()
                         {
-                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : (string) null,
-                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : (string) null,
-                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : (string) null,
-                            StartDate = !reader.IsDBNull(3) ? new DateTime?(reader.GetDateTime(3)) : nullable1,
-                            EndDate = !reader.IsDBNull(4) ? new DateTime?(reader.GetDateTime(4)) : nullable2,
-                            PayementDate = !reader.IsDBNull(5) ? new DateTime?(reader.GetDateTime(5)) : nullable3,
-                            Email = !reader.IsDBNull(6) ? reader.GetString(6) : (string) null,
-                            ElectronicAccept = !reader.IsDBNull(7) ? reader.GetString(7) : (string) null
+                            Employer = !reader.IsDBNull(0) ? reader.GetString(0) : null,
+                            SerialNumber = !reader.IsDBNull(1) ? reader.GetString(1) : null,
+                            NameSurname = !reader.IsDBNull(2) ? reader.GetString(2) : null,
+                            StartDate = !reader.IsDBNull(3) ? new DateTime?(reader.GetDateTime(3)) : null,
+                            EndDate = !reader.IsDBNull(4) ? new DateTime?(reader.GetDateTime(4)) : null,
+                            PayementDate = !reader.IsDBNull(5) ? new DateTime?(reader.GetDateTime(5)) : null,
+                            Email = !reader.IsDBNull(6) ? reader.GetString(6) : null,
+                            ElectronicAccept = !reader.IsDBNull(7) ? reader.GetString(7) : null
                         };
                         erpData.Add(tErpData);
                     }
